@@ -134,7 +134,7 @@ public class SoundMgr : MonoBehaviour
 	/// <param name='ratio'>
 	/// Sound's volume.
 	/// </param>
-	public static void RegSoundElement(string sndname, AudioClip clip, float ratio)
+	public static void RegSoundElement(string sndname, AudioClip clip, float ratio = 1f)
 	{
 		SoundElement sndEl = Reg.Get<SoundElement>("SOUNDS", sndname);
 		if(sndEl != null && sndEl.snd != null) return;
@@ -170,7 +170,7 @@ public class SoundMgr : MonoBehaviour
 	/// <param name='ratio'>
 	/// Sound's volume.
 	/// </param>
-	public static void RegExternalSoundElement(string sndname, float ratio)
+	public static void RegExternalSoundElement(string sndname, float ratio = 1f)
 	{
 		// Returns at once. The element only appears in "SOUNDS" after the external load finishes,
 		// so callers that play it immediately should pass waitLoad.

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the game as the host does, in a temporary copy of the game folder and a temporary
+/// profile folder, and reads what it logs.
+/// </summary>
+public static class TestGame
+{
+	public static string Folder;
+	public static string AppData;
+	static readonly StringWriter _log = new StringWriter();
+	static readonly Dictionary<FieldInfo, object> _statics = new Dictionary<FieldInfo, object>();
+
+	static TestGame()
+	{
+		// The game keeps its state in statics: they go back to their first values before each run.
+		foreach (Type t in typeof(global::Main).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+		{
+			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+			{
+				if (!f.IsLiteral && !f.IsInitOnly)
+				{
+					_statics[f] = f.GetValue(null);
+				}
+			}
+		}
+		Console.SetOut(_log);
+	}
+
+	/// <summary>A fresh start; prepare may change the game folder's files first.</summary>
+	public static void Boot(Action<string> prepare = null, float seconds = 1f, bool keepProfiles = false)
+	{
+		EngineHost.Reset();
+		foreach (KeyValuePair<FieldInfo, object> s in _statics)
+		{
+			s.Key.SetValue(null, s.Value);
+		}
+		string tmp = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
+		Folder = Path.Combine(tmp, "game");
+		Copy(Path.Combine(Root(), "game"), Folder);
+		if (!keepProfiles)
+		{
+			AppData = Path.Combine(tmp, "appdata");
+		}
+		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
+		if (prepare != null)
+		{
+			prepare(Folder);
+		}
+		_log.GetStringBuilder().Clear();
+		Host.Start(Folder);
+		EngineHost.Run(seconds);
+	}
+
+	/// <summary>Runs host commands, one a line.</summary>
+	public static void Do(params string[] commands)
+	{
+		foreach (string c in commands)
+		{
+			Host.Command(c);
+		}
+	}
+
+	/// <summary>The profile folder, as Plr builds it from the settings.</summary>
+	public static string Profiles
+	{
+		get { return Path.Combine(AppData, "ELVINEX Games", "HOPA"); }
+	}
+
+	public static string Log
+	{
+		get { return _log.ToString(); }
+	}
+
+	public static string Root()
+	{
+		DirectoryInfo d = new DirectoryInfo(AppContext.BaseDirectory);
+		while (!File.Exists(Path.Combine(d.FullName, "Game.sln")))
+		{
+			d = d.Parent;
+		}
+		return d.FullName;
+	}
+
+	static void Copy(string from, string to)
+	{
+		Directory.CreateDirectory(to);
+		foreach (string f in Directory.GetFiles(from))
+		{
+			File.Copy(f, Path.Combine(to, Path.GetFileName(f)));
+		}
+		foreach (string d in Directory.GetDirectories(from))
+		{
+			Copy(d, Path.Combine(to, Path.GetFileName(d)));
+		}
+	}
+}
