@@ -20,7 +20,7 @@ namespace ObteRia
 	///   Tips: key=value...             TipsParams and TipsSender of the current window, shows Tips
 	///   Trigger: Control, Input, Value trigger input (true/false as bool, else text)
 	///   Inventory: Item                adds the item to the inventory
-	///   Found: Item                    queues the item for FoundedItems and shows that window
+	///   Found: Item                    adds the item, queues it for FoundedItems and shows that window
 	///   Player: Key, Value             PLAYER value (bool, int or text), saved
 	/// </summary>
 	public static class ActionRunner
@@ -107,6 +107,7 @@ namespace ObteRia
 						InventoryMgr.Add(a0);
 						break;
 					case "Found":
+						InventoryMgr.Add(a0);
 						Reg.SetSharedToArray<string>("Actions", "FoundedItemsList", a0);
 						Plr.SaveShared();
 						WindowMgr.GetInstance().Show("FoundedItems");

@@ -1,5 +1,4 @@
 using System.Collections;
-using ObteRia;
 using UnityEngine;
 
 /// <summary>
@@ -40,7 +39,7 @@ public class LoadMgr
 	{
 		lp.www = new WWW(lp.url);
 		yield return lp.www;
-		Done(lp);
+		lp.err = lp.www.error;
 	}
 
 	/// <summary>
@@ -60,12 +59,5 @@ public class LoadMgr
 			yield break;
 		yield return lp.www;
 		lp.err = lp.www.error;
-	}
-
-	static void Done(LoadParams lp)
-	{
-		lp.err = lp.www.error;
-		if (lp.err != null && Stat.isDebug)
-			Debug.LogWarning("LoadMgr: " + lp.url + ": " + lp.err);
 	}
 }

@@ -13,27 +13,30 @@ namespace ObteRia
 	/// </summary>
 	public static class Msg
 	{
-		static Dictionary<string, List<Delegate>> _global = new Dictionary<string, List<Delegate>>();
-		// GameObjects are keyed by reference, so a destroyed object never matches another one.
-		static Dictionary<object, Dictionary<string, List<Delegate>>> _targets =
-			new Dictionary<object, Dictionary<string, List<Delegate>>>(ReferenceEqualityComparer.Instance);
+		static Dictionary<string, List<Delegate>> _global;
+		static Dictionary<object, Dictionary<string, List<Delegate>>> _targets;
 
-		public static void AddListener(string message, MsgDelegate0 handler) { Add(_global, message, handler); }
-		public static void AddListener(string message, MsgDelegate1 handler) { Add(_global, message, handler); }
+		static Dictionary<string, List<Delegate>> Global
+		{
+			get { return _global ?? (_global = new Dictionary<string, List<Delegate>>()); }
+		}
+
+		public static void AddListener(string message, MsgDelegate0 handler) { Add(Global, message, handler); }
+		public static void AddListener(string message, MsgDelegate1 handler) { Add(Global, message, handler); }
 		public static void AddListener(GameObject target, string message, MsgDelegate0 handler) { Add(Channel(target, true), message, handler); }
 		public static void AddListener(GameObject target, string message, MsgDelegate1 handler) { Add(Channel(target, true), message, handler); }
 
-		public static void RemoveListener(string message, MsgDelegate0 handler) { Remove(_global, message, handler); }
-		public static void RemoveListener(string message, MsgDelegate1 handler) { Remove(_global, message, handler); }
-		public static void RemoveListener(GameObject target, string message, MsgDelegate0 handler) { Remove(Channel(target, false), message, handler); }
-		public static void RemoveListener(GameObject target, string message, MsgDelegate1 handler) { Remove(Channel(target, false), message, handler); }
+		public static void RemoveListener(string message, MsgDelegate0 handler) { Remove(Global, message, handler); }
+		public static void RemoveListener(string message, MsgDelegate1 handler) { Remove(Global, message, handler); }
+		public static void RemoveListener(GameObject target, string message, MsgDelegate0 handler) { Remove(target, message, handler); }
+		public static void RemoveListener(GameObject target, string message, MsgDelegate1 handler) { Remove(target, message, handler); }
 
 		/// <summary>
 		/// Sends a global message.
 		/// </summary>
 		public static void Call(string message, object param = null)
 		{
-			Dispatch(_global, message, param);
+			Dispatch(Global, message, param);
 		}
 
 		/// <summary>
@@ -49,6 +52,9 @@ namespace ObteRia
 			Dictionary<string, List<Delegate>> channel = null;
 			if ((object)target == null)
 				return null;
+			// GameObjects are keyed by reference, so a destroyed object never matches another one.
+			if (_targets == null)
+				_targets = new Dictionary<object, Dictionary<string, List<Delegate>>>(ReferenceEqualityComparer.Instance);
 			if (!_targets.TryGetValue(target, out channel) && create)
 			{
 				channel = new Dictionary<string, List<Delegate>>();
@@ -73,7 +79,20 @@ namespace ObteRia
 			List<Delegate> list;
 			// Delegates compare by target and method, so a new delegate of the same method removes the old one.
 			if (channel != null && channel.TryGetValue(message, out list))
+			{
 				list.Remove(handler);
+				if (list.Count == 0)
+					channel.Remove(message);
+			}
+		}
+
+		static void Remove(GameObject target, string message, Delegate handler)
+		{
+			Dictionary<string, List<Delegate>> channel = Channel(target, false);
+			Remove(channel, message, handler);
+			// A GameObject without listeners leaves the table.
+			if (channel != null && channel.Count == 0)
+				_targets.Remove(target);
 		}
 
 		static void Dispatch(Dictionary<string, List<Delegate>> channel, string message, object param)

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's legacy animation types. Nothing moves: a clip is only a length,
 // and a state plays it on game time at its speed (backwards when the speed is negative).
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -73,32 +72,24 @@ namespace UnityEngine
 	{
 		Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
 		List<string> _order = new List<string>();
-		object _owner;
 
 		public bool playAutomatically { get; set; } = true;
 
-		// The states of this component (a clone gets copies on first use).
-		Dictionary<string, AnimationState> States
+		// A clone plays its own copies of the states.
+		internal override void ResetForClone()
 		{
-			get
-			{
-				if (_owner != this)
-				{
-					Dictionary<string, AnimationState> copy = new Dictionary<string, AnimationState>();
-					foreach (KeyValuePair<string, AnimationState> kv in _states) copy[kv.Key] = kv.Value.Copy();
-					_states = copy;
-					_order = new List<string>(_order);
-					_owner = this;
-				}
-				return _states;
-			}
+			base.ResetForClone();
+			Dictionary<string, AnimationState> copy = new Dictionary<string, AnimationState>();
+			foreach (KeyValuePair<string, AnimationState> kv in _states) copy[kv.Key] = kv.Value.Copy();
+			_states = copy;
+			_order = new List<string>(_order);
 		}
 
 		public void AddClip(AnimationClip clip, string newName)
 		{
 			if (clip == null) return;
-			if (!States.ContainsKey(newName)) _order.Add(newName);
-			States[newName] = new AnimationState { clip = clip };
+			if (!_states.ContainsKey(newName)) _order.Add(newName);
+			_states[newName] = new AnimationState { clip = clip };
 		}
 
 		// A state not added yet stands for a clip set up in the editor: it is the clip
@@ -108,11 +99,11 @@ namespace UnityEngine
 			get
 			{
 				AnimationState s;
-				if (States.TryGetValue(name, out s)) return s;
+				if (_states.TryGetValue(name, out s)) return s;
 				AnimationClip clip = Resources.Load("Animations/" + name) as AnimationClip;
 				if (clip == null) return null;
 				AddClip(clip, name);
-				return States[name];
+				return _states[name];
 			}
 		}
 
@@ -127,7 +118,7 @@ namespace UnityEngine
 		{
 			AnimationState s = this[animation];
 			if (s == null) return false;
-			foreach (AnimationState o in States.Values) if (o != s) o.playing = false;
+			foreach (AnimationState o in _states.Values) if (o != s) o.playing = false;
 			s.Start();
 			return true;
 		}
@@ -135,7 +126,7 @@ namespace UnityEngine
 		public void Stop(string name)
 		{
 			AnimationState s;
-			if (!States.TryGetValue(name, out s)) return;
+			if (!_states.TryGetValue(name, out s)) return;
 			s.Advance();
 			s.playing = false;
 			s.time = 0f;
@@ -144,7 +135,7 @@ namespace UnityEngine
 		public bool IsPlaying(string name)
 		{
 			AnimationState s;
-			if (!States.TryGetValue(name, out s)) return false;
+			if (!_states.TryGetValue(name, out s)) return false;
 			s.Advance();
 			return s.playing;
 		}

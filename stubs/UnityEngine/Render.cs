@@ -30,7 +30,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (_material != null && _material.owner != this)
+				if (_material != null && !ReferenceEquals(_material.owner, this))
 				{
 					_material = new Material(_material);
 					_material.owner = this;
@@ -188,7 +188,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (_mesh != null && _mesh.owner != this)
+				if (_mesh != null && !ReferenceEquals(_mesh.owner, this))
 				{
 					_mesh = _mesh.Copy();
 					_mesh.owner = this;

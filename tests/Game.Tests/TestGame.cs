@@ -22,7 +22,8 @@ public static class TestGame
 	static TestGame()
 	{
 		// The game keeps its state in statics: they go back to their first values before each run.
-		foreach (Type t in typeof(global::Main).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+		// Scr's caches need the scene's camera and heal themselves when it is gone.
+		foreach (Type t in typeof(global::Main).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && t != typeof(ObteRia.Scr)))
 		{
 			System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -50,6 +51,7 @@ public static class TestGame
 		if (!keepProfiles)
 		{
 			AppData = Path.Combine(tmp, "appdata");
+			Directory.CreateDirectory(AppData);
 		}
 		Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
 		if (prepare != null)
