@@ -63,6 +63,30 @@ public static class TestGame
 		EngineHost.Run(seconds);
 	}
 
+	/// <summary>
+	/// Starts with a saved player "T" whose last window is the one given (FirstRun over), and
+	/// presses Play in the main menu; prepare may change the game folder's files first.
+	/// </summary>
+	public static void Continue(string window, Action<string> prepare = null)
+	{
+		Boot(game =>
+		{
+			string players = Path.Combine(Profiles, "Players");
+			string plists = Path.Combine(game, "Load", "Plists");
+			Directory.CreateDirectory(Path.Combine(players, "1"));
+			File.WriteAllText(Path.Combine(players, "_1_0054.xml"), File.ReadAllText(Path.Combine(plists, "Player.xml"))
+				.Replace("<key>FirstRun</key><true/>", "<key>FirstRun</key><false/>")
+				.Replace("<string>Loc_01</string>", "<string>" + window + "</string>"));
+			File.Copy(Path.Combine(plists, "Shared.xml"), Path.Combine(players, "1", "Shared.xml"));
+			File.Copy(Path.Combine(plists, "Objects.xml"), Path.Combine(players, "1", "Objects.xml"));
+			if (prepare != null)
+			{
+				prepare(game);
+			}
+		});
+		Do("click MainMenu/Play", "wait 2");
+	}
+
 	/// <summary>Runs host commands, one a line.</summary>
 	public static void Do(params string[] commands)
 	{
