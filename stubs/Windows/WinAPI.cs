@@ -45,11 +45,10 @@ public static class WinAPI
 		Debug.Log("WinAPI: sound card present");
 	}
 
-	// The desktop height is the screen's current resolution (768 when it has none).
+	// The desktop height is the screen's current resolution.
 	public static int DeskH()
 	{
-		int h = Screen.currentResolution.height;
-		return h > 0 ? h : 768;
+		return Screen.currentResolution.height;
 	}
 
 	public static void SetWallpaper(string path, Style style)

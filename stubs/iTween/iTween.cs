@@ -255,8 +255,8 @@ public class iTween : MonoBehaviour
 				t.localScale = v;
 				break;
 		}
-		// ValueTo hands the value over typed like its "from" (an int range gives ints).
-		Send("onupdate", kind != Kind.Value ? args["onupdateparams"] : args["from"] is int ? (object)(int)Math.Round(v.x) : v.x);
+		// ValueTo hands over the current value (SendMessage converts it to the receiver's parameter type).
+		Send("onupdate", kind == Kind.Value ? v.x : args["onupdateparams"]);
 	}
 
 	Vector3 OnPath(float f)
