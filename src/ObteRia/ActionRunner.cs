@@ -22,6 +22,7 @@ namespace ObteRia
 	///   Inventory: Item                adds the item to the inventory
 	///   Found: Item                    adds the item, queues it for FoundedItems and shows that window
 	///   Player: Key, Value             PLAYER value (bool, int or text), saved
+	///   Quit                           Main (Reg COMMON "Main") runs its DoQuit
 	/// </summary>
 	public static class ActionRunner
 	{
@@ -117,6 +118,9 @@ namespace ObteRia
 						Reg.Set<object>("PLAYER", a0, a1 == "true" || a1 == "false" ? (object)(a1 == "true")
 							: int.TryParse(a1, out number) ? (object)number : a1);
 						Plr.SaveActive();
+						break;
+					case "Quit":
+						Reg.Get<MonoBehaviour>("COMMON", "Main").StartCoroutine("DoQuit");
 						break;
 					default:
 						if (Stat.isDebug) Debug.LogError("Unknown action verb [" + verb + "] in [" + action + "]");

@@ -71,20 +71,26 @@ public static class TestGame
 	{
 		Boot(game =>
 		{
-			string players = Path.Combine(Profiles, "Players");
-			string plists = Path.Combine(game, "Load", "Plists");
-			Directory.CreateDirectory(Path.Combine(players, "1"));
-			File.WriteAllText(Path.Combine(players, "_1_0054.xml"), File.ReadAllText(Path.Combine(plists, "Player.xml"))
-				.Replace("<key>FirstRun</key><true/>", "<key>FirstRun</key><false/>")
-				.Replace("<string>Loc_01</string>", "<string>" + window + "</string>"));
-			File.Copy(Path.Combine(plists, "Shared.xml"), Path.Combine(players, "1", "Shared.xml"));
-			File.Copy(Path.Combine(plists, "Objects.xml"), Path.Combine(players, "1", "Objects.xml"));
+			MakePlayer(window, false);
 			if (prepare != null)
 			{
 				prepare(game);
 			}
 		});
 		Do("click MainMenu/Play", "wait 2");
+	}
+
+	/// <summary>Writes the profile of an active player "T" (for use in Boot's prepare).</summary>
+	public static void MakePlayer(string lastWindow, bool firstRun)
+	{
+		string players = Path.Combine(Profiles, "Players");
+		string plists = Path.Combine(Folder, "Load", "Plists");
+		Directory.CreateDirectory(Path.Combine(players, "1"));
+		File.WriteAllText(Path.Combine(players, "_1_0054.xml"), File.ReadAllText(Path.Combine(plists, "Player.xml"))
+			.Replace("<key>FirstRun</key><true/>", "<key>FirstRun</key>" + (firstRun ? "<true/>" : "<false/>"))
+			.Replace("<string>Loc_01</string>", "<string>" + lastWindow + "</string>"));
+		File.Copy(Path.Combine(plists, "Shared.xml"), Path.Combine(players, "1", "Shared.xml"));
+		File.Copy(Path.Combine(plists, "Objects.xml"), Path.Combine(players, "1", "Objects.xml"));
 	}
 
 	/// <summary>Runs host commands, one a line.</summary>

@@ -1,0 +1,169 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using ObteRia;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The start: boot, the main menu, and the framework rules they rest on.</summary>
+public class StartTests
+{
+	static string Welcome()
+	{
+		return EngineHost.FindPath("MainMenu/Helpers/textPlayer").SpriteTextGet();
+	}
+
+	[Fact]
+	public void BootShowsSplashThenTheMenuWithTheDefaultName()
+	{
+		TestGame.Boot(seconds: 3f);
+		foreach (string manager in new[] { "InventoryMgr", "InputMgr", "BundleMgr", "WindowMgr", "SoundMgr" })
+		{
+			Assert.True(Reg.Cont("MANAGERS", manager), manager);
+		}
+		string log = TestGame.Log;
+		Assert.True(log.IndexOf("Show window [Splash]") < log.IndexOf("Show window [MainMenu]"));
+		Assert.Equal("Welcome, Stranger", Welcome());
+		// No player yet: the menu goes on to the new-profile window.
+		Assert.Contains("Show window [ProfileNew]", log);
+	}
+
+	[Fact]
+	public void MenuGreetsThePlayerAndPlayGoesToDifficultyOnTheFirstRun()
+	{
+		TestGame.Boot(game => TestGame.MakePlayer("Loc_01", true), 3f);
+		Assert.Equal("Welcome, T", Welcome());
+		Assert.Equal("MainMenu", WindowMgr.GetInstance().currWindowName);
+		TestGame.Do("click MainMenu/Play", "wait 2");
+		Assert.Equal("Difficulty", WindowMgr.GetInstance().currWindowName);
+	}
+
+	[Fact]
+	public void CoreSoundsArePreloadedFromTheSoundsFolder()
+	{
+		TestGame.Boot();
+		foreach (string name in new[] { "ButtonPressed", "Musics/MusicMenu", "Ambients/RainWind", "Footsteps" })
+		{
+			SoundElement element = Reg.Get<SoundElement>("SOUNDS", name);
+			Assert.True(element != null && element.snd != null, name);
+		}
+	}
+
+	[Fact]
+	public void PauseAndResumeAreBroadcast()
+	{
+		TestGame.Boot();
+		List<string> heard = new List<string>();
+		Msg.AddListener("PauseEnable", () => heard.Add("on"));
+		Msg.AddListener("PauseDisable", () => heard.Add("off"));
+		EngineHost.SetPause(true);
+		Assert.True(AudioListener.pause);
+		EngineHost.SetPause(false);
+		Assert.False(AudioListener.pause);
+		Assert.Equal(new[] { "on", "off" }, heard);
+	}
+
+	[Fact]
+	public void QuitFromTheMenuOpensTheSurveyPage()
+	{
+		TestGame.Boot(game =>
+		{
+			string settings = Path.Combine(game, "Load", "Plists", "Settings.xml");
+			File.WriteAllText(settings, File.ReadAllText(settings).Replace("<key>Survey</key><false/>", "<key>Survey</key><true/>"));
+			File.WriteAllText(Path.Combine(game, "Survey.txt"), "http://localhost/survey\nsecond line\n");
+			TestGame.MakePlayer("Loc_01", true);
+		}, 3f);
+		TestGame.Do("click MainMenu/Exit");
+		Assert.True(EngineHost.QuitRequested);
+		Assert.Contains("http://localhost/survey", TestGame.Log);
+		Assert.DoesNotContain("second line", TestGame.Log);
+	}
+
+	[Fact]
+	public void WindowedStartIsFourByThreeWithTheCamerasCached()
+	{
+		TestGame.Boot();
+		Assert.Equal(800, Screen.width);
+		Assert.Equal(600, Screen.height);
+		Assert.Equal("Main Camera", Scr.cam.name);
+		Assert.Equal("Back Camera", Scr.backCam.name);
+		Assert.Same(Scr.cam, Reg.Get<Camera>("COMMON", "Camera"));
+		Matrix4x4 m = Scr.cam.projectionMatrix;
+		Assert.Equal(m[1, 1] * 0.75f, m[0, 0], 5);
+		Assert.False(Scr.backCam.enabled);
+	}
+
+	[Fact]
+	public void MessagesReachBothListenerKindsPerChannelAndStopWhenRemoved()
+	{
+		TestGame.Boot();
+		GameObject a = new GameObject("a"), b = new GameObject("b");
+		List<string> heard = new List<string>();
+		MsgDelegate1 one = p => heard.Add("one:" + p);
+		MsgDelegate0 none = () => heard.Add("none");
+		Msg.AddListener(a, "Ping", one);
+		Msg.AddListener(a, "Ping", none);
+		// A listener that removes another during the call does not cut that call short.
+		Msg.AddListener(a, "Ping", (MsgDelegate0)(() => Msg.RemoveListener(a, "Ping", none)));
+		Msg.Call(b, "Ping", 1);
+		Msg.Call("Ping", 2);
+		Msg.Call(a, "Ping", 3);
+		Assert.Equal(new[] { "one:3", "none" }, heard);
+		Msg.RemoveListener(a, "Ping", one);
+		Msg.Call(a, "Ping", 4);
+		Msg.Call(a, "Nobody", 5);
+		Assert.Equal(2, heard.Count);
+	}
+
+	[Fact]
+	public void ActionArgumentsKeepParenthesesTogetherAndPairsApart()
+	{
+		TestGame.Boot(game => TestGame.MakePlayer("Loc_01", true), 3f);
+		BaseWindowControl menu = WindowMgr.GetWindowControl("MainMenu");
+		Hashtable got = null;
+		Msg.AddListener(menu.gameObject, "Probe", (MsgDelegate1)(p => got = (Hashtable)p));
+		ActionRunner.Run("Call: Probe, (a, b), x=1; Player: Difficulty, 2", menu);
+		Assert.Equal("a, b", got["StringParameter1"]);
+		Assert.False(got.ContainsKey("StringParameter2"));
+		Assert.Equal("1", ((Hashtable)got["Pairs"])["x"]);
+		Assert.Same(menu, got["Sender"]);
+		Assert.Equal(2, Reg.Get<int>("PLAYER", "Difficulty"));
+		Assert.Equal(new List<string> { "x", "(y, z)", "w" }, BaseActionsParser.SplitTop(" x ,(y, z),, w", ','));
+	}
+
+	[Fact]
+	public void WindowWakesParkedThenGetsItsConfigThenShows()
+	{
+		TestGame.Boot(game => TestGame.MakePlayer("Loc_01", true), 3f);
+		WindowMgr.GetInstance().Prepare("Splash");
+		EngineHost.Run(0.5f);
+		GameObject splash = WindowMgr.GetWindowControl("Splash").gameObject;
+		Assert.Equal(WindowMgr.hidePos.y, splash.transform.position.y);
+		List<string> order = new List<string>();
+		Msg.AddListener(splash, "SetFromConfig", () => order.Add("config@" + splash.transform.position.y));
+		Msg.AddListener(splash, "ShowWindowComplete", () => order.Add("shown@" + splash.transform.position.y));
+		WindowMgr.GetInstance().Show("Splash");
+		EngineHost.Run(0.2f);
+		Assert.True(WindowMgr.GetInstance().showInProgress);
+		EngineHost.Run(1f);
+		Assert.Equal(new[] { "config@" + WindowMgr.hidePos.y, "shown@0" }, order);
+	}
+
+	[Fact]
+	public void StoppedInputLetsOnlyTheListedControlsThrough()
+	{
+		TestGame.Boot(game => TestGame.MakePlayer("Loc_01", true), 3f);
+		GameObject menu = WindowMgr.GetWindowControl("MainMenu").gameObject;
+		int presses = 0;
+		Msg.AddListener(menu, "PreparePlayTransition", () => presses++);
+		Msg.Call("StopInputAllow");
+		TestGame.Do("click MainMenu/Play");
+		Assert.Equal(0, presses);
+		Msg.Call("StopInputAllowEx", new List<string> { "Exit" });
+		TestGame.Do("click MainMenu/Play");
+		Assert.Equal(0, presses);
+		Msg.Call("StopInputAllowEx", new List<string> { "Play" });
+		TestGame.Do("click MainMenu/Play");
+		Assert.Equal(1, presses);
+	}
+}
