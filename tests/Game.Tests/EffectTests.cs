@@ -16,10 +16,26 @@ public class EffectTests
 	int _logStart;
 	BaseMasterInterfaceControl _play;
 
-	/// <summary>The main menu shown, its "Play" control the sender, a window action "Done" counted.</summary>
+	/// <summary>
+	/// A saved player (so the menu stays), the main menu shown, its "Play" control the sender, a
+	/// window action "Done" counted.
+	/// </summary>
 	GameObject Start(System.Action<string> prepare = null)
 	{
-		TestGame.Boot(prepare, 2f);
+		TestGame.Boot(game =>
+		{
+			string players = Path.Combine(TestGame.Profiles, "Players");
+			string plists = Path.Combine(game, "Load", "Plists");
+			Directory.CreateDirectory(Path.Combine(players, "1"));
+			File.Copy(Path.Combine(plists, "Player.xml"), Path.Combine(players, "_1_0054.xml"));
+			File.Copy(Path.Combine(plists, "Shared.xml"), Path.Combine(players, "1", "Shared.xml"));
+			File.Copy(Path.Combine(plists, "Objects.xml"), Path.Combine(players, "1", "Objects.xml"));
+			if (prepare != null)
+			{
+				prepare(game);
+			}
+		}, 2f);
+		Assert.Equal("MainMenu", WindowMgr.GetCurrentWindowControl().iName);
 		BaseWindowControl menu = WindowMgr.GetWindowControl("MainMenu");
 		((Hashtable)menu.iConfig["WindowActions"])["Done"] = "Global: FxDone";
 		Msg.AddListener("FxDone", () => _done++);
@@ -219,6 +235,25 @@ public class EffectTests
 		Assert.Equal(1, _done);
 		TestGame.Do("mouse 500 500", "wait 0.5");
 		Assert.Equal(start, play.transform.localPosition);
+		NoErrors();
+	}
+
+	[Fact]
+	public void CursorMoveStaysInsideItsLimitColliderAndComesToTheFront()
+	{
+		GameObject play = Start();
+		GameObject back = Find("MainMenu/back");
+		back.transform.localPosition = new Vector3(500f, 400f, 5f);
+		back.transform.localScale = new Vector3(200f, 100f, 1f);
+		play.transform.localPosition = new Vector3(500f, 400f, 7f);
+		TestGame.Do("mouse 500 400");
+		Run("Do: DoCursorMove, (limitCollider, 'back', over, true), Done");
+		Assert.Equal(0f, play.transform.localPosition.z);
+		TestGame.Do("mouse 900 100", "wait 0.1");
+		Assert.Equal(599.5f, play.transform.localPosition.x, 2);
+		Assert.Equal(350.5f, play.transform.localPosition.y, 2);
+		TestGame.Do("mouse 450 420", "wait 0.1");
+		Assert.Equal(new Vector3(450f, 420f, 0f), play.transform.localPosition);
 		NoErrors();
 	}
 
