@@ -76,7 +76,7 @@ public static class TestGame
 			{
 				prepare(game);
 			}
-		});
+		}, 3f);
 		Do("click MainMenu/Play", "wait 2");
 	}
 
