@@ -22,6 +22,9 @@ namespace ObteRia
 	///   Inventory: Item                adds the item to the inventory
 	///   Found: Item                    adds the item, queues it for FoundedItems and shows that window
 	///   Player: Key, Value             PLAYER value (bool, int or text), saved
+	///   Volume: SndEffect|SndMusic     the sender slider's value as that CONFIG volume: playing sounds
+	///                                  (or music) follow it, the config is saved
+	///   Music: Name / Ambient: Name    plays on the music / ambient channel; without a name stops it
 	/// </summary>
 	public static class ActionRunner
 	{
@@ -117,6 +120,25 @@ namespace ObteRia
 						Reg.Set<object>("PLAYER", a0, a1 == "true" || a1 == "false" ? (object)(a1 == "true")
 							: int.TryParse(a1, out number) ? (object)number : a1);
 						Plr.SaveActive();
+						break;
+					case "Volume":
+						float volume = ((SliderInterfaceControl)sender).Get();
+						Reg.Set<float>("CONFIG", a0, volume);
+						if (a0 == "SndMusic")
+						{
+							SoundMgr.MusicVolume(volume);
+						}
+						else
+						{
+							SoundMgr.SoundVolume(volume);
+						}
+						Plr.SaveConfig();
+						break;
+					case "Music":
+						if (a0 == null) SoundMgr.StopMusic(); else SoundMgr.PlayMusic(a0);
+						break;
+					case "Ambient":
+						if (a0 == null) SoundMgr.StopAmbient(); else SoundMgr.PlayAmbient(a0);
 						break;
 					default:
 						if (Stat.isDebug) Debug.LogError("Unknown action verb [" + verb + "] in [" + action + "]");

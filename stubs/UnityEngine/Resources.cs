@@ -81,7 +81,8 @@ namespace UnityEngine
 		}
 
 		// An inactive template tree (no lifecycle until instantiated), root named rootName. Every listed object
-		// is a blank quad plus the components named; unlisted path parts are plain objects.
+		// is a blank quad (unit size, or w x h after "= w, h") plus the components named; unlisted path parts
+		// are plain objects.
 		internal static GameObject LoadTree(string file, string rootName)
 		{
 			var root = new GameObject(rootName, true);
@@ -90,7 +91,13 @@ namespace UnityEngine
 				string line = raw.Trim();
 				if (line.Length == 0 || line[0] == '#')
 					continue;
-				string pos = null, comps = null;
+				string pos = null, comps = null, size = null;
+				int eq = line.LastIndexOf('=');
+				if (eq >= 0)
+				{
+					size = line.Substring(eq + 1);
+					line = line.Substring(0, eq).Trim();
+				}
 				int at = line.LastIndexOf('@');
 				if (at >= 0)
 				{
@@ -117,6 +124,15 @@ namespace UnityEngine
 					}
 				if (go.GetComponent<MeshFilter>() == null)
 					go.AddQuad();
+				if (size != null)
+				{
+					string[] wh = size.Split(',');
+					Mesh m = go.GetComponent<MeshFilter>().sharedMesh;
+					Vector3[] v = m.vertices;
+					for (int i = 0; i < v.Length; i++)
+						v[i] = new Vector3(v[i].x * F(wh[0]), v[i].y * F(wh[1]), v[i].z);
+					m.vertices = v;
+				}
 				if (comps != null)
 					foreach (string c in comps.Split(','))
 					{
