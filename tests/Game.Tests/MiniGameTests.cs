@@ -93,4 +93,78 @@ public class MiniGameTests
 		Assert.True(Solved("Loc_10"));
 		Assert.NotEqual("Loc_10", WindowMgr.GetCurrentWindowControl().iName);
 	}
+
+	[Fact]
+	public void Loc35Zoom2RollersSolveAtThreeAndSeven()
+	{
+		Start("Loc_35_zoom2");
+		Clean("Loc_35_zoom2");
+		for (int i = 0; i < 12; i++)
+		{
+			TestGame.Do("click Loc_35_zoom2/Roll1", "wait 0.5");
+		}
+		TestGame.Do("click Loc_35_zoom2/Roll2", "wait 0.5", "click Loc_35_zoom2/Roll2", "wait 0.5");
+		Assert.Equal("3,3", Ints(Saved("Loc_35_zoom2")["Chips"]));
+		Restart("Loc_35_zoom2");
+		for (int i = 0; i < 4; i++)
+		{
+			TestGame.Do("click Loc_35_zoom2/Roll2", "wait 0.5");
+		}
+		TestGame.Do("wait 1");
+		Assert.Equal("3,7", Ints(Saved("Loc_35_zoom2")["Chips"]));
+		Assert.True(Solved("Loc_35_zoom2"));
+	}
+
+	[Fact]
+	public void Loc35Zoom2Skip()
+	{
+		Start("Loc_35_zoom2");
+		Skip("Loc_35_zoom2");
+	}
+
+	[Fact]
+	public void Loc82GearsSlideIntoFreeSlots()
+	{
+		Start("Loc_82");
+		Clean("Loc_82");
+		Transform gear1 = EngineHost.FindPath("Loc_82/Gear1").transform;
+		Vector3 at = gear1.localPosition;
+		TestGame.Do("click Loc_82/Gear1", "wait 0.5");
+		Assert.Equal(at, gear1.localPosition);
+		Assert.Equal(1, (int)((Hashtable)Saved("Loc_82")["Chips"])["1"]);
+		TestGame.Do("click Loc_82/Gear4", "wait 0.5");
+		Assert.Equal(0, (int)((Hashtable)Saved("Loc_82")["Chips"])["4"]);
+		Restart("Loc_82");
+		Assert.Equal(0, (int)((Hashtable)Saved("Loc_82")["Chips"])["4"]);
+		foreach (int g in new[] { 0, 2, 3, 1, 2, 3, 4, 0, 3, 2, 1, 4, 2 })
+		{
+			TestGame.Do("click Loc_82/Gear" + g, "wait 0.5");
+		}
+		TestGame.Do("wait 1");
+		Assert.True(Solved("Loc_82"));
+	}
+
+	[Fact]
+	public void Loc65HandlesTurnBlocksHome()
+	{
+		Start("Loc_65");
+		Clean("Loc_65");
+		string start = Ints(Saved("Loc_65")["Boxes"]);
+		TestGame.Do("click Loc_65/Handles/han11", "wait 1.5");
+		Assert.NotEqual(start, Ints(Saved("Loc_65")["Boxes"]));
+		Restart("Loc_65");
+		Assert.Equal(0, (int)((ArrayList)Saved("Loc_65")["Ctrls"])[10]);
+		TestGame.Do("click Loc_65/Handles/han6", "wait 1.5", "click Loc_65/Handles/han1", "wait 4");
+		Assert.Equal(string.Join(",", Enumerable.Range(0, 25)), Ints(Saved("Loc_65")["Boxes"]));
+		Assert.True(Solved("Loc_65"));
+		Assert.Equal(EngineHost.FindPath("Loc_65/box/box1").transform.localPosition.x, 300f);
+	}
+
+	[Fact]
+	public void Loc65Skip()
+	{
+		Start("Loc_65");
+		Skip("Loc_65");
+		Assert.Equal(string.Join(",", Enumerable.Range(0, 25)), Ints(Saved("Loc_65")["Boxes"]));
+	}
 }
