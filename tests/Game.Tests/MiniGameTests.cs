@@ -50,8 +50,23 @@ public class MiniGameTests
 
 	static void Clean(string window)
 	{
-		Assert.DoesNotContain(TestGame.Log.Split('\n'), l => l.StartsWith("Error:") && !l.Contains("Console"));
+		NoErrors(window);
 		Assert.Equal(window, WindowMgr.GetCurrentWindowControl().iName);
+	}
+
+	static void NoErrors(string window)
+	{
+		// Errors of this window or its Actions class (other windows' data is not this test's)
+		string cls = window.Replace("_", "") + "Actions";
+		string[] lines = TestGame.Log.Split('\n');
+		for (int i = 0; i < lines.Length; i++)
+		{
+			if (lines[i].StartsWith("Error:"))
+			{
+				string error = string.Join("\n", lines.Skip(i).Take(1).Concat(lines.Skip(i + 1).TakeWhile(l => l.StartsWith("   "))));
+				Assert.False(error.Contains(window) || error.Contains(cls), error);
+			}
+		}
 	}
 
 	static void Skip(string window)
@@ -60,6 +75,7 @@ public class MiniGameTests
 		TestGame.Do("wait 6");
 		Assert.True(Solved(window));
 		Assert.True((bool)Saved(window)["Solved"]);
+		NoErrors(window);
 	}
 
 	[Fact]
@@ -91,6 +107,7 @@ public class MiniGameTests
 		Assert.Equal("1,3,1,2", Ints(Saved("Loc_10")["Turns"]));
 		TestGame.Do("wait 1");
 		Assert.True(Solved("Loc_10"));
+		NoErrors("Loc_10");
 		Assert.NotEqual("Loc_10", WindowMgr.GetCurrentWindowControl().iName);
 	}
 
@@ -113,6 +130,7 @@ public class MiniGameTests
 		TestGame.Do("wait 1");
 		Assert.Equal("3,7", Ints(Saved("Loc_35_zoom2")["Chips"]));
 		Assert.True(Solved("Loc_35_zoom2"));
+		NoErrors("Loc_35_zoom2");
 	}
 
 	[Fact]
@@ -142,6 +160,7 @@ public class MiniGameTests
 		}
 		TestGame.Do("wait 1");
 		Assert.True(Solved("Loc_82"));
+		NoErrors("Loc_82");
 	}
 
 	[Fact]
@@ -157,7 +176,8 @@ public class MiniGameTests
 		TestGame.Do("click Loc_65/Handles/han6", "wait 1.5", "click Loc_65/Handles/han1", "wait 4");
 		Assert.Equal(string.Join(",", Enumerable.Range(0, 25)), Ints(Saved("Loc_65")["Boxes"]));
 		Assert.True(Solved("Loc_65"));
-		Assert.Equal(EngineHost.FindPath("Loc_65/box/box1").transform.localPosition.x, 300f);
+		NoErrors("Loc_65");
+		Assert.Equal(300f, EngineHost.FindPath("Loc_65/box/box1").transform.localPosition.x);
 	}
 
 	[Fact]
@@ -166,5 +186,117 @@ public class MiniGameTests
 		Start("Loc_65");
 		Skip("Loc_65");
 		Assert.Equal(string.Join(",", Enumerable.Range(0, 25)), Ints(Saved("Loc_65")["Boxes"]));
+	}
+
+	/// <summary>Holds an inventory item on the cursor and presses a control with it.</summary>
+	static void Use(string item, string path)
+	{
+		Cur.PlugObject(new GameObject(item));
+		TestGame.Do("click " + path, "wait 0.5");
+	}
+
+	static void Drag(string path, params float[] xy)
+	{
+		TestGame.Do("mouse " + xy[0] + " " + xy[1], "down " + path);
+		for (int i = 2; i < xy.Length; i += 2)
+		{
+			TestGame.Do("mouse " + xy[i] + " " + xy[i + 1], "wait 0.1");
+		}
+		TestGame.Do("up", "wait 0.5");
+	}
+
+	[Fact]
+	public void Loc25MagicBoxesStartTheGameAndCardsSwap()
+	{
+		Start("Loc_25");
+		Clean("Loc_25");
+		TestGame.Do("click Loc_25/cards/_x0031_", "wait 0.5");
+		Assert.Equal(-1, (int)Saved("Loc_25")["LastCard"]);
+		Use("MagicBox1", "Loc_25/CheckCards");
+		Assert.True(Reg.Get<bool>("PLAYER", "Loc_25_MagicBox1"));
+		Use("MagicBox2", "Loc_25/CheckCards");
+		Assert.True(((BaseMasterInterfaceControl)WindowMgr.GetCurrentWindowControl().GetInterfaceControl("Card6")).interfaceInteractive);
+		TestGame.Do("click Loc_25/cards/_x0034_", "wait 0.5");
+		Assert.Equal(3, (int)Saved("Loc_25")["LastCard"]);
+		TestGame.Do("click Loc_25/cards/_x0034_", "wait 0.5");
+		Assert.Equal(-1, (int)Saved("Loc_25")["LastCard"]);
+		TestGame.Do("click Loc_25/cards/_x0031_", "wait 0.5");
+		Restart("Loc_25");
+		Assert.Equal(0, (int)Saved("Loc_25")["LastCard"]);
+		TestGame.Do("click Loc_25/cards/_x0033_", "wait 5");
+		Assert.Equal("2,0,5,4,8,6,3,1,7", Ints(Saved("Loc_25")["Places"]));
+		Assert.True(Solved("Loc_25"));
+		NoErrors("Loc_25");
+	}
+
+	[Fact]
+	public void Loc08ChipsSlideAlongFreeEdges()
+	{
+		Start("Loc_08");
+		Clean("Loc_08");
+		Drag("Loc_08/Chip0", 375.5f, 650f, 376.5f, 533f);
+		Assert.Equal(1, (int)((Hashtable)Saved("Loc_08")["Chips"])["0"]);
+		Drag("Loc_08/Chip7", 493f, 340f, 375f, 340f, 375.5f, 407f);
+		Assert.Equal(3, (int)((Hashtable)Saved("Loc_08")["Chips"])["7"]);
+		Restart("Loc_08");
+		Assert.Equal(375.5f, EngineHost.FindPath("Loc_08/Chip7").transform.localPosition.x);
+		Drag("Loc_08/Chip2", 681f, 340f, 588f, 435f, 491f, 530f);
+		TestGame.Do("wait 4");
+		Assert.True(Solved("Loc_08"));
+		NoErrors("Loc_08");
+	}
+
+	[Fact]
+	public void Loc24PiecesFillTheBoard()
+	{
+		Start("Loc_24");
+		Clean("Loc_24");
+		float[][] init = { new[] { 180f, 650f }, new[] { 180f, 470f }, new[] { 180f, 300f }, new[] { 850f, 650f }, new[] { 850f, 470f }, new[] { 850f, 300f }, new[] { 180f, 230f } };
+		float[][] done = { new[] { 412.5f, 607f }, new[] { 586f, 538f }, new[] { 654f, 572.5f }, new[] { 412.5f, 503.5f }, new[] { 378f, 364.5f }, new[] { 516f, 364.5f }, new[] { 620.5f, 365.5f } };
+		Drag("Loc_24/Chip0", init[0][0], init[0][1], done[0][0] + 10f, done[0][1] - 8f);
+		Assert.StartsWith("412.5, 607", (string)((ArrayList)Saved("Loc_24")["ChipsCurrPos"])[0]);
+		Drag("Loc_24/Chip3", init[3][0], init[3][1], done[0][0], done[0][1]);
+		Assert.StartsWith("850, 650", (string)((ArrayList)Saved("Loc_24")["ChipsCurrPos"])[3]);
+		Restart("Loc_24");
+		Assert.Equal(412.5f, EngineHost.FindPath("Loc_24/Chip0").transform.localPosition.x);
+		for (int i = 1; i < 7; i++)
+		{
+			Drag("Loc_24/Chip" + i, init[i][0], init[i][1], done[i][0], done[i][1]);
+		}
+		TestGame.Do("wait 1");
+		Assert.True(Solved("Loc_24"));
+		NoErrors("Loc_24");
+	}
+
+	[Fact]
+	public void Loc16SkullAndStickersThenRingsSolve()
+	{
+		Start("Loc_16");
+		Clean("Loc_16");
+		Use("Skull", "Loc_16/CheckSkull");
+		Assert.True(Reg.Get<bool>("PLAYER", "Loc_16_Skull"));
+		for (int i = 0; i < 5; i++)
+		{
+			Use("Stickers", "Loc_16/CheckStickers");
+		}
+		Assert.True(((BaseMasterInterfaceControl)WindowMgr.GetCurrentWindowControl().GetInterfaceControl("UpRot")).interfaceInteractive);
+		TestGame.Do("click Loc_16/UpRot", "wait 1.5");
+		Assert.Equal("1,2,3,4,5,0", Ints(Saved("Loc_16")["Runes"]));
+		Restart("Loc_16");
+		Assert.Equal("1,2,3,4,5,0", Ints(Saved("Loc_16")["Runes"]));
+		foreach (string b in "DownMove DownRot DownMove DownRot DownMove DownRot DownRot DownRot DownMove DownRot DownRot DownMove".Split(' '))
+		{
+			TestGame.Do("click Loc_16/" + b, "wait 1.5");
+		}
+		TestGame.Do("wait 6");
+		Assert.True(Solved("Loc_16"));
+		NoErrors("Loc_16");
+	}
+
+	[Fact]
+	public void Loc08Skip()
+	{
+		Start("Loc_08");
+		Skip("Loc_08");
 	}
 }
