@@ -71,7 +71,7 @@ public class StartTests
 			string settings = Path.Combine(game, "Load", "Plists", "Settings.xml");
 			File.WriteAllText(settings, File.ReadAllText(settings).Replace("<key>Survey</key><false/>", "<key>Survey</key><true/>"));
 			File.WriteAllText(Path.Combine(game, "Survey.txt"), "http://localhost/survey\nsecond line\n");
-			TestGame.MakePlayer("Loc_01", true);
+			TestGame.MakePlayer("Loc_01", true, Path.Combine(TestGame.Profiles, "Survey"));
 		}, 3f);
 		TestGame.Do("click MainMenu/Exit");
 		Assert.True(EngineHost.QuitRequested);

@@ -81,9 +81,9 @@ public static class TestGame
 	}
 
 	/// <summary>Writes the profile of an active player "T" (for use in Boot's prepare).</summary>
-	public static void MakePlayer(string lastWindow, bool firstRun)
+	public static void MakePlayer(string lastWindow, bool firstRun, string profiles = null)
 	{
-		string players = Path.Combine(Profiles, "Players");
+		string players = Path.Combine(profiles ?? Profiles, "Players");
 		string plists = Path.Combine(Folder, "Load", "Plists");
 		Directory.CreateDirectory(Path.Combine(players, "1"));
 		File.WriteAllText(Path.Combine(players, "_1_0054.xml"), File.ReadAllText(Path.Combine(plists, "Player.xml"))
