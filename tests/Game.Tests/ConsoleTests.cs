@@ -1,0 +1,127 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ObteRia;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The Console overlay, the hidden-object scene Loc_03_HO, found items, tips, pause and the
+/// dialogue faces, played from a saved game that continues in Loc_03_HO.
+/// </summary>
+public class ConsoleTests
+{
+	const string HO = "Loc_03_HO";
+
+	static void Start()
+	{
+		TestGame.Continue(HO);
+		if (Current != HO)
+		{
+			TestGame.Do("click MainMenu/Play", "wait 2");
+		}
+		Assert.Equal(HO, Current);
+		_from = TestGame.Log.Length;
+	}
+
+	static int _from;
+
+	static string Current
+	{
+		get { return WindowMgr.GetInstance().currWindowName; }
+	}
+
+	static BaseWindowControl Window(string name)
+	{
+		return WindowMgr.GetWindowControl(name);
+	}
+
+	static Dictionary<string, HiddenObjectInterfaceControl> HOSet
+	{
+		get { return (Dictionary<string, HiddenObjectInterfaceControl>)Window(HO).iInterwindowHash["HOControlSet"]; }
+	}
+
+	static Hashtable Saved
+	{
+		get { return (Hashtable)Window(HO).iConfig["Saved"]; }
+	}
+
+	static string Text(string path)
+	{
+		return GameObject.Find(path).GetComponent<SpriteTextMesh>().Text;
+	}
+
+	static void SolveSet()
+	{
+		foreach (string name in HOSet.Keys.ToList())
+		{
+			TestGame.Do("click " + HO + "/" + name, "wait 1.5");
+		}
+	}
+
+	/// <summary>Solves the current set and takes the found item from FoundedItems.</summary>
+	static void FindItem()
+	{
+		SolveSet();
+		TestGame.Do("wait 1", "click FoundedItems/Close", "wait 2");
+	}
+
+	static void NoErrors()
+	{
+		// Only what the scene's jobs log (the start and the missing core sounds are others' part)
+		Assert.DoesNotContain("Error:", string.Join("\n", TestGame.Log.Substring(_from).Split('\n').Where(l => !l.Contains("Error loading audio"))));
+	}
+
+	[Fact]
+	public void FoundObjectsAreStruckOffAndTheLastSolvesTheScene()
+	{
+		Start();
+		int set = (int)Saved["CurrentHOSet"];
+		Assert.Equal(4, HOSet.Count);
+		Assert.Equal("4", Text("Console/border_HO/textCount"));
+		Assert.All(HOSet.Values, c => Assert.Equal(c.iName.StartsWith("Key") ? 0 : set, c.setNum));
+		string first = HOSet.Keys.First();
+		TestGame.Do("click " + HO + "/" + first, "wait 1.5");
+		Assert.Equal("3", Text("Console/border_HO/textCount"));
+		Assert.NotNull(HOSet[first].consoleItem.transform.Find("Stroke"));
+		Assert.Equal(Reg.GetText(HO, first), HOSet[first].consoleItem.GetComponent<SpriteTextMesh>().Text);
+
+		SolveSet();
+		Assert.Equal("FoundedItems", Current);
+		Assert.Contains("Action [Found: Key] of [Loc_03_HO/Loc_03_HO]", TestGame.Log);
+		Assert.Equal(new ArrayList { set }, Saved["SolvedHOSet"]);
+		Assert.Equal(0, Saved["CurrentHOSet"]);
+
+		// Back in the scene the other set is up, with the second key object.
+		TestGame.Do("click FoundedItems/Close", "wait 2");
+		Assert.Equal(3 - set, (int)Saved["CurrentHOSet"]);
+		Assert.Contains("Key2", HOSet.Keys);
+		Assert.Equal("4", Text("Console/border_HO/textCount"));
+		NoErrors();
+	}
+
+	static string CursorType()
+	{
+		return (string)typeof(Cur).GetField("_type", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+	}
+
+	[Fact]
+	public void MisclickIsPenalisedAboveEasyOnly()
+	{
+		Start();
+		TestGame.Do("click " + HO + "/back");
+		Assert.NotEqual("Penalty", CursorType());
+		Reg.Set<int>("PLAYER", "Difficulty", 1);
+		TestGame.Do("click " + HO + "/back");
+		Assert.Equal("Penalty", CursorType());
+		// A found object is no misclick.
+		TestGame.Do("mouse 0 0", "click " + HO + "/" + HOSet.Keys.First(), "wait 1.5");
+		Assert.NotEqual("Penalty", CursorType());
+		// Solved, the scene stops penalising.
+		Cur.Set(Cur.Types.Default);
+		SolveSet();
+		TestGame.Do("click FoundedItems/Close", "wait 0.1", "click " + HO + "/back");
+		Assert.NotEqual("Penalty", CursorType());
+	}
+}
