@@ -124,4 +124,78 @@ public class ConsoleTests
 		TestGame.Do("click FoundedItems/Close", "wait 0.1", "click " + HO + "/back");
 		Assert.NotEqual("Penalty", CursorType());
 	}
+
+	[Fact]
+	public void FoundItemGoesToTheInventoryAndIsPickedAndReturned()
+	{
+		Start();
+		FindItem();
+		Assert.Equal(HO, Current);
+		Assert.Equal(new List<string> { "Key" }, InventoryMgr.GetObjectList());
+		Assert.Null(Reg.GetShared<ArrayList>("Actions", "FoundedItemsList").Cast<object>().FirstOrDefault());
+		Assert.Null(GameObject.Find("FoundedItems").transform.Find("Key"));
+
+		TestGame.Do("click " + HO + "/Bag", "wait 1");
+		Assert.Equal(ConsoleType.Inventory, Reg.Get<ConsoleType>("COMMON", "ConsoleType"));
+		GameObject slot = GameObject.Find("Console/border_Inv/Inventory1");
+		Assert.True(slot.renderer.enabled);
+		TestGame.Do("down Console/border_Inv/Inventory1", "wait 0.2");
+		Assert.Equal("Old key", Text("Console/border_Inv/Inventory1/InvTips"));
+		TestGame.Do("up", "wait 0.5");
+		Assert.Equal("Key", Cur.GetPlugObjectName());
+		Assert.False(slot.GetComponent<BaseMasterInterfaceControl>().interfaceInteractive);
+
+		// A far click sends it back into its slot.
+		TestGame.Do("click " + HO + "/back", "wait 1");
+		Assert.Equal("", Cur.GetPlugObjectName());
+		Assert.True(slot.GetComponent<BaseMasterInterfaceControl>().interfaceInteractive);
+		Assert.Equal(new List<string> { "Key" }, InventoryMgr.GetObjectList());
+		NoErrors();
+	}
+
+	[Fact]
+	public void HintOwlPointsAtAnObjectAndRecharges()
+	{
+		Start();
+		Reg.Set<bool>("COMMON", "QuickCharge", true);
+		BaseMasterInterfaceControl hint = (BaseMasterInterfaceControl)Window("Console").GetInterfaceControl("Hint");
+		GameObject target = BaseWindowControl.GetObjectForHint();
+		Assert.Contains(target.name, HOSet.Keys);
+		TestGame.Do("click Console/Hint", "wait 1.2");
+		Assert.False(hint.interfaceInteractive);
+		Transform eye = GameObject.Find("Console/border_Right/Hint_Owl_Eyes/anchor0").transform;
+		float before = Vector2.Distance(eye.position, target.transform.position);
+		TestGame.Do("wait 2");
+		Assert.True(Vector2.Distance(eye.position, target.transform.position) < before - 1f);
+		Assert.True(hint.interfaceInteractive);
+		// Finding an object takes the trails away.
+		TestGame.Do("click " + HO + "/" + target.name, "wait 1.5");
+		Assert.Null(GameObject.Find("Console/border_Right/Hint_Owl_Eyes/anchor0"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void HintWithNothingToPointAtShowsAThoughtThatAFarClickHides()
+	{
+		Start();
+		TestGame.Do("click " + HO + "/Bag", "wait 1", "click Console/Hint", "wait 0.5");
+		Assert.Equal("There is nothing to do here right now.", Text("Console/PlaneFieldUp/TextFieldUp"));
+		Assert.True(Reg.Get<bool>("COMMON", "ShowThought"));
+		TestGame.Do("click " + HO + "/back", "wait 0.5");
+		Assert.False(Reg.Get<bool>("COMMON", "ShowThought"));
+		Assert.False(GameObject.Find("Console").transform.Find("PlaneFieldUp").gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void HardDifficultyHasNoHintAndCheatsChargeIt()
+	{
+		Start();
+		BaseMasterInterfaceControl hint = (BaseMasterInterfaceControl)Window("Console").GetInterfaceControl("Hint");
+		Reg.Set<int>("PLAYER", "Difficulty", 2);
+		TestGame.Do("click Console/Hint", "wait 0.5");
+		Assert.False(hint.interfaceInteractive);
+		Assert.Null(GameObject.Find("Console/border_Right/Hint_Owl_Eyes/anchor0"));
+		TestGame.Do("key F9", "wait 3");
+		Assert.True(hint.interfaceInteractive);
+	}
 }
