@@ -198,4 +198,131 @@ public class ConsoleTests
 		TestGame.Do("key F9", "wait 3");
 		Assert.True(hint.interfaceInteractive);
 	}
+
+	[Fact]
+	public void DialoguePlaysItsLinesAndEndsInItsCallback()
+	{
+		Start();
+		TestGame.Do("click " + HO + "/Martin", "wait 1");
+		Assert.Equal("Dlg_Martin", Current);
+		Assert.Equal(ConsoleType.Dialogue, Reg.Get<ConsoleType>("COMMON", "ConsoleType"));
+		Assert.Equal("Good evening.", Text("Console/border_Dialogue/textDlgMessage"));
+		GameObject mouth = GameObject.Find("Dlg_Martin/rot");
+		bool opened = false;
+		for (int i = 0; i < 30; i++)
+		{
+			TestGame.Do("wait 0.05");
+			opened |= mouth.renderer.enabled;
+		}
+		Assert.True(opened);
+		TestGame.Do("click Console/NextDialogue", "wait 0.5");
+		Assert.Equal("Farewell.", Text("Console/border_Dialogue/textDlgMessage"));
+		Assert.False(Reg.Get<bool>("PLAYER", "TalkedMartin"));
+		TestGame.Do("click Console/NextDialogue", "wait 1");
+		Assert.True(Reg.Get<bool>("PLAYER", "TalkedMartin"));
+		Assert.Equal(HO, Current);
+		Assert.False(mouth.renderer.enabled);
+		NoErrors();
+	}
+
+	[Theory]
+	[InlineData("Monah", "monah/rot")]
+	[InlineData("Monah2", "rot")]
+	[InlineData("Wulf", "Wulf/rot")]
+	public void EveryFaceTalksAndSkipEndsTheDialogue(string face, string mouthPath)
+	{
+		Start();
+		TestGame.Do("click " + HO + "/" + face, "wait 1");
+		Assert.Equal("Dlg_" + face, Current);
+		GameObject mouth = GameObject.Find("Dlg_" + face + "/" + mouthPath);
+		bool opened = false;
+		for (int i = 0; i < 20; i++)
+		{
+			TestGame.Do("wait 0.05");
+			opened |= mouth.renderer.enabled;
+		}
+		Assert.True(opened);
+		TestGame.Do("click Console/SkipDialogue", "wait 1");
+		Assert.True(Reg.Get<bool>("PLAYER", "Talked" + face));
+		Assert.Equal(HO, Current);
+		NoErrors();
+	}
+
+	[Fact]
+	public void TipShowsAndAFarClickHidesIt()
+	{
+		Start();
+		TestGame.Do("click " + HO + "/Note", "wait 1");
+		Assert.True(WindowMgr.CheckVizibility("Tips"));
+		Assert.Equal(Reg.GetText("Tips", "1"), Text("Tips/border/textTips"));
+		Assert.False(InputMgr.IsAllowed("Cup"));
+		Assert.True(InputMgr.IsAllowed("Hint"));
+		TestGame.Do("click " + HO + "/back", "wait 1");
+		Assert.False(WindowMgr.CheckVizibility("Tips"));
+		Assert.True(InputMgr.IsAllowed("Cup"));
+		Assert.False(((BaseMasterInterfaceControl)Window(HO).GetInterfaceControl("Note")).interfaceEnabled);
+		NoErrors();
+	}
+
+	[Fact]
+	public void SkippingTipsAsksWhetherToShowThem()
+	{
+		Start();
+		TestGame.Do("click " + HO + "/Note", "wait 1", "click Tips/SkipTips", "wait 1");
+		Assert.Equal("TipsYesNo", Current);
+		TestGame.Do("click TipsYesNo/No", "wait 1");
+		Assert.Equal(HO, Current);
+		Assert.False(Reg.Get<bool>("PLAYER", "ShowTips"));
+		Assert.Contains("<key>ShowTips</key>", System.IO.File.ReadAllText(System.IO.Path.Combine(TestGame.Profiles, "Players", "_1_0054.xml")));
+		// No tip shows any more.
+		TestGame.Do("click " + HO + "/Note", "wait 1");
+		Assert.False(WindowMgr.CheckVizibility("Tips"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void EscapeOpensThePauseAndReturnsTheHeldItem()
+	{
+		Start();
+		FindItem();
+		TestGame.Do("click " + HO + "/Bag", "wait 1", "click Console/border_Inv/Inventory1", "wait 0.5");
+		Assert.Equal("Key", Cur.GetPlugObjectName());
+		TestGame.Do("key Escape", "wait 1");
+		Assert.Equal("GamePause", Current);
+		Assert.Equal("", Cur.GetPlugObjectName());
+		Assert.Equal(new List<string> { "Key" }, InventoryMgr.GetObjectList());
+		TestGame.Do("key Escape", "wait 1");
+		Assert.Equal(HO, Current);
+		Assert.Equal(HO, Reg.Get<string>("PLAYER", "LastWindow"));
+		// The Console's menu button opens it too.
+		TestGame.Do("click Console/border_Left/Menu", "wait 1");
+		Assert.Equal("GamePause", Current);
+		NoErrors();
+	}
+
+	[Fact]
+	public void DiaryOpensFromTheConsole()
+	{
+		Start();
+		TestGame.Do("click Console/border_Left/DiaryAnim/DiaryAnchor/Diary1", "wait 1.5");
+		Assert.Equal("DiaryBook", Current);
+		TestGame.Do("click DiaryBook/Close", "wait 1");
+		Assert.Equal(HO, Current);
+		NoErrors();
+	}
+
+	[Fact]
+	public void CheatsMarkTheObjectsToFind()
+	{
+		Start();
+		HiddenObjectInterfaceControl cup = HOSet.Values.First();
+		TestGame.Do("key F9", "wait 0.5");
+		Assert.Equal("HOMarked", cup.renderer.sharedMaterial.name);
+		Vector3 a = cup.transform.localScale;
+		TestGame.Do("wait 0.4");
+		Assert.NotEqual(a, cup.transform.localScale);
+		TestGame.Do("key F9", "wait 0.5");
+		Assert.NotEqual("HOMarked", cup.renderer.sharedMaterial.name);
+		Assert.Equal(Vector3.one, cup.transform.localScale);
+	}
 }
