@@ -301,11 +301,19 @@ public class ConsoleTests
 	}
 
 	[Fact]
-	public void DiaryOpensFromTheConsole()
+	public void DiaryMessageFlashesTheDiaryUntilItIsOpened()
 	{
 		Start();
+		FindItem();
+		Assert.True(Reg.GetShared<bool>("3", "Left"));
+		Assert.False(Reg.GetShared<bool>("DiaryMessages", "3/Left"));
+		Hashtable saved = (Hashtable)Window("Console").iConfig["Saved"];
+		Assert.Equal(true, saved["DiaryMsgAnim"]);
+		Assert.True(GameObject.Find("Console/border_Left/DiaryAnim/DiaryAnchor/Diary_Glow").renderer.enabled);
 		TestGame.Do("click Console/border_Left/DiaryAnim/DiaryAnchor/Diary1", "wait 1.5");
 		Assert.Equal("DiaryBook", Current);
+		Assert.Equal(false, saved["DiaryMsgAnim"]);
+		Assert.Equal(false, ((Hashtable)((Hashtable)Reg.GetSection("OBJECTS")["Console"])["Saved"])["DiaryMsgAnim"]);
 		TestGame.Do("click DiaryBook/Close", "wait 1");
 		Assert.Equal(HO, Current);
 		NoErrors();
