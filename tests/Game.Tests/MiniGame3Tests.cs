@@ -1,0 +1,123 @@
+using System.Collections;
+using System.Linq;
+using ObteRia;
+using UnityEngine;
+using Xunit;
+
+public class MiniGame3Tests
+{
+	static Hashtable Saved(string window)
+	{
+		return (Hashtable)((Hashtable)Reg.GetSection("OBJECTS")[window])["Saved"];
+	}
+
+	static int[] Ints(object list)
+	{
+		return ((ArrayList)list).Cast<int>().ToArray();
+	}
+
+	static BaseWindowControl Window(string name)
+	{
+		return WindowMgr.GetWindowControl(name);
+	}
+
+	/// <summary>Continues a saved game in the window (Play pressed again once the menu is surely up).</summary>
+	static void Start(string window)
+	{
+		TestGame.Continue(window);
+		TestGame.Do("click MainMenu/Play", "wait 2");
+	}
+
+	/// <summary>Leaves the game and continues it: the window is made anew from the saved profile.</summary>
+	static void Reenter()
+	{
+		TestGame.Boot(seconds: 2, keepProfiles: true);
+		TestGame.Do("click MainMenu/Play", "wait 2");
+	}
+
+	static void Press(string window, params string[] controls)
+	{
+		foreach (string c in controls)
+		{
+			TestGame.Do("click " + window + "/" + c, "wait 1");
+		}
+	}
+
+	static void Skip(float seconds)
+	{
+		Msg.Call("QuickSolve");
+		TestGame.Do("wait " + seconds);
+	}
+
+	static int Solved(string window)
+	{
+		return TestGame.Log.Split('\n').Count(l => l.Contains("Action [Back] of [" + window + "/" + window + "]"));
+	}
+
+	static void Clean(string window)
+	{
+		Assert.DoesNotContain(TestGame.Log.Split('\n'), l => l.StartsWith("Error:") && !l.Contains("Error loading audio file"));
+	}
+
+	[Fact]
+	public void Loc102zoom3StonesInOrderWithResetAndResume()
+	{
+		Start("Loc_102_zoom3");
+		Press("Loc_102_zoom3", "Stone5Control", "Stone2Control", "Stone1Control");
+		// The wrong third stone: DoReset makes every stone pressable again.
+		Assert.Contains("Action [Enable: Stone1Control] of [Loc_102_zoom3/Loc_102_zoom3]", TestGame.Log);
+		Assert.True(((BaseMasterInterfaceControl)Window("Loc_102_zoom3").GetInterfaceControl("Stone5Control")).interfaceEnabled);
+		Press("Loc_102_zoom3", "Stone5Control", "Stone2Control");
+		Assert.Equal(new[] { 5, 2 }, Ints(Saved("Loc_102_zoom3")["places"]));
+
+		Reenter();
+		Assert.False(((BaseMasterInterfaceControl)Window("Loc_102_zoom3").GetInterfaceControl("Stone5Control")).interfaceEnabled);
+		Press("Loc_102_zoom3", "Stone4Control", "Stone1Control", "Stone3Control");
+		TestGame.Do("wait 1");
+		Assert.True((bool)Saved("Loc_102_zoom3")["solved"]);
+		Assert.Equal(1, Solved("Loc_102_zoom3"));
+		Clean("Loc_102_zoom3");
+	}
+
+	[Fact]
+	public void Loc102zoom3SkipPressesTheRest()
+	{
+		Start("Loc_102_zoom3");
+		Press("Loc_102_zoom3", "Stone5Control");
+		Skip(4);
+		Assert.Equal(new[] { 5, 2, 4, 1, 3 }, Ints(Saved("Loc_102_zoom3")["places"]));
+		Assert.Equal(1, Solved("Loc_102_zoom3"));
+		Clean("Loc_102_zoom3");
+	}
+
+	[Fact]
+	public void Loc86TilesSlideIntoTheGapUntilHome()
+	{
+		Start("Loc_86");
+		GameObject chip23 = GameObject.Find("Loc_86/Chip23");
+		Vector3 start = chip23.transform.localPosition;
+		// Chip1 is nowhere near the gap: nothing moves.
+		Press("Loc_86", "Chip1", "Chip23");
+		Assert.Equal(-1, Ints(Saved("Loc_86")["chips"])[19]);
+		Assert.Equal(22, Ints(Saved("Loc_86")["chips"])[24]);
+		Assert.NotEqual(start, chip23.transform.localPosition);
+
+		Reenter();
+		Press("Loc_86", "Chip24", "Chip19", "Chip23", "Chip24", "Chip19", "Chip18", "Chip13");
+		TestGame.Do("wait 1.5");
+		Assert.Equal(-1, Ints(Saved("Loc_86")["chips"])[12]);
+		Assert.True((bool)Saved("Loc_86")["solved"]);
+		Assert.Equal(1, Solved("Loc_86"));
+		Clean("Loc_86");
+	}
+
+	[Fact]
+	public void Loc86SkipSlidesAllHome()
+	{
+		Start("Loc_86");
+		Skip(2);
+		Assert.Equal(Enumerable.Range(0, 12).Concat(new[] { -1 }).Concat(Enumerable.Range(12, 12)).ToArray(), Ints(Saved("Loc_86")["chips"]));
+		Assert.Equal(1, Solved("Loc_86"));
+		Clean("Loc_86");
+	}
+}
