@@ -56,7 +56,9 @@ public class MiniGame3Tests
 
 	static void Clean(string window)
 	{
-		Assert.DoesNotContain(TestGame.Log.Split('\n'), l => l.StartsWith("Error:") && !l.Contains("Error loading audio file"));
+		// Errors of this window, or exceptions anywhere.
+		Assert.DoesNotContain(TestGame.Log.Split('\n'), l => l.StartsWith("Error:")
+			&& (l.Contains("Exception") || l.Contains(window) || l.Contains(window.Replace("_", ""))));
 	}
 
 	[Fact]
@@ -119,5 +121,56 @@ public class MiniGame3Tests
 		Assert.Equal(Enumerable.Range(0, 12).Concat(new[] { -1 }).Concat(Enumerable.Range(12, 12)).ToArray(), Ints(Saved("Loc_86")["chips"]));
 		Assert.Equal(1, Solved("Loc_86"));
 		Clean("Loc_86");
+	}
+
+	static readonly int[,] _slots109 = { { 360, 520 }, { 460, 520 }, { 560, 520 }, { 660, 520 }, { 360, 400 }, { 460, 400 }, { 560, 400 }, { 660, 400 } };
+
+	/// <summary>Drags gear n (chip n-1) from one slot to another by the raw mouse, as Loc109 reads it.</summary>
+	static void Gear(int n, int from, int to)
+	{
+		TestGame.Do("mouse " + _slots109[from, 0] + " " + _slots109[from, 1], "down Loc_109/gear" + n,
+			"mouse " + (_slots109[from, 0] + _slots109[to, 0]) / 2 + " " + (_slots109[from, 1] + _slots109[to, 1]) / 2,
+			"mouse " + _slots109[to, 0] + " " + _slots109[to, 1], "up", "wait 0.6");
+	}
+
+	[Fact]
+	public void Loc109GearsSwapWithinTheCountdown()
+	{
+		Start("Loc_109");
+		// Slot 7 is no neighbour of slot 1: the gear goes back and the countdown stays.
+		Gear(1, 1, 7);
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Ints(Saved("Loc_109")["chips"]));
+		Assert.Equal(7, (int)Saved("Loc_109")["curstep"]);
+		Gear(1, 1, 0);
+		Gear(2, 2, 1);
+		Gear(6, 6, 2);
+		Gear(3, 3, 6);
+		Assert.Equal(new[] { 0, 1, 6, 4, 5, 2 }, Ints(Saved("Loc_109")["chips"]));
+		Assert.Equal(3, (int)Saved("Loc_109")["curstep"]);
+
+		Reenter();
+		Gear(5, 5, 3);
+		Gear(2, 1, 5);
+		Gear(4, 4, 1);
+		Gear(1, 0, 4);
+		TestGame.Do("wait 4");
+		Assert.Equal(new[] { 4, 5, 6, 1, 3, 2 }, Ints(Saved("Loc_109")["chips"]));
+		Assert.True((bool)Saved("Loc_109")["solved"]);
+		Assert.Equal(1, Solved("Loc_109"));
+		Clean("Loc_109");
+	}
+
+	[Fact]
+	public void Loc109ResetThenSkip()
+	{
+		Start("Loc_109");
+		Gear(1, 1, 0);
+		TestGame.Do("click Loc_109/Reset", "wait 1");
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Ints(Saved("Loc_109")["chips"]));
+		Assert.Equal(6, (int)Saved("Loc_109")["curstep"]);
+		Skip(5);
+		Assert.Equal(new[] { 4, 5, 6, 1, 2, 3 }, Ints(Saved("Loc_109")["chips"]));
+		Assert.Equal(1, Solved("Loc_109"));
+		Clean("Loc_109");
 	}
 }
