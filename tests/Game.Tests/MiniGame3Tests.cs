@@ -173,4 +173,55 @@ public class MiniGame3Tests
 		Assert.Equal(1, Solved("Loc_109"));
 		Clean("Loc_109");
 	}
+
+	static Vector3 Glass(int i)
+	{
+		return ((ArrayList)Saved("Loc_103")["chips"])[i].ToString().ParseVector3();
+	}
+
+	/// <summary>Drags glass piece i from where it lies to (x, y); home is a 5x5 grid from (250, 220) by 120 and 100.</summary>
+	static void Glass(int i, int x, int y)
+	{
+		Vector3 p = Glass(i);
+		TestGame.Do("mouse " + (int)p.x + " " + (int)p.y, "down Loc_103/Chip" + i, "mouse " + (x + 10) + " " + (y + 10),
+			"mouse " + x + " " + y, "up", "wait 0.3");
+	}
+
+	static void GlassHome(int from, int to)
+	{
+		for (int i = from; i < to; i++)
+		{
+			Glass(i, 250 + 120 * (i % 5) + 12, 220 + 100 * (i / 5) - 12);
+		}
+	}
+
+	[Fact]
+	public void Loc103GlassPiecesSnapHome()
+	{
+		Start("Loc_103");
+		// Dropped on the picture far from its home: back to where it lay.
+		Glass(0, 730, 620);
+		Assert.Equal(new Vector2(930, 80), (Vector2)Glass(0));
+		GlassHome(0, 12);
+		Assert.Equal(new Vector2(370, 420), (Vector2)Glass(11));
+
+		Reenter();
+		Assert.Equal(new Vector2(370, 420), (Vector2)GameObject.Find("Loc_103/Chip11").transform.localPosition);
+		GlassHome(12, 25);
+		TestGame.Do("wait 6");
+		Assert.True((bool)Saved("Loc_103")["solved"]);
+		Assert.Equal(1, Solved("Loc_103"));
+		Clean("Loc_103");
+	}
+
+	[Fact]
+	public void Loc103SkipPutsAllHome()
+	{
+		Start("Loc_103");
+		Skip(6);
+		Assert.Equal(new Vector2(730, 620), (Vector2)Glass(24));
+		Assert.True((bool)Saved("Loc_103")["solved"]);
+		Assert.Equal(1, Solved("Loc_103"));
+		Clean("Loc_103");
+	}
 }
