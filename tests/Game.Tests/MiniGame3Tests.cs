@@ -224,4 +224,44 @@ public class MiniGame3Tests
 		Assert.Equal(1, Solved("Loc_103"));
 		Clean("Loc_103");
 	}
+
+	/// <summary>Holds ring n with the cursor at that angle (degrees anticlockwise from up) round the centre.</summary>
+	static void Ring(int n, float angle)
+	{
+		double r = angle * System.Math.PI / 180;
+		TestGame.Do("mouse " + (int)System.Math.Round(511 - 100 * System.Math.Sin(r)) + " " + (int)System.Math.Round(431.5 + 100 * System.Math.Cos(r)),
+			"down Loc_77/anchorChip0" + n + "/Chip0" + n, "wait 1", "up", "wait 0.2");
+	}
+
+	[Fact]
+	public void Loc77CoupledRingsTurnToZero()
+	{
+		Start("Loc_77");
+		// Ring 4 drags ring 3 twice as far the other way.
+		Ring(4, 0);
+		Assert.Equal(new[] { 30, 60, 90, 270, 0 }, Ints(Saved("Loc_77")["angles"]));
+		Ring(3, 0);
+		Assert.Equal(new[] { 30, 60, 0, 0, 0 }, Ints(Saved("Loc_77")["angles"]));
+
+		Reenter();
+		Assert.Equal(60f, GameObject.Find("Loc_77/anchorChip01").transform.localEulerAngles.z, 0.01f);
+		Ring(1, 30);
+		Assert.Equal(new[] { 330, 30, 0, 0, 0 }, Ints(Saved("Loc_77")["angles"]));
+		Ring(0, 0);
+		TestGame.Do("wait 2");
+		Assert.True((bool)Saved("Loc_77")["solved"]);
+		Assert.Equal(1, Solved("Loc_77"));
+		Clean("Loc_77");
+	}
+
+	[Fact]
+	public void Loc77SkipTurnsAllRingsHome()
+	{
+		Start("Loc_77");
+		Skip(3);
+		Assert.Equal(new[] { 0, 0, 0, 0, 0 }, Ints(Saved("Loc_77")["angles"]));
+		Assert.True((bool)Saved("Loc_77")["DoAnimate"]);
+		Assert.Equal(1, Solved("Loc_77"));
+		Clean("Loc_77");
+	}
 }
