@@ -264,4 +264,58 @@ public class MiniGame3Tests
 		Assert.Equal(1, Solved("Loc_77"));
 		Clean("Loc_77");
 	}
+
+	static readonly float[,] _home71 = { { 619.375f, 541.875f }, { 350.625f, 595.625f }, { 431.25f, 515f }, { 458.125f, 380.625f },
+		{ 511.875f, 595.625f }, { 619.375f, 353.75f }, { 565.625f, 703.125f }, { 592.5f, 622.5f }, { 350.625f, 353.75f },
+		{ 619.375f, 434.375f }, { 538.75f, 461.25f }, { 323.75f, 461.25f }, { 350.625f, 649.375f } };
+
+	static Vector3 Piece(int i)
+	{
+		return GameObject.Find("Loc_71/Chip" + i.ToString("00")).transform.localPosition;
+	}
+
+	/// <summary>Drags piece i from where it lies to the centre for the cells of piece 'at' in the packed board.</summary>
+	static void Piece(int i, int at)
+	{
+		Vector3 p = Piece(i);
+		TestGame.Do("mouse " + (int)p.x + " " + (int)p.y, "down Loc_71/Chip" + i.ToString("00"),
+			"mouse " + (int)_home71[at, 0] + " " + (int)_home71[at, 1], "up", "wait 0.3");
+	}
+
+	[Fact]
+	public void Loc71PiecesFillTheBoard()
+	{
+		Start("Loc_71");
+		Piece(12, 12);
+		// Cells taken: the piece goes back where it lay.
+		Piece(11, 12);
+		Assert.Equal(new Vector2(879.5f, 616.5f), (Vector2)Piece(11));
+		for (int i = 0; i < 6; i++)
+		{
+			Piece(i, i);
+		}
+
+		Reenter();
+		Assert.Equal(new Vector2(619.375f, 353.75f), (Vector2)Piece(5));
+		for (int i = 6; i < 12; i++)
+		{
+			Piece(i, i);
+		}
+		TestGame.Do("wait 2.5");
+		Assert.True((bool)Saved("Loc_71")["solved"]);
+		Assert.Equal(1, Solved("Loc_71"));
+		Clean("Loc_71");
+	}
+
+	[Fact]
+	public void Loc71SkipPacksAllPieces()
+	{
+		Start("Loc_71");
+		Piece(0, 3);
+		Skip(2.5f);
+		Assert.Equal(new Vector2(619.375f, 541.875f), (Vector2)Piece(0));
+		Assert.True((bool)Saved("Loc_71")["DoAnimate"]);
+		Assert.Equal(1, Solved("Loc_71"));
+		Clean("Loc_71");
+	}
 }
