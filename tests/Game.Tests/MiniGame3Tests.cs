@@ -43,10 +43,10 @@ public class MiniGame3Tests
 		}
 	}
 
+	/// <summary>The Console's owl, charged at once by the debug quick-charge key, skips the mini-game.</summary>
 	static void Skip(float seconds)
 	{
-		Msg.Call("QuickSolve");
-		TestGame.Do("wait " + seconds);
+		TestGame.Do("key F10", "wait 2.5", "click Console/Hint", "wait " + seconds.ToString(System.Globalization.CultureInfo.InvariantCulture));
 	}
 
 	static int Solved(string window)
@@ -117,6 +117,9 @@ public class MiniGame3Tests
 	public void Loc86SkipSlidesAllHome()
 	{
 		Start("Loc_86");
+		// Not charged yet: no skip.
+		TestGame.Do("click Console/Hint", "wait 1");
+		Assert.Equal(0, Solved("Loc_86"));
 		Skip(2);
 		Assert.Equal(Enumerable.Range(0, 12).Concat(new[] { -1 }).Concat(Enumerable.Range(12, 12)).ToArray(), Ints(Saved("Loc_86")["chips"]));
 		Assert.Equal(1, Solved("Loc_86"));
