@@ -842,7 +842,7 @@ public class Loc71Actions : MonoBehaviour
         _doAnimate = true;
         SaveToConfig();
         // QuickSolve is broadcast to every listener, so only the current window rearranges its
-        // pieces. Every listener still sets _doAnimate and starts FinalMove.
+        // pieces and starts FinalMove. Every listener still sets _doAnimate.
         if (gameObject == WindowMgr.GetCurrentWindowControl().gameObject)
         {
             // обнулить логику игры
@@ -873,9 +873,8 @@ public class Loc71Actions : MonoBehaviour
             }
 
             SaveToConfig();
+            StartCoroutine(FinalMove());
         }
-
-        StartCoroutine(FinalMove());
     }
 
 }

@@ -321,4 +321,22 @@ public class MiniGame3Tests
 		Assert.Equal(1, Solved("Loc_71"));
 		Clean("Loc_71");
 	}
+
+	[Fact]
+	public void SkipElsewhereLeavesLoc71ToResumeOnOpen()
+	{
+		Start("Loc_71");
+		WindowMgr.GetInstance().Show("Loc_77");
+		TestGame.Do("wait 1");
+		Skip(4);
+		// Only the shown game is solved at once; the hidden Loc_71 keeps the skip and plays it when
+		// it opens again (Loc_77's LocationSolved goes back to it).
+		string log = TestGame.Log;
+		int back77 = log.IndexOf("Action [Back] of [Loc_77/Loc_77]");
+		Assert.True(back77 > 0);
+		Assert.True(log.IndexOf("Action [Back] of [Loc_71/Loc_71]") > log.IndexOf("Show window [Loc_71]", back77));
+		Assert.Equal(1, Solved("Loc_71"));
+		Assert.True((bool)Saved("Loc_71")["solved"]);
+		Clean("Loc_71");
+	}
 }
