@@ -328,6 +328,11 @@ public class WindowMgr : MonoBehaviour
 				}
 				else if (Stat.isDebug) Debug.LogError("Window [" + name + "]: no actions class [" + action + "]");
 			}
+			// Its sounds are loaded before the window is shown.
+			foreach (string sound in BaseControl.CfgList(config, "Sounds"))
+			{
+				yield return StartCoroutine(SoundMgr.GetInstance().WaitLoad(name + "/" + sound));
+			}
 			if (Stat.isDebug) Debug.Log("Window [" + name + "] prepared");
 		}
 		_loading.Remove(name);
