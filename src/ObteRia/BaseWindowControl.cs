@@ -53,7 +53,7 @@ namespace ObteRia
 				string key = null;
 				for (Transform t = text.transform; t != transform; t = t.parent)
 				{
-					key = XmlConvert.EncodeName(XmlConvert.DecodeName(t.name)) + (key == null ? "" : "/" + key);
+					key = XmlConvert.EncodeNmToken(XmlConvert.DecodeName(t.name)) + (key == null ? "" : "/" + key);
 				}
 				if (key == null)
 				{
