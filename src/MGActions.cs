@@ -157,6 +157,7 @@ public class MGActions : MonoBehaviour
     {
         if (gameObject == WindowMgr.GetCurrentWindowControl().gameObject)
         {
+            DoQuickSolve();
             FinalMove();
         }
     }

@@ -164,6 +164,15 @@ public class MiniGameTests
 	}
 
 	[Fact]
+	public void Loc82SkipMovesTheGearsHome()
+	{
+		Start("Loc_82");
+		Skip("Loc_82");
+		Hashtable chips = (Hashtable)Saved("Loc_82")["Chips"];
+		Assert.Equal("0,1,3,5,4", string.Join(",", new[] { "0", "1", "2", "3", "4" }.Select(k => chips[k])));
+	}
+
+	[Fact]
 	public void Loc65HandlesTurnBlocksHome()
 	{
 		Start("Loc_65");
