@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.Resources, AssetBundle and WWW: assets are read from files under the game folder;
-// prefabs and bundles are text files listing their objects (one a line: `path[: Component, ...][ @ x, y, z]`).
+// prefabs and bundles are text files listing their objects (one a line: `path[: Component, ...][ @ x, y, z]`;
+// an item `texture=<Resources path>` puts that texture on the object's material).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -123,6 +124,11 @@ namespace UnityEngine
 						string cn = c.Trim();
 						if (cn.Length == 0)
 							continue;
+						if (cn.StartsWith("texture="))
+						{
+							go.renderer.sharedMaterial.mainTexture = Load(cn.Substring(8)) as Texture;
+							continue;
+						}
 						Type type = Engine.FindType(cn);
 						if (type == null)
 							Debug.LogWarning("Unknown component '" + cn + "' in " + file);

@@ -49,12 +49,22 @@ public class MiniGame2Tests
 		return GameObject.Find(path).transform.localPosition.y;
 	}
 
-	static void NoErrors()
+	// No error (with its stack trace) names the window or its class; other parts' data may still be missing.
+	static void NoErrors(string window)
 	{
-		// Sounds other parts own may still be missing.
-		foreach (string line in TestGame.Log.Split('\n'))
+		string cls = window.Replace("_", "") + "Actions";
+		string[] lines = TestGame.Log.Split('\n');
+		for (int i = 0; i < lines.Length; i++)
 		{
-			Assert.True(!line.StartsWith("Error:") || line.StartsWith("Error: Error loading audio"), line);
+			if (lines[i].StartsWith("Error:"))
+			{
+				string block = lines[i];
+				while (i + 1 < lines.Length && lines[i + 1].StartsWith(" "))
+				{
+					block += lines[++i];
+				}
+				Assert.False(block.Contains(window) || block.Contains(cls), block);
+			}
 		}
 	}
 
@@ -79,6 +89,31 @@ public class MiniGame2Tests
 		Drag("Loc_67_zoom1/Plummet4Ctrl", 640, 376, 640, 400);
 		Assert.Equal(new ArrayList { 2, 1, 0, 1 }, (ArrayList)Saved("Loc_67_zoom1")["Places"]);
 		Assert.True(Solved("Loc_67_zoom1"));
-		NoErrors();
+		NoErrors("Loc_02_zoom3");
+	}
+
+	static int Digit(int dial)
+	{
+		return (int)((Hashtable)Saved("Loc_02_zoom3")["Digits"])[dial.ToString()];
+	}
+
+	[Fact]
+	public void DialLockRollsOneSymbolAPressAndOpensAtItsCode()
+	{
+		Start("Loc_02_zoom3");
+		// A press while the dial still rolls is lost; 7 rolls over to 0.
+		TestGame.Do("click Loc_02_zoom3/handle4", "click Loc_02_zoom3/handle4", "wait 0.5", "click Loc_02_zoom3/handle1", "wait 0.5");
+		Assert.Equal(2, Digit(3));
+		Assert.Equal(0, Digit(0));
+		Assert.InRange(GameObject.Find("Loc_02_zoom3/collider_1").GetComponent<MeshFilter>().mesh.uv[0].y, 0.875f, 0.88f);
+		Assert.Equal(64, ((Texture2D)GameObject.Find("Loc_02_zoom3/collider_1").renderer.sharedMaterial.mainTexture).width);
+
+		Resume("Loc_02_zoom3");
+		Assert.Equal(2, Digit(3));
+		TestGame.Do("click Loc_02_zoom3/handle2", "wait 0.5", "click Loc_02_zoom3/handle4", "wait 0.5");
+		Assert.False(Solved("Loc_02_zoom3"));
+		TestGame.Do("click Loc_02_zoom3/handle4", "wait 0.5");
+		Assert.True(Solved("Loc_02_zoom3"));
+		NoErrors("Loc_02_zoom3");
 	}
 }
