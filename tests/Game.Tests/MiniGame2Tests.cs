@@ -169,4 +169,61 @@ public class MiniGame2Tests
 		Assert.True((bool)Saved("Loc_36")["solved"]);
 		NoErrors("Loc_36");
 	}
+
+	// Moves figure n by d places (1 or 2, signed) from place at[n]: press, then pull the cursor into that quadrant.
+	static void Frog(int[] at, int n, int d)
+	{
+		float x = 217.5f + 100 * at[n];
+		TestGame.Do("mouse " + x + " 465", "down Loc_53/bats/bat" + n, "wait 0.1",
+			"mouse " + (x + (d > 0 ? 60 : -60)) + " " + (d == 1 || d == -1 ? 525 : 405), "wait 0.1", "up", "wait 1.2");
+		at[n] += d;
+	}
+
+	static readonly int[] FrogSolution = { 2, 1, 3, -2, 4, -1, 2, 2, 1, 2, 0, 1, 3, -2, 4, -2, 5, -2, 2, 1, 1, 2, 0, 2, 4, -1, 5, -2, 0, 1 };
+
+	[Fact]
+	public void FrogsSwapSidesInFifteenMovesAndTheHandleResets()
+	{
+		Start("Loc_53");
+		int[] at = { 0, 1, 2, 4, 5, 6 };
+		Frog(at, 2, 1);
+		// Onto a taken place: nothing moves, no step counted.
+		Frog(at, 0, 1);
+		at[0] = 0;
+		Assert.Equal(14, Saved("Loc_53")["curstep"]);
+		Assert.Equal(new ArrayList { 0, 1, -1, 2, 3, 4, 5 }, (ArrayList)Saved("Loc_53")["Places"]);
+		TestGame.Do("click Loc_53/anchor_handle/handle", "wait 1");
+		Assert.Equal(15, Saved("Loc_53")["curstep"]);
+		Assert.Equal(new ArrayList { 0, 1, 2, -1, 3, 4, 5 }, (ArrayList)Saved("Loc_53")["Places"]);
+
+		at = new int[] { 0, 1, 2, 4, 5, 6 };
+		Frog(at, 2, 1);
+		Frog(at, 3, -2);
+		Resume("Loc_53");
+		Assert.Equal(13, Saved("Loc_53")["curstep"]);
+		for (int i = 4; i < FrogSolution.Length; i += 2)
+		{
+			Frog(at, FrogSolution[i], FrogSolution[i + 1]);
+		}
+		Assert.Equal(0, Saved("Loc_53")["curstep"]);
+		Assert.Equal(new ArrayList { 3, 4, 5, -1, 0, 1, 2 }, (ArrayList)Saved("Loc_53")["Places"]);
+		TestGame.Do("wait 5");
+		Assert.True(Solved("Loc_53"));
+		NoErrors("Loc_53");
+	}
+
+	[Fact]
+	public void FrogSkipSolvesAlsoWhenLeftAtOnce()
+	{
+		Start("Loc_53");
+		int[] at = { 0, 1, 2, 4, 5, 6 };
+		Frog(at, 2, 1);
+		Skip();
+		Assert.Equal(0, Saved("Loc_53")["curstep"]);
+		Resume("Loc_53");
+		TestGame.Do("wait 6");
+		Assert.True(Solved("Loc_53"));
+		Assert.True((bool)Saved("Loc_53")["solved"]);
+		NoErrors("Loc_53");
+	}
 }
