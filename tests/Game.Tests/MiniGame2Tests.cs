@@ -226,4 +226,50 @@ public class MiniGame2Tests
 		Assert.True((bool)Saved("Loc_53")["solved"]);
 		NoErrors("Loc_53");
 	}
+
+	static bool On(string control)
+	{
+		return ((BaseMasterInterfaceControl)WindowMgr.GetCurrentWindowControl().GetInterfaceControl(control)).interfaceEnabled;
+	}
+
+	[Fact]
+	public void WeightsSwapAndValvesHoldOnlyOnTheRightSums()
+	{
+		Start("Loc_41");
+		// Group 1 weighs 75, not 55: its valve drops back; the big switch then raises the alarm and falls back.
+		TestGame.Do("click Loc_41/On1Collider", "wait 1", "click Loc_41/BigSwitch", "wait 1");
+		Assert.False(On("On1"));
+		Assert.True(On("On1Collider"));
+		Assert.True(Shown("Loc_41/red"));
+		Assert.False(On("BigOn"));
+
+		Drag("Loc_41/weights/w10", 500, 300, 255, 305);
+		Drag("Loc_41/weights/w15", 890, 300, 640, 300);
+		TestGame.Do("wait 1");
+		Assert.Equal(new ArrayList { 0, 1, 2, 3, 4, 5, 6, 7, 8 }, (ArrayList)Saved("Loc_41")["Places"]);
+		Assert.Equal(250f, GameObject.Find("Loc_41/weights/w10").transform.localPosition.x);
+		TestGame.Do("click Loc_41/On1Collider", "wait 1", "click Loc_41/On2Collider", "wait 1");
+
+		Resume("Loc_41");
+		Assert.True(On("On1") && On("On2"));
+		Assert.False(On("On3"));
+		TestGame.Do("click Loc_41/On3Collider", "wait 1", "click Loc_41/BigSwitch", "wait 3");
+		Assert.True(Solved("Loc_41"));
+		Assert.True((bool)Saved("Loc_41")["solved"]);
+		NoErrors("Loc_41");
+	}
+
+	[Fact]
+	public void WeightsSkipReplaysOnTheNextEntry()
+	{
+		Start("Loc_41");
+		Skip();
+		Assert.True((bool)Saved("Loc_41")["DoAnimate"]);
+		Resume("Loc_41");
+		TestGame.Do("wait 5");
+		Assert.True(Solved("Loc_41"));
+		Assert.Equal(new ArrayList { 0, 1, 2, 3, 4, 5, 6, 7, 8 }, (ArrayList)Saved("Loc_41")["Places"]);
+		Assert.Equal(250f, GameObject.Find("Loc_41/weights/w10").transform.localPosition.x);
+		NoErrors("Loc_41");
+	}
 }
