@@ -272,4 +272,49 @@ public class MiniGame2Tests
 		Assert.Equal(250f, GameObject.Find("Loc_41/weights/w10").transform.localPosition.x);
 		NoErrors("Loc_41");
 	}
+
+	// Stone n's saved "x, y, z, angle, cell".
+	static string Stone(int n)
+	{
+		return (string)((ArrayList)Saved("Loc_48")["Places"])[n];
+	}
+
+	[Fact]
+	public void StonesTurnOnATapDropOnFreeCellsAndSolveWhenAllFit()
+	{
+		Start("Loc_48");
+		TestGame.Do("click Loc_48/Chip01", "wait 0.3");
+		Assert.EndsWith(", -180, 1", Stone(1));
+		// A taken cell sends the stone back to its own; off the board it has none.
+		Drag("Loc_48/Chip05", 573, 516, 426, 663);
+		Assert.EndsWith(", 6", Stone(5));
+		Drag("Loc_48/Chip06", 426, 516, 900, 400);
+		Assert.Equal("900, 400, ", Stone(6).Substring(0, 10));
+		Assert.EndsWith(", -1", Stone(6));
+
+		Resume("Loc_48");
+		Assert.Equal(900f, GameObject.Find("Loc_48/Chip06").transform.localPosition.x);
+		Drag("Loc_48/Chip05", 573, 516, 430, 520);
+		Drag("Loc_48/Chip06", 900, 400, 570, 510);
+		Drag("Loc_48/Chip15", 920, 200, 720, 222);
+		Assert.Equal("573, 516, ", Stone(6).Substring(0, 10));
+		TestGame.Do("click Loc_48/Chip01", "wait 0.3");
+		Assert.False(Solved("Loc_48"));
+		TestGame.Do("click Loc_48/Chip01", "wait 1");
+		Assert.True(Solved("Loc_48"));
+		Assert.True((bool)Saved("Loc_48")["solved"]);
+		NoErrors("Loc_48");
+	}
+
+	[Fact]
+	public void StonesSkipPutsThemHomeAlsoWhenLeftAtOnce()
+	{
+		Start("Loc_48");
+		Skip();
+		Assert.Equal("720, 222, ", Stone(15).Substring(0, 10));
+		Resume("Loc_48");
+		TestGame.Do("wait 1");
+		Assert.True(Solved("Loc_48"));
+		NoErrors("Loc_48");
+	}
 }
