@@ -16,9 +16,9 @@ public class MiniGame2Tests
 	}
 
 	// Continues a saved game in the window; Play is pressed again if the menu was not ready for the first press.
-	static void Start(string window)
+	static void Start(string window, System.Action<string> prepare = null)
 	{
-		TestGame.Continue(window);
+		TestGame.Continue(window, prepare);
 		Play(window);
 	}
 
@@ -96,6 +96,23 @@ public class MiniGame2Tests
 	static int Digit(int dial)
 	{
 		return (int)((Hashtable)Saved("Loc_02_zoom3")["Digits"])[dial.ToString()];
+	}
+
+	[Fact]
+	public void DialLockWithoutSavedDialsGetsARandomUnsolvedStartAndKeepsIt()
+	{
+		Start("Loc_02_zoom3", game =>
+		{
+			string objects = System.IO.Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
+			System.IO.File.WriteAllText(objects, System.Text.RegularExpressions.Regex.Replace(System.IO.File.ReadAllText(objects),
+				"<key>Digits</key><dict>.*?</dict>", ""));
+		});
+		Hashtable digits = (Hashtable)Saved("Loc_02_zoom3")["Digits"];
+		Assert.Equal(4, digits.Count);
+		Assert.NotEqual(6, digits["1"]);
+		Resume("Loc_02_zoom3");
+		Assert.Equal(digits, (Hashtable)Saved("Loc_02_zoom3")["Digits"]);
+		NoErrors("Loc_02_zoom3");
 	}
 
 	[Fact]
@@ -213,6 +230,25 @@ public class MiniGame2Tests
 	}
 
 	[Fact]
+	public void FrogsOutOfStepsResetTheBoard()
+	{
+		Start("Loc_53");
+		int[] at = { 0, 1, 2, 4, 5, 6 };
+		for (int i = 0; i < 14; i++)
+		{
+			Frog(at, 2, i % 2 == 0 ? 1 : -1);
+		}
+		Assert.Equal(1, Saved("Loc_53")["curstep"]);
+		Frog(at, 2, 1);
+		// The fifteenth step leaves the figures unswapped: the handle turns back by itself.
+		TestGame.Do("wait 1");
+		Assert.Equal(15, Saved("Loc_53")["curstep"]);
+		Assert.Equal(new ArrayList { 0, 1, 2, -1, 3, 4, 5 }, (ArrayList)Saved("Loc_53")["Places"]);
+		Assert.False(Solved("Loc_53"));
+		NoErrors("Loc_53");
+	}
+
+	[Fact]
 	public void FrogSkipSolvesAlsoWhenLeftAtOnce()
 	{
 		Start("Loc_53");
@@ -312,6 +348,7 @@ public class MiniGame2Tests
 		Start("Loc_48");
 		Skip();
 		Assert.Equal("720, 222, ", Stone(15).Substring(0, 10));
+		Assert.False(Solved("Loc_48"));
 		Resume("Loc_48");
 		TestGame.Do("wait 1");
 		Assert.True(Solved("Loc_48"));
