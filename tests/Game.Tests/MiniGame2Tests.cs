@@ -31,9 +31,10 @@ public class MiniGame2Tests
 		Assert.Equal(window, WindowMgr.GetCurrentWindowControl().iName);
 	}
 
-	// The game restarts with the same profile and goes on in the last window.
+	// The session so far was clean; the game restarts with the same profile and goes on in the last window.
 	static void Resume(string window)
 	{
+		NoErrors(window);
 		TestGame.Boot(keepProfiles: true);
 		TestGame.Do("click MainMenu/Play", "wait 2");
 		Play(window);
@@ -74,7 +75,7 @@ public class MiniGame2Tests
 	{
 		Start("Loc_67_zoom1");
 		Assert.Equal(376f, Y("Loc_67_zoom1/Plummet1"));
-		// A release between heights snaps to the nearest one; a release on another plummet leaves the drag alone.
+		// A release between heights snaps to the nearest one.
 		Drag("Loc_67_zoom1/Plummet1Ctrl", 400, 376, 400, 430);
 		Assert.Equal(436f, Y("Loc_67_zoom1/Plummet1"));
 		Assert.Equal(new ArrayList { 2, 2, 2, 0 }, (ArrayList)Saved("Loc_67_zoom1")["Places"]);
@@ -90,7 +91,7 @@ public class MiniGame2Tests
 		Drag("Loc_67_zoom1/Plummet4Ctrl", 640, 376, 640, 400);
 		Assert.Equal(new ArrayList { 2, 1, 0, 1 }, (ArrayList)Saved("Loc_67_zoom1")["Places"]);
 		Assert.True(Solved("Loc_67_zoom1"));
-		NoErrors("Loc_02_zoom3");
+		NoErrors("Loc_67_zoom1");
 	}
 
 	static int Digit(int dial)
