@@ -82,8 +82,8 @@ namespace UnityEngine
 		}
 
 		// An inactive template tree (no lifecycle until instantiated), root named rootName. Every listed object
-		// is a blank quad (unit size, or w x h after "= w, h") plus the components named; unlisted path parts
-		// are plain objects.
+		// is a blank quad (unit size, or w x h after " = w, h") plus the components named (and a texture
+		// from "texture=<Resources path>" among them); unlisted path parts are plain objects.
 		internal static GameObject LoadTree(string file, string rootName)
 		{
 			var root = new GameObject(rootName, true);
@@ -93,10 +93,10 @@ namespace UnityEngine
 				if (line.Length == 0 || line[0] == '#')
 					continue;
 				string pos = null, comps = null, size = null;
-				int eq = line.LastIndexOf('=');
+				int eq = line.LastIndexOf(" = ");
 				if (eq >= 0)
 				{
-					size = line.Substring(eq + 1);
+					size = line.Substring(eq + 3);
 					line = line.Substring(0, eq).Trim();
 				}
 				int at = line.LastIndexOf('@');
