@@ -17,6 +17,8 @@ namespace ObteRia
 	///   Action: Name                   another action list of the window
 	///   Do: TypeName, (tween), Callback      Do component on the sender (Parse, SetCallback, Init)
 	///   FX: PrefabName, Callback       Resources FX/PrefabName under the sender (SetCallback, Init)
+	///   Kill: PrefabOrType             Kill message to the window's FX instances of that prefab, Kill()
+	///                                  on its Do components of that type
 	///   Tips: key=value...             TipsParams and TipsSender of the current window, shows Tips
 	///   Trigger: Control, Input, Value trigger input (true/false as bool, else text)
 	///   Inventory: Item                adds the item to the inventory
@@ -92,6 +94,19 @@ namespace ObteRia
 						fx.transform.localPosition = pos;
 						Msg.Call(fx, "SetCallback", a1);
 						Msg.Call(fx, "Init");
+						break;
+					case "Kill":
+						foreach (MonoBehaviour b in window.GetComponentsInChildren<MonoBehaviour>())
+						{
+							if (b is FXPrefab && b.name == a0 + "(Clone)")
+							{
+								Msg.Call(b.gameObject, "Kill");
+							}
+							else if (b is Do && b.GetType().Name == a0)
+							{
+								((Do)b).Kill();
+							}
+						}
 						break;
 					case "Tips":
 						if (!Reg.Get<bool>("PLAYER", "ShowTips"))

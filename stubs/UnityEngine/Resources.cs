@@ -81,8 +81,8 @@ namespace UnityEngine
 		}
 
 		// An inactive template tree (no lifecycle until instantiated), root named rootName. Every listed object
-		// is a blank quad (unit size, or w x h after "= w, h") plus the components named; unlisted path parts
-		// are plain objects.
+		// is a blank quad (unit size, or w x h after "= w, h"; its material showing the Resources texture named
+		// after "& path") plus the components named; unlisted path parts are plain objects.
 		internal static GameObject LoadTree(string file, string rootName)
 		{
 			var root = new GameObject(rootName, true);
@@ -91,7 +91,13 @@ namespace UnityEngine
 				string line = raw.Trim();
 				if (line.Length == 0 || line[0] == '#')
 					continue;
-				string pos = null, comps = null, size = null;
+				string pos = null, comps = null, size = null, tex = null;
+				int amp = line.LastIndexOf('&');
+				if (amp >= 0)
+				{
+					tex = line.Substring(amp + 1).Trim();
+					line = line.Substring(0, amp).Trim();
+				}
 				int eq = line.LastIndexOf('=');
 				if (eq >= 0)
 				{
@@ -124,6 +130,8 @@ namespace UnityEngine
 					}
 				if (go.GetComponent<MeshFilter>() == null)
 					go.AddQuad();
+				if (tex != null)
+					go.renderer.sharedMaterial.mainTexture = Load(tex) as Texture;
 				if (size != null)
 				{
 					string[] wh = size.Split(',');

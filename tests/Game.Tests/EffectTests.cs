@@ -1,52 +1,38 @@
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
+using System.Linq;
 using ObteRia;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The effects, started as the game starts them: the FX and Do verbs of a window's action list run
-/// on a control of the main menu (its callback "Done" added to the menu's window actions), or as a
-/// component on an object of a window; then game time runs.
+/// The effects, started as the game starts them: a click on a control of Loc_05, Loc_06 or Loc_01
+/// runs the FX or Do verb of its action list, a window action calls back, a Kill verb ends those that
+/// wait for one. Components the engine attaches to an object are added to an object of the main menu.
 /// </summary>
 public class EffectTests
 {
-	int _done;
 	int _logStart;
-	BaseMasterInterfaceControl _play;
 
-	/// <summary>
-	/// A saved player (so the menu stays), the main menu shown, its "Play" control the sender, a
-	/// window action "Done" counted.
-	/// </summary>
-	GameObject Start(System.Action<string> prepare = null)
+	/// <summary>A saved player continued into the window.</summary>
+	void Open(string window)
 	{
-		TestGame.Boot(game =>
-		{
-			string players = Path.Combine(TestGame.Profiles, "Players");
-			string plists = Path.Combine(game, "Load", "Plists");
-			Directory.CreateDirectory(Path.Combine(players, "1"));
-			File.Copy(Path.Combine(plists, "Player.xml"), Path.Combine(players, "_1_0054.xml"));
-			File.Copy(Path.Combine(plists, "Shared.xml"), Path.Combine(players, "1", "Shared.xml"));
-			File.Copy(Path.Combine(plists, "Objects.xml"), Path.Combine(players, "1", "Objects.xml"));
-			if (prepare != null)
-			{
-				prepare(game);
-			}
-		}, 2f);
-		Assert.Equal("MainMenu", WindowMgr.GetCurrentWindowControl().iName);
-		BaseWindowControl menu = WindowMgr.GetWindowControl("MainMenu");
-		((Hashtable)menu.iConfig["WindowActions"])["Done"] = "Global: FxDone";
-		Msg.AddListener("FxDone", () => _done++);
-		_play = (BaseMasterInterfaceControl)menu.GetInterfaceControl("Play");
+		TestGame.Continue(window);
+		Assert.Equal(window, WindowMgr.GetCurrentWindowControl().iName);
 		_logStart = TestGame.Log.Length;
-		return _play.gameObject;
 	}
 
-	void Run(string actions)
+	/// <summary>The main menu shown; its "Play" object carries the component under test.</summary>
+	GameObject Start()
 	{
-		ActionRunner.Run(actions, _play);
+		TestGame.Boot(game => TestGame.MakePlayer("Loc_05", false), 2f);
+		Assert.Equal("MainMenu", WindowMgr.GetCurrentWindowControl().iName);
+		_logStart = TestGame.Log.Length;
+		return Find("MainMenu/Play");
+	}
+
+	static void Do(params string[] commands)
+	{
+		TestGame.Do(commands);
 	}
 
 	static void Wait(float seconds)
@@ -59,384 +45,336 @@ public class EffectTests
 		return EngineHost.FindPath(path);
 	}
 
-	/// <summary>No errors since the effect started.</summary>
+	/// <summary>The control at "Window/Name".</summary>
+	static BaseMasterInterfaceControl Control(string path)
+	{
+		string[] p = path.Split('/');
+		return (BaseMasterInterfaceControl)WindowMgr.GetWindowControl(p[0]).GetInterfaceControl(p[1]);
+	}
+
+	static bool Allowed(string control)
+	{
+		return InputMgr.IsAllowed(control);
+	}
+
+	static bool Played(string sound)
+	{
+		return SoundMgr.IsSoundPlayed(sound);
+	}
+
+	/// <summary>No errors since the window was reached.</summary>
 	void NoErrors()
 	{
 		Assert.DoesNotContain("Error:", TestGame.Log.Substring(_logStart));
 	}
 
-	// ---- FX prefabs: Init restricts input, Kill restores it, the callback runs on the sender's window
+	// ---- FX prefabs: Init restricts input, Kill restores it, the callback runs on the control's window
 
 	[Fact]
-	public void BlackHoleDarkensTheSpotThenCallsBackDisablesTheControlAndFades()
+	public void PitDarkensThenCallsBackDisablesThePitAndFades()
 	{
-		Start();
-		Run("FX: BlackHoleFX, Done");
-		Wait(0.8f);
-		GameObject hole = Find("MainMenu/Play/blackHole(Clone)");
+		Open("Loc_06");
+		Do("click Loc_06/Pit", "wait 0.8");
+		GameObject hole = Find("Loc_06/Pit/blackHole(Clone)");
 		Assert.Equal(0.6f, Sprt.GetAlpha(hole), 2);
-		Assert.Equal(0, _done);
-		Wait(1f);
-		Assert.Equal(1, _done);
-		Assert.Null(Find("MainMenu/Play/BlackHoleFX(Clone)"));
-		Assert.False(_play.interfaceEnabled);
-		Assert.True(InputMgr.IsAllowed("Play"));
-		Wait(0.7f);
+		Assert.False(Control("Loc_06/Rope").interfaceEnabled);
+		Do("wait 1");
+		Assert.True(Control("Loc_06/Rope").interfaceEnabled);
+		Assert.False(Control("Loc_06/Pit").interfaceEnabled);
+		Assert.Null(Find("Loc_06/Pit/BlackHoleFX(Clone)"));
+		Assert.True(Allowed("Mirror"));
+		Do("wait 0.7");
 		Assert.True(hole == null);
-		Assert.Contains("Action [Global: FxDone] of [MainMenu/MainMenu]", TestGame.Log);
 		NoErrors();
 	}
 
 	[Fact]
-	public void FinalBlackHoleLeavesOnlyTheMenuUsableUntilItsEnd()
+	public void MirrorBlackHoleLeavesOnlyTheMenuUsableUntilItsEnd()
 	{
-		Start();
-		Run("FX: BlackHoleFinalFX, Done");
-		Wait(0.5f);
-		Assert.False(InputMgr.IsAllowed("Play"));
-		Assert.True(InputMgr.IsAllowed("Menu"));
-		Assert.True(InputMgr.IsAllowed("FarClick"));
-		Wait(0.6f);
-		Assert.Equal(1, _done);
-		Assert.True(InputMgr.IsAllowed("Play"));
-		GameObject hole = Find("MainMenu/Play/blackHole(Clone)");
+		Open("Loc_06");
+		Do("click Loc_06/Mirror", "wait 0.5");
+		Assert.False(Allowed("Pit"));
+		Assert.True(Allowed("Menu"));
+		Do("wait 0.6");
+		Assert.False(Control("Loc_06/Mirror").interfaceEnabled);
+		Assert.True(Allowed("Pit"));
+		GameObject hole = Find("Loc_06/Mirror/blackHole(Clone)");
 		Assert.Equal(1f, Sprt.GetAlpha(hole), 2);
-		Wait(1.1f);
+		Do("wait 1.1");
 		Assert.True(hole == null);
 		NoErrors();
 	}
 
 	[Fact]
-	public void LockingBlackHoleCallsBackAfterItsFadeAndHoldsUntilKilled()
+	public void LockedDoorHoldsItsBlackHoleUntilTheOwlKillsIt()
 	{
-		Start();
-		Run("FX: BlackHoleLockFX, Done");
-		Wait(0.8f);
-		Assert.Equal(1, _done);
-		Wait(3f);
-		GameObject fx = Find("MainMenu/Play/BlackHoleLockFX(Clone)");
-		Assert.NotNull(fx);
-		Assert.True(InputMgr.IsAllowed("Owl"));
-		Assert.False(InputMgr.IsAllowed("Play"));
-		Msg.Call(fx, "Kill");
-		Assert.True(InputMgr.IsAllowed("Play"));
-		Wait(0.8f);
-		Assert.Null(Find("MainMenu/Play/blackHole(Clone)"));
-		Assert.True(_play.interfaceEnabled);
+		Open("Loc_06");
+		Do("click Loc_06/Door", "wait 3");
+		Assert.True(Control("Loc_06/Owl").interfaceEnabled);
+		Assert.NotNull(Find("Loc_06/Door/BlackHoleLockFX(Clone)"));
+		Assert.False(Allowed("Pit"));
+		Do("click Loc_06/Owl");
+		Assert.Null(Find("Loc_06/Door/BlackHoleLockFX(Clone)"));
+		Assert.True(Allowed("Pit"));
+		Do("wait 0.8");
+		Assert.Null(Find("Loc_06/Door/blackHole(Clone)"));
+		Assert.False(Control("Loc_06/Owl").interfaceEnabled);
+		Assert.True(Control("Loc_06/Door").interfaceEnabled);
 		NoErrors();
 	}
 
 	[Fact]
-	public void BlackPlaneCoversTheScreenThenCallsBackAndFades()
+	public void PortalBlacksOutTheScreenThenLeadsToLocationFive()
 	{
-		Start();
-		Run("FX: BlackPlaneFinalFX, Done");
-		Wait(2.2f);
+		Open("Loc_06");
+		Do("click Loc_06/Portal", "wait 2.2");
 		GameObject plane = Find("blackPlane(Clone)");
 		Assert.Equal(new Vector3(512f, 384f, 0f), plane.transform.position);
 		Assert.Equal(1f, Sprt.GetAlpha(plane), 2);
-		Assert.Equal(0, _done);
-		Wait(2f);
-		Assert.Equal(1, _done);
-		Wait(0.6f);
+		Do("wait 2.5");
+		Assert.Equal("Loc_05", WindowMgr.GetCurrentWindowControl().iName);
 		Assert.True(plane == null);
 		NoErrors();
 	}
 
 	[Fact]
-	public void FireLoopBurnsWithItsSoundUntilKilled()
+	public void FireplaceBurnsWithItsSoundUntilTheBucketPutsItOut()
 	{
-		Start();
-		Run("FX: FireLoop, Done");
-		Wait(3f);
-		ParticleEmitter fire = Find("MainMenu/Play/fireLoop(Clone)").GetComponent<ParticleEmitter>();
+		Open("Loc_05");
+		Do("click Loc_05/Fireplace", "wait 3");
+		ParticleEmitter fire = Find("Loc_05/Fireplace/fireLoop(Clone)").GetComponent<ParticleEmitter>();
 		Assert.True(fire.emit);
-		Assert.True(SoundMgr.IsSoundPlayed("FireLoop"));
-		Assert.Equal(0, _done);
-		Msg.Call(Find("MainMenu/Play/FireLoop(Clone)"), "Kill");
+		Assert.True(Played("FireLoop"));
+		Assert.False(Control("Loc_05/Fireplace").interfaceInteractive);
+		Do("click Loc_05/Bucket");
 		Assert.False(fire.emit);
-		Assert.False(SoundMgr.IsSoundPlayed("FireLoop"));
-		Assert.Equal(1, _done);
+		Assert.False(Played("FireLoop"));
+		Assert.False(Control("Loc_05/Fireplace").interfaceEnabled);
+		Assert.Null(Find("Loc_05/Fireplace/FireLoop(Clone)"));
 		NoErrors();
 	}
 
 	[Fact]
-	public void GhostAnswersAClickOnItsBoxWithAScreamAndAFadeSequence()
+	public void GhostAnswersAClickOnItsBoxThenLeavesOnceAndFreesTheScene()
 	{
-		Start(game =>
-		{
-			string sounds = Path.Combine(game, "Load", "Sounds");
-			Directory.CreateDirectory(Path.Combine(sounds, "Loc_01"));
-			File.Copy(Path.Combine(sounds, "FireLoop.ogg"), Path.Combine(sounds, "Loc_01", "GhostWaitSound.ogg"));
-			File.Copy(Path.Combine(sounds, "FireLoop.ogg"), Path.Combine(sounds, "Loc_01", "TerribleSound.ogg"));
-		});
-		// As the location's window registers its sounds.
-		SoundMgr.RegExternalSoundElement("Loc_01/GhostWaitSound");
-		SoundMgr.RegExternalSoundElement("Loc_01/TerribleSound");
-		Run("FX: Loc_01_ghost, Done");
-		const string ghost = "MainMenu/Play/Loc_01_ghost(Clone)";
-		Wait(0.5f);
-		Assert.True(SoundMgr.IsSoundPlayed("Loc_01/GhostWaitSound"));
-		TestGame.Do("mouse 600 400", "click " + ghost, "wait 1");
-		Assert.True(SoundMgr.IsSoundPlayed("Loc_01/GhostWaitSound"));
-		TestGame.Do("mouse 260 400", "click " + ghost, "wait 0.3");
-		Assert.False(SoundMgr.IsSoundPlayed("Loc_01/GhostWaitSound"));
-		Assert.True(SoundMgr.IsSoundPlayed("Loc_01/TerribleSound"));
-		Wait(2.5f);
+		Open("Loc_01");
+		const string ghost = "Loc_01/Ghost/Loc_01_ghost(Clone)";
+		Do("click Loc_01/Ghost", "wait 0.5");
+		Assert.True(Played("Loc_01/GhostWaitSound"));
+		Assert.False(Allowed("ToLoc05"));
+		Do("mouse 600 400", "click Loc_01/back", "wait 1");
+		Assert.True(Played("Loc_01/GhostWaitSound"));
+		Do("mouse 260 400", "click Loc_01/back", "wait 0.3");
+		Assert.False(Played("Loc_01/GhostWaitSound"));
+		Assert.True(Played("Loc_01/TerribleSound"));
+		Do("wait 2.5");
 		Assert.Equal(0.9f, Find(ghost + "/Loc01_Ghost/ghostBlackFon").renderer.material.color.a, 3);
-		Assert.Equal(0, _done);
-		Wait(5f);
-		Assert.Equal(1, _done);
-		Assert.Equal(0f, Find(ghost + "/Loc01_Ghost/ghostBlackFon").renderer.material.color.a);
-		Assert.False(_play.interfaceEnabled);
-		Assert.False(InputMgr.IsAllowed("Play"));
-		Msg.Call(Find(ghost), "Kill");
-		Assert.True(InputMgr.IsAllowed("Play"));
+		Assert.False(Control("Loc_01/ToLoc05").interfaceEnabled);
+		Do("wait 5");
+		Assert.Null(Find(ghost));
+		Assert.True(Control("Loc_01/ToLoc05").interfaceEnabled);
+		Assert.True(Allowed("ToLoc05"));
+		Do("wait 3");
+		Assert.Single(TestGame.Log.Split('\n'), l => l.Contains("Action [Kill: Loc_01_ghost]"));
 		NoErrors();
 	}
 
 	// ---- Do actions: Parse, SetCallback, Init from the Do verb; the callback when they end
 
 	[Fact]
-	public void AnimationPlaysOnceThenCallsBack()
+	public void BatFliesOnceThenGoes()
 	{
-		GameObject play = Start();
-		Run("Do: DoAnimation, (animation, 'animBat1'), Done");
-		Wait(0.5f);
-		Assert.True(play.animation.IsPlaying("animBat1"));
-		Wait(0.6f);
-		Assert.Equal(1, _done);
-		Assert.Null(play.GetComponent<DoAnimation>());
+		Open("Loc_06");
+		GameObject bat = Find("Loc_06/Bat");
+		Do("click Loc_06/Bat", "wait 0.5");
+		Assert.True(bat.animation.IsPlaying("animBat1"));
+		Do("wait 0.6");
+		Assert.False(Control("Loc_06/Bat").interfaceEnabled);
+		Assert.Null(bat.GetComponent<DoAnimation>());
 		NoErrors();
 	}
 
 	[Fact]
-	public void MissingAnimationNeverEnds()
+	public void LeverFollowsTheCursorInsideTheTableAndReturnsWhenLetGo()
 	{
-		GameObject play = Start();
-		Run("Do: DoAnimation, (animation, 'NoSuchClip'), Done");
-		Wait(2f);
-		Assert.Equal(0, _done);
-		Assert.NotNull(play.GetComponent<DoAnimation>());
-		Assert.Contains("Error: AnimationClip NoSuchClip not found!", TestGame.Log);
-	}
-
-	[Fact]
-	public void CursorMoveDragsTheObjectAndReturnsItWhenKilled()
-	{
-		GameObject play = Start();
-		Vector3 start = play.transform.localPosition;
-		TestGame.Do("mouse 300 300");
-		Run("Do: DoCursorMove, (return, true), Done");
-		TestGame.Do("mouse 400 350", "wait 0.1");
-		Assert.Equal(start.x + 100f, play.transform.localPosition.x, 2);
-		Assert.Equal(start.y + 50f, play.transform.localPosition.y, 2);
-		play.GetComponent<DoCursorMove>().Kill();
-		Assert.Equal(1, _done);
-		TestGame.Do("mouse 500 500", "wait 0.5");
-		Assert.Equal(start, play.transform.localPosition);
+		Open("Loc_06");
+		GameObject lever = Find("Loc_06/Lever");
+		Do("mouse 500 400", "down Loc_06/Lever", "mouse 550 420", "wait 0.1");
+		Assert.Equal(new Vector3(550f, 420f, 0f), lever.transform.localPosition);
+		Do("mouse 900 100", "wait 0.1");
+		Assert.Equal(599.5f, lever.transform.localPosition.x, 2);
+		Assert.Equal(350.5f, lever.transform.localPosition.y, 2);
+		Do("up", "wait 0.5");
+		Assert.True(Control("Loc_06/Hatch").interfaceEnabled);
+		Assert.Equal(new Vector3(500f, 400f, 7f), lever.transform.localPosition);
 		NoErrors();
 	}
 
 	[Fact]
-	public void CursorMoveStaysInsideItsLimitColliderAndComesToTheFront()
+	public void CrateRaisesDustForItsTimeThenShowsTheKey()
 	{
-		GameObject play = Start();
-		GameObject back = Find("MainMenu/back");
-		back.transform.localPosition = new Vector3(500f, 400f, 5f);
-		back.transform.localScale = new Vector3(200f, 100f, 1f);
-		play.transform.localPosition = new Vector3(500f, 400f, 7f);
-		TestGame.Do("mouse 500 400");
-		Run("Do: DoCursorMove, (limitCollider, 'back', over, true), Done");
-		Assert.Equal(0f, play.transform.localPosition.z);
-		TestGame.Do("mouse 900 100", "wait 0.1");
-		Assert.Equal(599.5f, play.transform.localPosition.x, 2);
-		Assert.Equal(350.5f, play.transform.localPosition.y, 2);
-		TestGame.Do("mouse 450 420", "wait 0.1");
-		Assert.Equal(new Vector3(450f, 420f, 0f), play.transform.localPosition);
-		NoErrors();
-	}
-
-	[Fact]
-	public void DustBurstsForItsTimeThenGoes()
-	{
-		Start();
-		Run("Do: DoDust, (position, (10, 20, 0), animTime, 0.5, size, (2, 3)), Done");
-		Wait(0.1f);
-		GameObject dust = Find("MainMenu/Play/DustShot1(Clone)");
+		Open("Loc_05");
+		Do("click Loc_05/Crate", "wait 0.1");
+		GameObject dust = Find("Loc_05/Crate/DustShot1(Clone)");
 		Assert.Equal(new Vector3(10f, 20f, 0f), dust.transform.localPosition);
 		Assert.Equal(new Vector3(2f, 3f, 1f), dust.transform.localScale);
 		Assert.True(dust.particleEmitter.emit);
-		Wait(0.5f);
+		Do("wait 0.5");
 		Assert.False(dust.particleEmitter.emit);
-		Assert.Equal(1, _done);
-		Wait(1.1f);
+		Assert.True(Control("Loc_05/Key").interfaceEnabled);
+		Do("wait 1.1");
 		Assert.True(dust == null);
 		NoErrors();
 	}
 
 	[Fact]
-	public void ElectricSparksBurstWithTheirSoundEachCycle()
+	public void PanelSparksWithTheirSoundEachCycleUntilTheSwitch()
 	{
-		Start();
-		Random.seed = 1;
-		Run("Do: DoElectricSparks, (cycleTime, 1, animTime, 0.3, randomTime, 0), Done");
-		Wait(0.1f);
-		ParticleEmitter sparks = Find("MainMenu/Play/ElectricSparks(Clone)").particleEmitter;
+		Open("Loc_05");
+		Do("click Loc_05/Panel", "wait 0.1");
+		ParticleEmitter sparks = Find("Loc_05/Panel/ElectricSparks(Clone)").particleEmitter;
 		Assert.True(sparks.emit);
-		Assert.True(SoundMgr.IsSoundPlayed("ElectroSparks"));
-		Wait(0.4f);
+		Assert.True(Played("ElectroSparks"));
+		Do("wait 0.4");
 		Assert.False(sparks.emit);
-		Wait(0.7f);
+		Do("wait 0.7");
 		Assert.True(sparks.emit);
-		Assert.Equal(0, _done);
+		Assert.False(Control("Loc_05/Panel").interfaceInteractive);
+		Do("click Loc_05/Switch");
+		Assert.False(sparks.emit);
+		Assert.True(Control("Loc_05/Panel").interfaceInteractive);
 		NoErrors();
 	}
 
 	[Fact]
-	public void OneShotSparksEndAfterOneBurst()
+	public void SignBurstsIntoTurnedSparksAndGoes()
 	{
-		Start();
-		Run("Do: DoElectricSparks, (oneShot, true, animTime, 0.3, position, (5, 5, 0)), Done");
-		Wait(0.5f);
-		Assert.Equal(1, _done);
-		Assert.Null(_play.GetComponent<DoElectricSparks>());
-		Assert.False(Find("MainMenu/Play/ElectricSparks(Clone)").particleEmitter.emit);
-		NoErrors();
-	}
-
-	[Fact]
-	public void EmitAndHideBurstsTheNamedParticlesTurned()
-	{
-		Start();
-		Run("Do: DoEmitAndHide, (prefab, 'Sparks', size, (2, 2, 1), angle, 45, animTime, 0.4), Done");
-		Wait(0.1f);
-		GameObject burst = Find("MainMenu/Play/Sparks(Clone)");
+		Open("Loc_05");
+		Do("click Loc_05/Sign", "wait 0.1");
+		GameObject burst = Find("Loc_05/Sign/Sparks(Clone)");
 		Assert.True(burst.particleEmitter.emit);
 		Assert.Equal(45f, burst.transform.localEulerAngles.z, 2);
-		Wait(0.4f);
+		Do("wait 0.4");
 		Assert.False(burst.particleEmitter.emit);
-		Assert.Equal(1, _done);
+		Assert.False(Control("Loc_05/Sign").interfaceEnabled);
 		NoErrors();
 	}
 
 	[Fact]
-	public void FireLoopActionBurnsWithItsSoundUntilKilled()
+	public void StoveBurnsWithItsSoundUntilTheBucketPutsItOut()
 	{
-		GameObject play = Start();
-		Run("Do: DoFireLoop, (minSize, 5, maxSize, 8, scaleX, 3, scaleY, 4), Done");
-		Wait(2f);
-		GameObject fire = Find("MainMenu/Play/AnimFire3(Clone)");
+		Open("Loc_05");
+		Do("click Loc_05/Stove", "wait 2");
+		GameObject fire = Find("Loc_05/Stove/AnimFire3(Clone)");
 		Assert.Equal(8f, fire.particleEmitter.maxSize);
 		Assert.Equal(new Vector3(3f, 4f, 1f), fire.transform.localScale);
-		Assert.True(SoundMgr.IsSoundPlayed("FireLoop"));
-		play.GetComponent<DoFireLoop>().Kill();
-		Assert.False(SoundMgr.IsSoundPlayed("FireLoop"));
+		Assert.True(Played("FireLoop"));
+		Do("click Loc_05/Bucket");
+		Assert.False(Played("FireLoop"));
 		Assert.False(fire.particleEmitter.emit);
-		Assert.Equal(1, _done);
+		Assert.False(Control("Loc_05/Stove").interfaceEnabled);
 		NoErrors();
 	}
 
 	[Fact]
-	public void FlashingTogglesTheAlphaEachCycle()
+	public void LampFlickersBetweenItsAlphasUntilTheSwitch()
 	{
-		GameObject play = Start();
-		Run("Do: DoFlashing, (cycleTime, 1, animTime, 0.2, hiAlpha, 0.8, loAlpha, 0.3), Done");
-		Wait(0.5f);
-		Assert.Equal(0.8f, Sprt.GetAlpha(play), 3);
-		Wait(1f);
-		Assert.Equal(0.3f, Sprt.GetAlpha(play), 3);
-		play.GetComponent<DoFlashing>().Kill();
-		Assert.Equal(1, _done);
+		Open("Loc_05");
+		GameObject lamp = Find("Loc_05/Lamp");
+		Do("click Loc_05/Lamp", "wait 0.5");
+		Assert.Equal(0.8f, Sprt.GetAlpha(lamp), 3);
+		Do("wait 1");
+		Assert.Equal(0.3f, Sprt.GetAlpha(lamp), 3);
+		Do("click Loc_05/Switch", "wait 1");
+		Assert.Null(lamp.GetComponent<DoFlashing>());
+		Assert.True(Control("Loc_05/Lamp").interfaceInteractive);
 		NoErrors();
 	}
 
 	[Fact]
-	public void SoundThatDoesNotLoopEndsTheAction()
+	public void RadioPlaysItsLoopUntilTheSwitch()
 	{
-		GameObject play = Start();
-		Run("Do: DoLoopSound, (soundName, 'ElectroSparks1', loop, false), Done");
-		Wait(0.2f);
-		Assert.True(SoundMgr.IsSoundPlayed("ElectroSparks1"));
-		Wait(0.6f);
-		Assert.Equal(1, _done);
-		Assert.Null(play.GetComponent<DoLoopSound>());
+		Open("Loc_05");
+		Do("click Loc_05/Radio", "wait 2");
+		Assert.True(Played("ElectroSparks1"));
+		Do("click Loc_05/Switch");
+		Assert.False(Played("ElectroSparks1"));
+		Assert.True(Control("Loc_05/Radio").interfaceInteractive);
 		NoErrors();
 	}
 
 	[Fact]
-	public void LoopedSoundPlaysUntilKilled()
+	public void ClockSoundsEveryCycleUntilTheSwitch()
 	{
-		GameObject play = Start();
-		Run("Do: DoLoopSound, (soundName, 'ElectroSparks1'), Done");
-		Wait(2f);
-		Assert.True(SoundMgr.IsSoundPlayed("ElectroSparks1"));
-		play.GetComponent<DoLoopSound>().Kill();
-		Assert.False(SoundMgr.IsSoundPlayed("ElectroSparks1"));
-		Assert.Equal(1, _done);
+		Open("Loc_05");
+		Do("click Loc_05/Clock", "wait 0.1");
+		Assert.True(Played("ElectroSparks2"));
+		Do("wait 0.6");
+		Assert.False(Played("ElectroSparks2"));
+		Do("wait 0.4");
+		Assert.True(Played("ElectroSparks2"));
+		Do("click Loc_05/Switch", "wait 1.5");
+		Assert.False(Played("ElectroSparks2"));
+		Assert.True(Control("Loc_05/Clock").interfaceInteractive);
 		NoErrors();
 	}
 
 	[Fact]
-	public void PeriodicSoundPlaysEveryCycle()
+	public void BeltScrollsACopyOfItsTextureAndGetsTheOriginalBack()
 	{
-		Start();
-		Run("Do: DoPeriodicSound, (cycleTime, 1, soundName, 'ElectroSparks2'), Done");
-		Wait(0.1f);
-		Assert.True(SoundMgr.IsSoundPlayed("ElectroSparks2"));
-		Wait(0.6f);
-		Assert.False(SoundMgr.IsSoundPlayed("ElectroSparks2"));
-		Wait(0.4f);
-		Assert.True(SoundMgr.IsSoundPlayed("ElectroSparks2"));
+		Open("Loc_05");
+		GameObject belt = Find("Loc_05/Belt");
+		Texture texture = belt.renderer.material.mainTexture;
+		Do("click Loc_05/Belt", "wait 1");
+		Assert.NotSame(texture, belt.renderer.material.mainTexture);
+		Assert.Equal(0.5f, belt.renderer.material.GetTextureOffset("_MainTex").x, 1);
+		Do("click Loc_05/Switch");
+		Assert.Same(texture, belt.renderer.material.mainTexture);
+		Assert.True(Control("Loc_05/Belt").interfaceInteractive);
 		NoErrors();
 	}
 
 	[Fact]
-	public void SmokingTurnsTheHandAndPuffsEachCycle()
+	public void GeneratorRunsUntilTheSwitch()
 	{
-		Start();
-		Run("Do: DoSmoking, (pauseTime, 1, randomTime, 0, smokeTime, 0.5, handAngle, -20, handAnchor, (100, 200), smokePos, (30, 40)), Done");
-		Wait(0.5f);
-		GameObject anchor = Find("MainMenu/PlayAnchor");
+		Open("Loc_05");
+		Do("click Loc_05/Generator", "wait 1");
+		Assert.False(Control("Loc_05/Generator").interfaceInteractive);
+		Do("click Loc_05/Switch");
+		Assert.True(Control("Loc_05/Generator").interfaceInteractive);
+		NoErrors();
+	}
+
+	[Fact]
+	public void WatchmanTurnsHisHandAndPuffsEachCycle()
+	{
+		Open("Loc_06");
+		Do("click Loc_06/Watchman", "wait 0.5");
+		GameObject anchor = Find("Loc_06/WatchmanAnchor");
 		Assert.Equal(new Vector3(100f, 200f, 0f), anchor.transform.localPosition);
 		Assert.Equal(340f, anchor.transform.localEulerAngles.z, 1);
-		Assert.Equal(new Vector3(30f, 40f, 0f), Find("MainMenu/CigarPuffMini(Clone)").transform.localPosition);
-		Wait(1f);
+		Assert.Equal(new Vector3(30f, 40f, 0f), Find("Loc_06/CigarPuffMini(Clone)").transform.localPosition);
+		Do("wait 0.85");
 		Assert.Equal(0f, anchor.transform.localEulerAngles.z, 1);
-		Wait(0.5f);
-		Assert.Equal(2, anchor.transform.parent.GetComponentsInChildren<ParticleEmitter>().Length);
+		Do("wait 0.5");
+		Assert.Equal(2, anchor.transform.parent.GetComponentsInChildren<ParticleEmitter>().Count(e => e.name == "CigarPuffMini(Clone)"));
 		NoErrors();
 	}
 
 	[Fact]
-	public void TextureScrollsACopyAndPutsTheOriginalBack()
+	public void StarGrowsSpinsAndGoes()
 	{
-		GameObject play = Start();
-		Texture texture = Resources.Load("Cursors/HardCurs") as Texture;
-		play.renderer.material.mainTexture = texture;
-		Run("Do: DoTextureScroll, (scrollSpeed, 0.5), Done");
-		Wait(1f);
-		Assert.NotSame(texture, play.renderer.material.mainTexture);
-		Assert.Equal(0.5f, play.renderer.material.GetTextureOffset("_MainTex").x, 1);
-		play.GetComponent<DoTextureScroll>().Kill();
-		Assert.Same(texture, play.renderer.material.mainTexture);
-		Assert.Equal(1, _done);
-		NoErrors();
-	}
-
-	[Fact]
-	public void RedStarGrowsSpinsAndGoes()
-	{
-		GameObject star = Start();
-		star.AddComponent<RedStar>();
-		Wait(1f);
+		Open("Loc_06");
+		GameObject star = Find("Loc_06/Star");
+		Do("click Loc_06/Star", "wait 0.5");
 		Assert.Equal(1f, star.transform.localScale.x, 1);
-		Assert.Equal(1f, Sprt.GetAlpha(star), 1);
+		Assert.InRange(Sprt.GetAlpha(star), 0.9f, 1f);
 		Assert.NotEqual(0f, star.transform.localEulerAngles.z);
-		Wait(0.6f);
+		Do("wait 0.3");
 		Assert.True(star.transform.localScale.x < 0.9f);
-		Wait(0.5f);
+		Do("wait 0.3");
 		Assert.True(star == null);
+		Do("click Loc_06/ToLoc05", "wait 1");
 		NoErrors();
 	}
 

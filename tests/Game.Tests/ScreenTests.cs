@@ -100,7 +100,8 @@ public class ScreenTests
 		Assert.True(Control("Console", "Menu").interfaceInteractive);
 		Assert.False(Control("Loc_01", "Magnify_Samuel").interfaceEnabled);
 
-		TestGame.Do("click Loc_01/Ghost", "wait 6");
+		// The apparition answers a click on its box and calls back after about 7 s.
+		TestGame.Do("click Loc_01/Ghost", "mouse 260 400", "click Loc_01/back", "wait 7.5", "wait 6");
 		Assert.True(Control("Console", "Hint").interfaceInteractive);
 		Assert.False(Control("Loc_01", "Ghost").interfaceEnabled);
 		Assert.True(Control("Loc_01", "Magnify_Samuel").interfaceInteractive);
@@ -126,7 +127,7 @@ public class ScreenTests
 	{
 		Continue("Loc_01");
 		Assert.Equal(0, Puffs());
-		TestGame.Do("click Loc_01/Ghost", "wait 1");
+		TestGame.Do("click Loc_01/Ghost", "mouse 260 400", "click Loc_01/back", "wait 7.5", "wait 1");
 		Assert.Equal(1, Puffs());
 		Assert.Equal(340f, Go("Loc_01/SamuelHandAnchor").transform.eulerAngles.z, 1);
 		TestGame.Do("wait 9");
