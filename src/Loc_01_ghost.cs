@@ -165,8 +165,6 @@ public class Loc_01_ghost : FXPrefab
 					// The delayed destroy keeps particles already emitted visible for 3 s.
 					Destroy(ghostSmoke2, 3f);
 					
-					// A phase with no case: the end runs once.
-					levelBeh = 50;
 					End();
 				}
 				break;
