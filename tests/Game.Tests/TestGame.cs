@@ -41,6 +41,8 @@ public static class TestGame
 	public static void Boot(Action<string> prepare = null, float seconds = 1f, bool keepProfiles = false)
 	{
 		EngineHost.Reset();
+		// Runs repeat exactly: the same random numbers each start.
+		UnityEngine.Random.seed = 1;
 		foreach (KeyValuePair<FieldInfo, object> s in _statics)
 		{
 			s.Key.SetValue(null, s.Value);
