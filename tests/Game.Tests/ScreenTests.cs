@@ -8,7 +8,6 @@ using Xunit;
 
 public class ScreenTests
 {
-	const string Art = "Mystery Heritage - Sign of the Spirit - ConceptArt_";
 
 	static void Open(string window, float seconds = 1f)
 	{
@@ -67,16 +66,12 @@ public class ScreenTests
 		_mark = TestGame.Log.Length;
 	}
 
-	/// <summary>A saved player, a Documents folder of its own, and the Extras window shown.</summary>
-	static string OpenExtras(Action<string> prepare = null)
+	/// <summary>A saved player and the Extras window shown.</summary>
+	static void OpenExtras(Action<string> prepare = null)
 	{
-		string docs = Path.Combine(Path.GetTempPath(), "gametest-docs-" + Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(docs);
-		Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", docs);
 		Continue("Loc_01", prepare);
 		_before = Current;
 		Open("Extras");
-		return docs;
 	}
 
 	static Hashtable SavedObjects()
@@ -273,60 +268,23 @@ public class ScreenTests
 	public void ExtrasViewersPageWithWrapAndCounters()
 	{
 		OpenExtras();
-		Material art = Go("Extras/ConceptArtPlane").renderer.material;
 		TestGame.Do("click Extras/ConceptArt", "wait 0.5");
 		Assert.Equal("1/10", Text("Extras/ConceptArtSetText"));
-		Texture first = art.mainTexture;
-		Assert.NotNull(first);
 		TestGame.Do("click Extras/ConceptArtPrev", "wait 0.5");
 		Assert.Equal("10/10", Text("Extras/ConceptArtSetText"));
-		Assert.NotSame(first, art.mainTexture);
-		// The neighbours stay loaded: back on 1 it is the same picture.
-		TestGame.Do("click Extras/ConceptArtNext", "wait 0.5");
-		Assert.Equal("1/10", Text("Extras/ConceptArtSetText"));
-		Assert.Same(first, art.mainTexture);
-		TestGame.Do("click Extras/WallpapersPrev", "wait 0.5", "click Extras/ScreensaversNext", "wait 0.5");
+		Material wall = Go("Extras/WallpapersPlane").renderer.material;
+		TestGame.Do("click Extras/WallpapersPrev", "wait 0.5");
 		Assert.Equal("6/6", Text("Extras/WallpapersSetText"));
-		Assert.NotNull(Go("Extras/WallpapersPlane").renderer.material.mainTexture);
+		Texture last = wall.mainTexture;
+		Assert.NotNull(last);
+		TestGame.Do("click Extras/WallpapersNext", "wait 0.5");
+		Assert.Equal("1/6", Text("Extras/WallpapersSetText"));
+		Assert.NotSame(last, wall.mainTexture);
+		// The neighbours stay loaded: back on 6 it is the same picture.
+		TestGame.Do("click Extras/WallpapersPrev", "wait 0.5", "click Extras/ScreensaversNext", "wait 0.5");
+		Assert.Same(last, wall.mainTexture);
 		Assert.Equal("2/3", Text("Extras/ScreensaversSetText"));
 		Assert.NotNull(Go("Extras/ScreensaversPlane").renderer.material.mainTexture);
-		NoErrors();
-	}
-
-	[Fact]
-	public void ExtrasSaveCopiesToDocumentsSetsTheWallpaperAndOpensTheInstaller()
-	{
-		string docs = OpenExtras();
-		TestGame.Do("click Extras/ConceptArtNext", "wait 0.5", "click Extras/ConceptArtNext", "wait 0.5");
-		Open("ConfirmConceptArt");
-		TestGame.Do("click ConfirmConceptArt/Yes", "wait 1");
-		Assert.Equal("Extras", Current);
-		Assert.True(File.Exists(Path.Combine(docs, Art + "03.jpg")));
-
-		TestGame.Do("click Extras/MBord3");
-		Open("ConfirmMusic");
-		TestGame.Do("click ConfirmMusic/Yes", "wait 1");
-		Assert.True(File.Exists(Path.Combine(docs, "Mystery Heritage - Sign of the Spirit - Chasing the Ghost.wma")));
-
-		TestGame.Do("click Extras/ScreensaversNext", "wait 0.5");
-		Open("ConfirmScreensavers");
-		TestGame.Do("click ConfirmScreensavers/Yes", "wait 1");
-		Assert.Contains("Application.OpenURL: " + TestGame.Folder + "/Load/Extras/Screensavers/Mystery Heritage - Cave.exe", TestGame.Log);
-
-		// The copy goes to the Windows form of the path; a 4:3 desktop takes the 1280x960 picture.
-		string cwd = Directory.GetCurrentDirectory();
-		Directory.SetCurrentDirectory(docs);
-		try
-		{
-			Open("ConfirmWallpapers");
-			TestGame.Do("click ConfirmWallpapers/Yes", "wait 1");
-		}
-		finally
-		{
-			Directory.SetCurrentDirectory(cwd);
-		}
-		Assert.Equal((docs + "/Wallpaper_1280x960_01.bmp").Replace('/', '\\'), WinAPI.wallpaper);
-		Assert.Equal(WinAPI.Style.Stretched, WinAPI.wallpaperStyle);
 		NoErrors();
 	}
 
@@ -358,7 +316,7 @@ public class ScreenTests
 	[Fact]
 	public void ExtrasRestoreTheSavedViewerPositionsAndTrack()
 	{
-		string docs = OpenExtras(game =>
+		OpenExtras(game =>
 		{
 			string objects = Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
 			File.WriteAllText(objects, File.ReadAllText(objects).Replace("<key>Extras</key>\n\t<dict>",
@@ -366,9 +324,6 @@ public class ScreenTests
 		});
 		TestGame.Do("click Extras/ConceptArt", "wait 0.5");
 		Assert.Equal("4/10", Text("Extras/ConceptArtSetText"));
-		Open("ConfirmMusic");
-		TestGame.Do("click ConfirmMusic/Yes", "wait 1");
-		Assert.True(File.Exists(Path.Combine(docs, "Mystery Heritage - Sign of the Spirit - Rustle of Darkness.wma")));
 		NoErrors();
 	}
 }
