@@ -350,9 +350,12 @@ public class MiniGame2Tests
 		Skip();
 		Assert.Equal("720, 222, ", Stone(15).Substring(0, 10));
 		Assert.False(Solved("Loc_48"));
-		Resume("Loc_48");
-		TestGame.Do("wait 1");
+		NoErrors("Loc_48");
+		// The skip goes on where it was left: the game solves and is left.
+		TestGame.Boot(keepProfiles: true, seconds: 3f);
+		TestGame.Do("click MainMenu/Play", "wait 3");
 		Assert.True(Solved("Loc_48"));
+		Assert.Equal("MainMenu", WindowMgr.GetCurrentWindowControl().iName);
 		NoErrors("Loc_48");
 	}
 }

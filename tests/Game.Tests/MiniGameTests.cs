@@ -164,6 +164,17 @@ public class MiniGameTests
 	}
 
 	[Fact]
+	public void AGameIsEnteredFromItsLocationAndLeftWhenTheOwlSkipsIt()
+	{
+		TestGame.Continue("Loc_06");
+		TestGame.Do("click Loc_06/Zoom_Loc_62", "wait 2");
+		Assert.Equal("Loc_62", WindowMgr.GetCurrentWindowControl().iName);
+		TestGame.Do("key F10", "wait 2.5", "click Console/Hint", "wait 6");
+		Assert.True(Solved("Loc_62"));
+		Assert.Equal("Loc_06", WindowMgr.GetCurrentWindowControl().iName);
+	}
+
+	[Fact]
 	public void Loc82SkipMovesTheGearsHome()
 	{
 		Start("Loc_82");
