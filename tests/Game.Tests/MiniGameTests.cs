@@ -69,10 +69,10 @@ public class MiniGameTests
 		}
 	}
 
+	/// <summary>The Console's owl, charged at once by the quick-charge cheat key, skips the game.</summary>
 	static void Skip(string window)
 	{
-		Msg.Call("QuickSolve");
-		TestGame.Do("wait 6");
+		TestGame.Do("key F10", "wait 2.5", "click Console/Hint", "wait 6");
 		Assert.True(Solved(window));
 		Assert.True((bool)Saved(window)["Solved"]);
 		NoErrors(window);
@@ -131,13 +131,6 @@ public class MiniGameTests
 		Assert.Equal("3,7", Ints(Saved("Loc_35_zoom2")["Chips"]));
 		Assert.True(Solved("Loc_35_zoom2"));
 		NoErrors("Loc_35_zoom2");
-	}
-
-	[Fact]
-	public void Loc35Zoom2Skip()
-	{
-		Start("Loc_35_zoom2");
-		Skip("Loc_35_zoom2");
 	}
 
 	[Fact]
@@ -313,10 +306,16 @@ public class MiniGameTests
 		NoErrors("Loc_16");
 	}
 
-	[Fact]
-	public void Loc08Skip()
+	[Theory]
+	[InlineData("Loc_08")]
+	[InlineData("Loc_10")]
+	[InlineData("Loc_16")]
+	[InlineData("Loc_24")]
+	[InlineData("Loc_25")]
+	[InlineData("Loc_35_zoom2")]
+	public void SkipSolvesTheGameThroughItsFinalMove(string window)
 	{
-		Start("Loc_08");
-		Skip("Loc_08");
+		Start(window);
+		Skip(window);
 	}
 }
