@@ -13,7 +13,7 @@ namespace ObteRia
 	///   CallTo: Window, Message, p1... the same to another window's root
 	///   Global: Message                global message
 	///   Show: Window / Back / BackTwo  WindowMgr Show / ShowPrevious / ShowPreviousTwo
-	///   Enable: Control / Disable: Control / Interactive: Control, true|false
+	///   Enable: Control / Disable: Control / Interactive: Control, true|false   (the state is saved)
 	///   Action: Name                   another action list of the window
 	///   Do: TypeName, (tween), Callback      Do component on the sender (Parse, SetCallback, Init)
 	///   FX: PrefabName, Callback       Resources FX/PrefabName under the sender (SetCallback, Init)
@@ -74,9 +74,11 @@ namespace ObteRia
 					case "Enable":
 					case "Disable":
 						Control(window, a0).ChangeEnabled(verb == "Enable");
+						window.SaveConfig();
 						break;
 					case "Interactive":
 						Control(window, a0).ChangeInteractive(a1 == "true");
+						window.SaveConfig();
 						break;
 					case "Action":
 						window.CallAction(a0);

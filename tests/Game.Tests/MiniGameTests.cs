@@ -292,6 +292,8 @@ public class MiniGameTests
 		{
 			Use("Stickers", "Loc_16/CheckStickers");
 		}
+		// The pre-game's outcome is saved at once: it is there after a restart.
+		Restart("Loc_16");
 		Assert.True(((BaseMasterInterfaceControl)WindowMgr.GetCurrentWindowControl().GetInterfaceControl("UpRot")).interfaceInteractive);
 		TestGame.Do("click Loc_16/UpRot", "wait 1.5");
 		Assert.Equal("1,2,3,4,5,0", Ints(Saved("Loc_16")["Runes"]));
