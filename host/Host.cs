@@ -84,8 +84,19 @@ public static class Host
 				Up();
 				break;
 			case "key":
-				EngineHost.Key((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+				// "LeftControl+BackQuote": the keys before the last are held while it is pressed.
+				string[] keys = arg.Split('+');
+				for (int i = 0; i < keys.Length - 1; i++)
+				{
+					EngineHost.KeyHold(KeyByName(keys[i]), true);
+				}
+				EngineHost.Key(KeyByName(keys[keys.Length - 1]));
 				EngineHost.Step();
+				EngineHost.Step();
+				for (int i = 0; i < keys.Length - 1; i++)
+				{
+					EngineHost.KeyHold(KeyByName(keys[i]), false);
+				}
 				EngineHost.Step();
 				break;
 			case "type":
@@ -99,6 +110,11 @@ public static class Host
 				break;
 		}
 		return true;
+	}
+
+	static KeyCode KeyByName(string name)
+	{
+		return (KeyCode)Enum.Parse(typeof(KeyCode), name.Trim());
 	}
 
 	static void Down(string path)

@@ -526,6 +526,12 @@ namespace UnityEngine
 			Input.Queue(Input.Ev.Key, null, k, null);
 		}
 
+		// Holds a key down from the next frame (a modifier such as LeftControl) until it is let go.
+		public static void KeyHold(KeyCode k, bool hold)
+		{
+			Input.Queue(hold ? Input.Ev.Hold : Input.Ev.Release, null, k, null);
+		}
+
 		// Characters for Input.inputString in the next frame.
 		public static void Type(string text)
 		{

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
 	public sealed class Input
 	{
-		internal enum Ev { Hover, Down, Up, Key, Text }
+		internal enum Ev { Hover, Down, Up, Key, Hold, Release, Text }
 
 		sealed class Event
 		{
@@ -124,6 +124,14 @@ namespace UnityEngine
 							typed += "\b";
 						else if (e.key == KeyCode.Return)
 							typed += "\n";
+						break;
+					case Ev.Hold:
+						down.Add(e.key);
+						held.Add(e.key);
+						break;
+					case Ev.Release:
+						held.Remove(e.key);
+						up.Add(e.key);
 						break;
 					case Ev.Text:
 						typed += e.text;

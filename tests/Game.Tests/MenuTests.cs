@@ -232,8 +232,8 @@ public class MenuTests
 		Assert.NotNull(main.GetComponent<GameEditor>());
 		Assert.Equal(60f, FPS.GetFPS(), 1);
 		DetectLeaks leaks = main.GetComponent<DetectLeaks>();
-		leaks.collectCounts = true;
-		TestGame.Do("wait 1.1");
+		TestGame.Do("key LeftControl+BackQuote", "wait 1.1");
+		Assert.True(leaks.collectCounts);
 		Assert.StartsWith("25/", leaks.cntrs.countAudioClips);
 		Assert.StartsWith("3/", leaks.cntrs.countAssetBundles);
 
