@@ -1,5 +1,7 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using ObteRia;
 using UnityEngine;
@@ -46,6 +48,40 @@ public class StartTests
 		{
 			SoundElement element = Reg.Get<SoundElement>("SOUNDS", name);
 			Assert.True(element != null && element.snd != null, name);
+		}
+	}
+
+	static Process StartHost(string input)
+	{
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"");
+		info.Environment["GAME_DIR"] = TestGame.Folder;
+		info.Environment["XDG_CONFIG_HOME"] = TestGame.AppData;
+		info.RedirectStandardInput = info.RedirectStandardOutput = true;
+		Process host = Process.Start(info);
+		host.StandardInput.Write(input);
+		return host;
+	}
+
+	[Fact]
+	public void ASecondCopyRaisesTheRunningOneAndQuits()
+	{
+		TestGame.Boot(start: false);
+		using (Process first = StartHost(""))
+		{
+			string line;
+			while ((line = first.StandardOutput.ReadLine()) != null && !line.StartsWith("Settings loaded"))
+			{
+			}
+			using (Process second = StartHost("wait 1\nwait 1\nquit\n"))
+			{
+				string output = second.StandardOutput.ReadToEnd();
+				Assert.True(second.WaitForExit(60000));
+				Assert.Contains("WinAPI: window of process " + first.Id, output);
+				Assert.Contains("WinAPI: foreground window", output);
+			}
+			Assert.False(first.HasExited);
+			first.StandardInput.Close();
+			Assert.True(first.WaitForExit(60000));
 		}
 	}
 

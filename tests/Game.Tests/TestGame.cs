@@ -37,8 +37,11 @@ public static class TestGame
 		Console.SetOut(_log);
 	}
 
-	/// <summary>A fresh start; prepare may change the game folder's files first.</summary>
-	public static void Boot(Action<string> prepare = null, float seconds = 1f, bool keepProfiles = false)
+	/// <summary>
+	/// A fresh start; prepare may change the game folder's files first. Without start only the
+	/// folders are made, for a host of its own.
+	/// </summary>
+	public static void Boot(Action<string> prepare = null, float seconds = 1f, bool keepProfiles = false, bool start = true)
 	{
 		EngineHost.Reset();
 		// Runs repeat exactly: the same random numbers each start.
@@ -61,8 +64,11 @@ public static class TestGame
 			prepare(Folder);
 		}
 		_log.GetStringBuilder().Clear();
-		Host.Start(Folder);
-		EngineHost.Run(seconds);
+		if (start)
+		{
+			Host.Start(Folder);
+			EngineHost.Run(seconds);
+		}
 	}
 
 	/// <summary>
