@@ -19,7 +19,8 @@ namespace ObteRia
 	///   FX: PrefabName, Callback       Resources FX/PrefabName under the sender (SetCallback, Init)
 	///   Kill: PrefabOrType             Kill message to the window's FX instances of that prefab, Kill()
 	///                                  on its Do components of that type
-	///   Tips: key=value...             TipsParams and TipsSender of the current window, shows Tips
+	///   Tips: key=value...             when PLAYER ShowTips: TipsParams and TipsSender of the current
+	///                                  window, shows Tips and sends it SetTips
 	///   Trigger: Control, Input, Value trigger input (true/false as bool, else text)
 	///   Inventory: Item                adds the item to the inventory
 	///   Found: Item                    adds the item, queues it for FoundedItems and shows that window

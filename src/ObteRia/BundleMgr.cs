@@ -1,5 +1,4 @@
 using System.Collections;
-using System.Collections.Generic;
 using ObteRia;
 using UnityEngine;
 
@@ -28,13 +27,11 @@ public class BundleLoadParams
 }
 
 /// <summary>
-/// Loads and unloads the asset bundles of the windows.
+/// Loads the asset bundles of the windows.
 /// </summary>
 public class BundleMgr : MonoBehaviour
 {
 	static BundleMgr _instance;
-
-	Dictionary<string, BundleLoadParams> _bundles = new Dictionary<string, BundleLoadParams>();
 
 	public static BundleMgr GetInstance()
 	{
@@ -58,20 +55,6 @@ public class BundleMgr : MonoBehaviour
 		}
 		blp.bundle = blp.www.assetBundle;
 		blp.size = blp.www.size;
-		_bundles[blp.name] = blp;
 		if (Stat.isDebug) Debug.Log("Bundle " + blp.name + " loaded");
-	}
-
-	/// <summary>
-	/// Unloads a loaded bundle; the objects made from it stay.
-	/// </summary>
-	public void Unload(string name)
-	{
-		BundleLoadParams blp;
-		if (_bundles.TryGetValue(name, out blp))
-		{
-			blp.bundle.Unload(false);
-			_bundles.Remove(name);
-		}
 	}
 }

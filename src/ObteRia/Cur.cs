@@ -30,7 +30,7 @@ public static class Cur
 	}
 
 	/// <summary>
-	/// Custom cursor (an image of at most size, drawn by the game) or the system one.
+	/// Custom cursor: the system cursor is hidden (size, the image's size, is not used); else the system one.
 	/// </summary>
 	public static void Init(bool custom, Vector2 size)
 	{

@@ -18,8 +18,9 @@ namespace ObteRia
 	/// An interface control made from the window config. Its input receiver raises DoMouseEnter,
 	/// DoMouseExit, DoMouseDown, DoMouseUp, DoMouseDrag and DoKeyboardInput on this GameObject; they
 	/// reach the virtual hooks, whose default runs the config action of the same name without "Do".
-	/// A press while the cursor holds an inventory object is a Star press when the config key Accept
-	/// lists that object (the object is used up and becomes the work object), else a Wrong press.
+	/// On a control with the config key Accept, a press while the cursor holds an inventory object is a
+	/// Star press when Accept lists that object (the object is used up and becomes the work object),
+	/// else a Wrong press. Other controls take such a press as a plain one.
 	/// </summary>
 	public class BaseMasterInterfaceControl : BaseInterfaceControl
 	{
@@ -199,7 +200,7 @@ namespace ObteRia
 		void MouseDownEvent()
 		{
 			GameObject held = Cur.GetPlugObject();
-			_press = held == null ? 0 : _accept.Contains(held.name) ? 1 : 2;
+			_press = held == null || _accept.Count == 0 ? 0 : _accept.Contains(held.name) ? 1 : 2;
 			if (_press == 1)
 			{
 				_workObject = held.name;

@@ -171,9 +171,9 @@ public class WindowMgr : MonoBehaviour
 	}
 
 	/// <summary>
-	/// SetFromConfig, the transition, then iState Show, ShowWindowComplete (and
-	/// ShowNextWindowComplete to the window left), input allowed, the jump list prepared, the Show
-	/// actions; currWindowName changes last.
+	/// SetFromConfig, the transition, then the window left hides, input is allowed again, iState Show,
+	/// ShowWindowComplete and the jump list prepared (for the window and its overlays),
+	/// ShowNextWindowComplete to the window left, the Show actions; currWindowName changes last.
 	/// </summary>
 	IEnumerator ShowCor(string name)
 	{
