@@ -15,7 +15,7 @@ namespace UnityEngine
 		public float length { get; set; }
 
 		// A placeholder text file whose content is `length: SECONDS`; null if there is no file.
-		public static AnimationClip LoadFromFile(string path)
+		internal static AnimationClip LoadFromFile(string path)
 		{
 			if (!File.Exists(path)) return null;
 			string text = File.ReadAllText(path);

@@ -15,7 +15,7 @@ namespace UnityEngine
 
 		// Length = last granule position of the first Vorbis stream / its sample rate; null if there
 		// is no file, not ready if the file holds no Vorbis stream.
-		public static AudioClip LoadFromFile(string path)
+		internal static AudioClip LoadFromFile(string path)
 		{
 			if (!File.Exists(path)) return null;
 			byte[] d = File.ReadAllBytes(path);

@@ -87,16 +87,6 @@ namespace UnityEngine
 			return _gameObject.GetComponentsInChildren<T>(includeInactive);
 		}
 
-		public void SendMessage(string methodName)
-		{
-			_gameObject.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			_gameObject.SendMessage(methodName, value);
-		}
-
 		// Called on a fresh copy made by Instantiate (after MemberwiseClone, before references are remapped).
 		internal virtual void ResetForClone()
 		{
@@ -187,11 +177,6 @@ namespace UnityEngine
 		{
 			if (methodName != null)
 				Engine.StopCoroutines(this, methodName);
-		}
-
-		public void StopAllCoroutines()
-		{
-			Engine.StopCoroutines(this, null);
 		}
 	}
 

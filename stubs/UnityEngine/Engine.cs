@@ -543,11 +543,6 @@ namespace UnityEngine
 			Engine.Broadcast("OnApplicationPause", paused);
 		}
 
-		public static void SetFocus(bool focused)
-		{
-			Engine.Broadcast("OnApplicationFocus", focused);
-		}
-
 		public static void Quit()
 		{
 			Engine.Broadcast("OnApplicationQuit");

@@ -48,11 +48,6 @@ namespace UnityEngine
 			return up.Contains(key);
 		}
 
-		public static bool GetMouseButton(int button)
-		{
-			return button == 0 && mHeld;
-		}
-
 		public static bool GetMouseButtonDown(int button)
 		{
 			return button == 0 && mDown;

@@ -19,11 +19,6 @@ namespace UnityEngine
 			set { _name = value; }
 		}
 
-		public int GetInstanceID()
-		{
-			return _id;
-		}
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";

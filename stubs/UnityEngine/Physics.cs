@@ -17,8 +17,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Collider collider { get; internal set; }
-		public Vector3 point { get; internal set; }
-		public float distance { get; internal set; }
 
 		public Transform transform
 		{
@@ -28,18 +26,6 @@ namespace UnityEngine
 
 	public sealed class Physics
 	{
-		public static bool Raycast(Ray ray)
-		{
-			return RaycastAll(ray).Length > 0;
-		}
-
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
-		{
-			RaycastHit[] hits = RaycastAll(ray);
-			hitInfo = hits.Length > 0 ? hits[0] : new RaycastHit();
-			return hits.Length > 0;
-		}
-
 		public static RaycastHit[] RaycastAll(Ray ray)
 		{
 			Collider c = Engine.HitCollider(Input.hover);
@@ -47,9 +33,6 @@ namespace UnityEngine
 				return new RaycastHit[0];
 			var hit = new RaycastHit();
 			hit.collider = c;
-			float z = c.transform.position.z;
-			hit.point = new Vector3(ray.origin.x, ray.origin.y, z);
-			hit.distance = System.Math.Abs(z - ray.origin.z);
 			return new RaycastHit[] { hit };
 		}
 	}

@@ -87,7 +87,7 @@ namespace UnityEngine
 		}
 
 		// A blank material named after the file.
-		public static Material LoadFromFile(string path)
+		internal static Material LoadFromFile(string path)
 		{
 			return File.Exists(path) ? new Material { name = Path.GetFileNameWithoutExtension(path) } : null;
 		}
@@ -230,7 +230,7 @@ namespace UnityEngine
 		}
 
 		// Size from the PNG header (8x8 for other data), blank pixels; null if there is no file.
-		public static Texture2D LoadFromFile(string path)
+		internal static Texture2D LoadFromFile(string path)
 		{
 			if (!File.Exists(path)) return null;
 			byte[] h = new byte[24];
@@ -293,11 +293,10 @@ namespace UnityEngine
 		bool _playing;
 
 		public AudioClip audioClip { get; private set; }
-		public float duration { get { return audioClip.length; } }
 		public bool isReadyToPlay { get { return true; } }
-		public bool isPlaying { get { return _playing && Time.time - _start < duration; } }
+		public bool isPlaying { get { return _playing && Time.time - _start < audioClip.length; } }
 
-		public static MovieTexture LoadFromFile(string path)
+		internal static MovieTexture LoadFromFile(string path)
 		{
 			if (!File.Exists(path)) return null;
 			AudioClip clip = AudioClip.LoadFromFile(path);

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -203,7 +202,7 @@ namespace UnityEngine
 	{
 		readonly string _path;
 		readonly int _frame;
-		readonly byte[] _bytes;
+		readonly int _size;
 		readonly string _error;
 		AssetBundle _bundle;
 
@@ -212,12 +211,9 @@ namespace UnityEngine
 			_path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? url.Substring(7) : url;
 			_frame = Time.frame;
 			if (File.Exists(_path))
-				_bytes = File.ReadAllBytes(_path);
+				_size = (int)new FileInfo(_path).Length;
 			else
-			{
-				_bytes = new byte[0];
 				_error = "Couldn't open file " + _path;
-			}
 		}
 
 		public bool isDone
@@ -230,19 +226,9 @@ namespace UnityEngine
 			get { return _error; }
 		}
 
-		public byte[] bytes
-		{
-			get { return _bytes; }
-		}
-
 		public int size
 		{
-			get { return _bytes.Length; }
-		}
-
-		public string text
-		{
-			get { return Encoding.UTF8.GetString(_bytes); }
+			get { return _size; }
 		}
 
 		public Texture2D texture

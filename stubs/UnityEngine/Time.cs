@@ -20,10 +20,5 @@ namespace UnityEngine
 		{
 			get { return time; }
 		}
-
-		public static int frameCount
-		{
-			get { return frame; }
-		}
 	}
 }

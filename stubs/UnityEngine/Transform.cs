@@ -22,12 +22,6 @@ namespace UnityEngine
 			set { lp = value; }
 		}
 
-		public Quaternion localRotation
-		{
-			get { return lr; }
-			set { lr = value; }
-		}
-
 		public Vector3 localScale
 		{
 			get { return ls; }
@@ -101,11 +95,6 @@ namespace UnityEngine
 		{
 			_parent = p;
 			p.children.Add(this);
-		}
-
-		public Transform root
-		{
-			get { return (object)_parent == null ? this : _parent.root; }
 		}
 
 		public int childCount
@@ -187,16 +176,6 @@ namespace UnityEngine
 		public void RotateAround(Vector3 axis, float angle)
 		{
 			rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			position = position + rotation * translation;
-		}
-
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z));
 		}
 
 		static float Div(float a, float b)

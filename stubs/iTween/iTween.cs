@@ -256,7 +256,8 @@ public class iTween : MonoBehaviour
 				break;
 		}
 		// ValueTo hands over the current value (SendMessage converts it to the receiver's parameter type).
-		Send("onupdate", kind == Kind.Value ? v.x : args["onupdateparams"]);
+		if (kind == Kind.Value)
+			Send("onupdate", v.x);
 	}
 
 	Vector3 OnPath(float f)
