@@ -13,7 +13,8 @@ namespace ObteRia
 	///   CallTo: Window, Message, p1... the same to another window's root
 	///   Global: Message                global message
 	///   Show: Window / Back / BackTwo  WindowMgr Show / ShowPrevious / ShowPreviousTwo
-	///   Enable: Control / Disable: Control / Interactive: Control, true|false   (the state is saved)
+	///   Enable: Control / Disable: Control / Interactive: Control, true|false   (the state is saved;
+	///                                  Enable/Disable also take "Window/Control" of another window)
 	///   Action: Name                   another action list of the window
 	///   Do: TypeName, (tween), Callback      Do component on the sender (Parse, SetCallback, Init)
 	///   FX: PrefabName, Callback       Resources FX/PrefabName under the sender (SetCallback, Init)
@@ -74,8 +75,7 @@ namespace ObteRia
 						break;
 					case "Enable":
 					case "Disable":
-						Control(window, a0).ChangeEnabled(verb == "Enable");
-						window.SaveConfig();
+						Enable(window, a0, verb == "Enable");
 						break;
 					case "Interactive":
 						Control(window, a0).ChangeInteractive(a1 == "true");
@@ -182,6 +182,27 @@ namespace ObteRia
 		static BaseMasterInterfaceControl Control(BaseWindowControl window, string name)
 		{
 			return (BaseMasterInterfaceControl)window.GetInterfaceControl(name);
+		}
+
+		/// <summary>
+		/// Enables or disables a control of the window, or "Window/Control" of another one; that one's
+		/// saved config takes the state when the window is not loaded.
+		/// </summary>
+		static void Enable(BaseWindowControl window, string path, bool enable)
+		{
+			int slash = path.IndexOf('/');
+			string name = path.Substring(slash + 1);
+			BaseWindowControl owner = slash < 0 ? window : WindowMgr.GetWindowControl(path.Substring(0, slash));
+			if (owner != null)
+			{
+				Control(owner, name).ChangeEnabled(enable);
+				owner.SaveConfig();
+				return;
+			}
+			Hashtable controls = ((Hashtable)Reg.GetSection("OBJECTS")[path.Substring(0, slash)])["Controls"] as Hashtable;
+			Hashtable config = (Hashtable)controls[name];
+			config["Enabled"] = config["Interactive"] = enable;
+			Plr.SaveObjects();
 		}
 
 		/// <summary>

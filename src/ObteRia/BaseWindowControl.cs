@@ -338,19 +338,31 @@ namespace ObteRia
 		void EnableInterface(object paramHash)
 		{
 			BaseMasterInterfaceControl control = ControlFrom(paramHash);
-			if (control != null) control.ChangeEnabled(true, true);
+			if (control != null)
+			{
+				control.ChangeEnabled(true, true);
+				SaveConfig();
+			}
 		}
 
 		void DisableInterface(object paramHash)
 		{
 			BaseMasterInterfaceControl control = ControlFrom(paramHash);
-			if (control != null) control.ChangeEnabled(false, false);
+			if (control != null)
+			{
+				control.ChangeEnabled(false, false);
+				SaveConfig();
+			}
 		}
 
 		void EnableInteractive(object paramHash)
 		{
 			BaseMasterInterfaceControl control = ControlFrom(paramHash);
-			if (control != null) control.ChangeInteractive(true);
+			if (control != null)
+			{
+				control.ChangeInteractive(true);
+				SaveConfig();
+			}
 		}
 	}
 }

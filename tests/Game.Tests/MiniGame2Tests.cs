@@ -351,11 +351,11 @@ public class MiniGame2Tests
 		Assert.Equal("720, 222, ", Stone(15).Substring(0, 10));
 		Assert.False(Solved("Loc_48"));
 		NoErrors("Loc_48");
-		// The skip goes on where it was left: the game solves and is left.
+		// The skip goes on where it was left: the game solves and its location is shown.
 		TestGame.Boot(keepProfiles: true, seconds: 3f);
 		TestGame.Do("click MainMenu/Play", "wait 3");
 		Assert.True(Solved("Loc_48"));
-		Assert.Equal("MainMenu", WindowMgr.GetCurrentWindowControl().iName);
+		Assert.Equal("Loc_06", WindowMgr.GetCurrentWindowControl().iName);
 		NoErrors("Loc_48");
 	}
 }

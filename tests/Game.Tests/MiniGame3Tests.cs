@@ -51,7 +51,7 @@ public class MiniGame3Tests
 
 	static int Solved(string window)
 	{
-		return TestGame.Log.Split('\n').Count(l => l.Contains("Action [Back] of [" + window + "/" + window + "]"));
+		return TestGame.Log.Split('\n').Count(l => l.Contains("Action [Show: Loc_06] of [" + window + "/" + window + "]"));
 	}
 
 	static void Clean(string window)
@@ -330,11 +330,10 @@ public class MiniGame3Tests
 		TestGame.Do("wait 1");
 		Skip(4);
 		// Only the shown game is solved at once; the hidden Loc_71 keeps the skip and plays it when
-		// it opens again (Loc_77's LocationSolved goes back to it).
-		string log = TestGame.Log;
-		int back77 = log.IndexOf("Action [Back] of [Loc_77/Loc_77]");
-		Assert.True(back77 > 0);
-		Assert.True(log.IndexOf("Action [Back] of [Loc_71/Loc_71]") > log.IndexOf("Show window [Loc_71]", back77));
+		// it opens again from the location Loc_77's LocationSolved goes to.
+		Assert.Equal(1, Solved("Loc_77"));
+		Assert.Equal(0, Solved("Loc_71"));
+		TestGame.Do("click Loc_06/Zoom_Loc_71", "wait 4");
 		Assert.Equal(1, Solved("Loc_71"));
 		Assert.True((bool)Saved("Loc_71")["solved"]);
 		Clean("Loc_71");

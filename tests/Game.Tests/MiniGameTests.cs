@@ -165,6 +165,26 @@ public class MiniGameTests
 		TestGame.Do("key F10", "wait 2.5", "click Console/Hint", "wait 6");
 		Assert.True(Solved("Loc_62"));
 		Assert.Equal("Loc_06", WindowMgr.GetCurrentWindowControl().iName);
+		// Its entry is closed for good.
+		Assert.False(ZoomEnabled("Loc_62"));
+		Restart("Loc_06");
+		Assert.False(ZoomEnabled("Loc_62"));
+		Assert.True(ZoomEnabled("Loc_65"));
+	}
+
+	static bool ZoomEnabled(string window)
+	{
+		return ((BaseMasterInterfaceControl)WindowMgr.GetWindowControl("Loc_06").GetInterfaceControl("Zoom_" + window)).interfaceEnabled;
+	}
+
+	[Fact]
+	public void AGameContinuedAndSolvedGoesToItsLocationWithTheEntryClosed()
+	{
+		Start("Loc_65");
+		Skip("Loc_65");
+		Assert.Equal("Loc_06", WindowMgr.GetCurrentWindowControl().iName);
+		Assert.False(ZoomEnabled("Loc_65"));
+		Assert.Equal(string.Join(",", Enumerable.Range(0, 25)), Ints(Saved("Loc_65")["Boxes"]));
 	}
 
 	[Fact]
@@ -191,14 +211,6 @@ public class MiniGameTests
 		Assert.True(Solved("Loc_65"));
 		NoErrors("Loc_65");
 		Assert.Equal(300f, EngineHost.FindPath("Loc_65/box/box1").transform.localPosition.x);
-	}
-
-	[Fact]
-	public void Loc65Skip()
-	{
-		Start("Loc_65");
-		Skip("Loc_65");
-		Assert.Equal(string.Join(",", Enumerable.Range(0, 25)), Ints(Saved("Loc_65")["Boxes"]));
 	}
 
 	/// <summary>Holds an inventory item on the cursor and presses a control with it.</summary>
