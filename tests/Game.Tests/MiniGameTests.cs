@@ -172,6 +172,19 @@ public class MiniGameTests
 		Assert.True(ZoomEnabled("Loc_65"));
 	}
 
+	[Fact]
+	public void TheSkullFoundInTheLocationOpensLoc16sPreGame()
+	{
+		TestGame.Continue("Loc_05");
+		TestGame.Do("click Loc_05/Skull", "wait 2", "click FoundedItems/Close", "wait 2");
+		Assert.Contains("Skull", InventoryMgr.GetObjectList());
+		TestGame.Do("click Loc_05/ToLoc06", "wait 2", "click Loc_06/Zoom_Loc_16", "wait 2", "click Loc_16/Bag", "wait 1",
+			"click Console/border_Inv/Inventory1", "wait 0.5", "click Loc_16/CheckSkull", "wait 1");
+		Assert.True(Reg.Get<bool>("PLAYER", "Loc_16_Skull"));
+		Assert.DoesNotContain("Skull", InventoryMgr.GetObjectList());
+		NoErrors("Loc_16");
+	}
+
 	static bool ZoomEnabled(string window)
 	{
 		return ((BaseMasterInterfaceControl)WindowMgr.GetWindowControl("Loc_06").GetInterfaceControl("Zoom_" + window)).interfaceEnabled;
