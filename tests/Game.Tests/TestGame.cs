@@ -50,6 +50,10 @@ public static class TestGame
 		{
 			s.Key.SetValue(null, s.Value);
 		}
+		if (Folder != null && Directory.Exists(Folder))
+		{
+			Directory.Delete(Folder, true);
+		}
 		string tmp = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
 		Folder = Path.Combine(tmp, "game");
 		Copy(Path.Combine(Root(), "game"), Folder);
