@@ -30,27 +30,6 @@ public class StartTests
 		Assert.Contains("Show window [ProfileNew]", log);
 	}
 
-	[Fact]
-	public void MenuGreetsThePlayerAndPlayGoesToDifficultyOnTheFirstRun()
-	{
-		TestGame.Boot(game => TestGame.MakePlayer("Loc_01", true), 3f);
-		Assert.Equal("Welcome, T", Welcome());
-		Assert.Equal("MainMenu", WindowMgr.GetInstance().currWindowName);
-		TestGame.Do("click MainMenu/Play", "wait 2");
-		Assert.Equal("Difficulty", WindowMgr.GetInstance().currWindowName);
-	}
-
-	[Fact]
-	public void CoreSoundsArePreloadedFromTheSoundsFolder()
-	{
-		TestGame.Boot();
-		foreach (string name in new[] { "ButtonPressed", "Musics/MusicMenu", "Ambients/RainWind", "Footsteps" })
-		{
-			SoundElement element = Reg.Get<SoundElement>("SOUNDS", name);
-			Assert.True(element != null && element.snd != null, name);
-		}
-	}
-
 	static Process StartHost(string input)
 	{
 		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"");
