@@ -19,8 +19,10 @@ namespace ObteRia
 	/// DoMouseExit, DoMouseDown, DoMouseUp, DoMouseDrag and DoKeyboardInput on this GameObject; they
 	/// reach the virtual hooks, whose default runs the config action of the same name without "Do".
 	/// On a control with the config key Accept, a press while the cursor holds an inventory object is a
-	/// Star press when Accept lists that object (the object is used up and becomes the work object),
-	/// else a Wrong press. Other controls take such a press as a plain one.
+	/// Star press when Accept lists that object (the object is used up and is the work object while the
+	/// press's actions run; then the window's config is saved with what the use changed), else a Wrong
+	/// press.
+	/// Other controls take such a press as a plain one.
 	/// </summary>
 	public class BaseMasterInterfaceControl : BaseInterfaceControl
 	{
@@ -190,7 +192,7 @@ namespace ObteRia
 		}
 
 		/// <summary>
-		/// The inventory object last used on this control (Star press); empty when none.
+		/// The inventory object used on this control while its Star press's actions run; empty otherwise.
 		/// </summary>
 		public string GetWorkObject()
 		{
@@ -210,6 +212,8 @@ namespace ObteRia
 				Msg.Call("FarClickPlainDisable");
 				BaseWindowControl.CallToWindow(iName, "Console", "DrawInventory", null);
 				DoMouseDownStar();
+				_workObject = string.Empty;
+				SaveConfig();
 			}
 			else if (_press == 2)
 			{

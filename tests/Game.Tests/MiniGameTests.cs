@@ -182,6 +182,11 @@ public class MiniGameTests
 			"click Console/border_Inv/Inventory1", "wait 0.5", "click Loc_16/CheckSkull", "wait 1");
 		Assert.True(Reg.Get<bool>("PLAYER", "Loc_16_Skull"));
 		Assert.DoesNotContain("Skull", InventoryMgr.GetObjectList());
+		// A sticker afterwards shows a sticker and does not place the skull again.
+		Use("Stickers", "Loc_16/CheckStickers");
+		Assert.Single(TestGame.Log.Split('\n'), l => l.StartsWith("Action [Player: Loc_16_Skull, true]"));
+		TestGame.Do("click Loc_16/Close", "wait 2");
+		Assert.Equal("Loc_06", WindowMgr.GetCurrentWindowControl().iName);
 		NoErrors("Loc_16");
 	}
 
@@ -252,6 +257,9 @@ public class MiniGameTests
 		Assert.Equal(-1, (int)Saved("Loc_25")["LastCard"]);
 		Use("MagicBox1", "Loc_25/CheckCards");
 		Assert.True(Reg.Get<bool>("PLAYER", "Loc_25_MagicBox1"));
+		// The card the box showed is saved with the use: it is there after a restart.
+		Restart("Loc_25");
+		Assert.True(((BaseMasterInterfaceControl)WindowMgr.GetCurrentWindowControl().GetInterfaceControl("Card4")).interfaceEnabled);
 		Use("MagicBox2", "Loc_25/CheckCards");
 		Assert.True(((BaseMasterInterfaceControl)WindowMgr.GetCurrentWindowControl().GetInterfaceControl("Card6")).interfaceInteractive);
 		TestGame.Do("click Loc_25/cards/_x0034_", "wait 0.5");
