@@ -17,10 +17,6 @@ public class ConsoleTests
 	static void Start()
 	{
 		TestGame.Continue(HO);
-		if (Current != HO)
-		{
-			TestGame.Do("click MainMenu/Play", "wait 2");
-		}
 		Assert.Equal(HO, Current);
 		_from = TestGame.Log.Length;
 	}

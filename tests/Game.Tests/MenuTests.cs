@@ -23,19 +23,12 @@ public class MenuTests
 	// A saved player "T" whose last window is the one given (FirstRun over), Play pressed in the menu.
 	static void Continue(string window, int finish = 0)
 	{
-		TestGame.Boot(game =>
+		TestGame.Continue(window, game =>
 		{
-			string players = Path.Combine(TestGame.Profiles, "Players");
-			string plists = Path.Combine(game, "Load", "Plists");
-			Directory.CreateDirectory(Path.Combine(players, "1"));
-			File.WriteAllText(Path.Combine(players, "_1_0054.xml"), File.ReadAllText(Path.Combine(plists, "Player.xml"))
-				.Replace("<key>FirstRun</key><true/>", "<key>FirstRun</key><false/>")
-				.Replace("<string>Loc_01</string>", "<string>" + window + "</string>")
+			string player = Path.Combine(TestGame.Profiles, "Players", "_1_0054.xml");
+			File.WriteAllText(player, File.ReadAllText(player)
 				.Replace("<key>Finish</key><integer>0</integer>", "<key>Finish</key><integer>" + finish + "</integer>"));
-			File.Copy(Path.Combine(plists, "Shared.xml"), Path.Combine(players, "1", "Shared.xml"));
-			File.Copy(Path.Combine(plists, "Objects.xml"), Path.Combine(players, "1", "Objects.xml"));
-		}, 3f);
-		TestGame.Do("click MainMenu/Play", "wait 2");
+		});
 	}
 
 	static GameObject Find(string path)

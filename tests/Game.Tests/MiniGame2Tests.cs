@@ -15,19 +15,10 @@ public class MiniGame2Tests
 		return Reg.Get<bool>("PLAYER", window + "_Solved");
 	}
 
-	// Continues a saved game in the window; Play is pressed again if the menu was not ready for the first press.
+	// Continues a saved game in the window.
 	static void Start(string window, System.Action<string> prepare = null)
 	{
 		TestGame.Continue(window, prepare);
-		Play(window);
-	}
-
-	static void Play(string window)
-	{
-		if (WindowMgr.GetCurrentWindowControl() == null || WindowMgr.GetCurrentWindowControl().iName != window)
-		{
-			TestGame.Do("wait 1", "click MainMenu/Play", "wait 2");
-		}
 		Assert.Equal(window, WindowMgr.GetCurrentWindowControl().iName);
 	}
 
@@ -35,9 +26,8 @@ public class MiniGame2Tests
 	static void Resume(string window)
 	{
 		NoErrors(window);
-		TestGame.Boot(keepProfiles: true);
-		TestGame.Do("click MainMenu/Play", "wait 2");
-		Play(window);
+		TestGame.Resume();
+		Assert.Equal(window, WindowMgr.GetCurrentWindowControl().iName);
 	}
 
 	static void Drag(string path, float x, float y, float toX, float toY)
@@ -65,7 +55,7 @@ public class MiniGame2Tests
 				{
 					block += lines[++i];
 				}
-				Assert.False((block.Contains(window) || block.Contains(cls)) && !block.StartsWith("Error: No SoundElement"), block);
+				Assert.False(block.Contains(window) || block.Contains(cls), block);
 			}
 		}
 	}
@@ -352,8 +342,8 @@ public class MiniGame2Tests
 		Assert.False(Solved("Loc_48"));
 		NoErrors("Loc_48");
 		// The skip goes on where it was left: the game solves and its location is shown.
-		TestGame.Boot(keepProfiles: true, seconds: 3f);
-		TestGame.Do("click MainMenu/Play", "wait 3");
+		TestGame.Resume();
+		TestGame.Do("wait 1");
 		Assert.True(Solved("Loc_48"));
 		Assert.Equal("Loc_06", WindowMgr.GetCurrentWindowControl().iName);
 		NoErrors("Loc_48");

@@ -21,18 +21,15 @@ public class MiniGame3Tests
 		return WindowMgr.GetWindowControl(name);
 	}
 
-	/// <summary>Continues a saved game in the window (Play pressed again once the menu is surely up).</summary>
 	static void Start(string window)
 	{
 		TestGame.Continue(window);
-		TestGame.Do("click MainMenu/Play", "wait 2");
 	}
 
 	/// <summary>Leaves the game and continues it: the window is made anew from the saved profile.</summary>
 	static void Reenter()
 	{
-		TestGame.Boot(seconds: 2, keepProfiles: true);
-		TestGame.Do("click MainMenu/Play", "wait 2");
+		TestGame.Resume();
 	}
 
 	static void Press(string window, params string[] controls)

@@ -24,28 +24,15 @@ public class MiniGameTests
 		return string.Join(",", ((IEnumerable)list).Cast<object>());
 	}
 
-	/// <summary>Continues a saved game in the window; the menu's Play, else the window shown by name.</summary>
 	static void Start(string window)
 	{
 		TestGame.Continue(window);
-		Enter(window);
-	}
-
-	static void Enter(string window)
-	{
-		if (WindowMgr.GetCurrentWindowControl() == null || WindowMgr.GetCurrentWindowControl().iName != window)
-		{
-			WindowMgr.GetInstance().Show(window);
-			TestGame.Do("wait 2");
-		}
 	}
 
 	/// <summary>Starts the game again with the profile saved so far and continues it.</summary>
 	static void Restart(string window)
 	{
-		TestGame.Boot(keepProfiles: true);
-		TestGame.Do("click MainMenu/Play", "wait 2");
-		Enter(window);
+		TestGame.Resume();
 	}
 
 	static void Clean(string window)

@@ -42,7 +42,7 @@ public class ScreenTests
 	static void NoErrors()
 	{
 		// The menu's music verbs come with another part of the game.
-		Assert.DoesNotContain(TestGame.Log.Substring(_mark).Split('\n'), l => l.Contains("Error:") && !l.Contains("Unknown action verb [Music") && !l.Contains("Unknown action verb [Ambient"));
+		Assert.DoesNotContain(TestGame.Log.Substring(_mark).Split('\n'), l => l.Contains("Error:"));
 	}
 
 	/// <summary>A saved player "T" whose last window is the one given, past the main menu.</summary>

@@ -92,6 +92,13 @@ public static class TestGame
 		Do("click MainMenu/Play", "wait 2");
 	}
 
+	/// <summary>Starts again with the profiles saved so far and presses Play in the main menu.</summary>
+	public static void Resume()
+	{
+		Boot(seconds: 3f, keepProfiles: true);
+		Do("click MainMenu/Play", "wait 2");
+	}
+
 	/// <summary>Writes the profile of an active player "T" (for use in Boot's prepare).</summary>
 	public static void MakePlayer(string lastWindow, bool firstRun, string profiles = null)
 	{
