@@ -199,8 +199,7 @@ namespace ObteRia
 				owner.SaveConfig();
 				return;
 			}
-			Hashtable controls = ((Hashtable)Reg.GetSection("OBJECTS")[path.Substring(0, slash)])["Controls"] as Hashtable;
-			Hashtable config = (Hashtable)controls[name];
+			Hashtable config = (Hashtable)((Hashtable)WindowMgr.Config(path.Substring(0, slash))["Controls"])[name];
 			config["Enabled"] = config["Interactive"] = enable;
 			Plr.SaveObjects();
 		}

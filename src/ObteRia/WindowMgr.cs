@@ -341,7 +341,7 @@ public class WindowMgr : MonoBehaviour
 	/// <summary>
 	/// Reg OBJECTS [name], made empty when missing.
 	/// </summary>
-	static Hashtable Config(string name)
+	internal static Hashtable Config(string name)
 	{
 		Hashtable objects = Reg.GetSection("OBJECTS");
 		if (objects == null)
