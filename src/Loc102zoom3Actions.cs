@@ -306,11 +306,13 @@ public class Loc102zoom3Actions : MonoBehaviour
 
     void QuickSolve()
     {
-        _doAnimate = true;
-        SaveToConfig();
-        // The animation runs only when this window is the current one. Otherwise the saved flag
-        // starts it in SetFromConfig.
+        // Only the current window is skipped. The saved flag starts the animation again in
+        // SetFromConfig if the window is left before it ends.
         if (gameObject == WindowMgr.GetCurrentWindowControl().gameObject)
+        {
+            _doAnimate = true;
+            SaveToConfig();
             StartCoroutine(SetInPlaces());
+        }
     }
 }

@@ -839,12 +839,12 @@ public class Loc71Actions : MonoBehaviour
     /// </summary>
     void QuickSolve()
     {
-        _doAnimate = true;
-        SaveToConfig();
-        // QuickSolve is broadcast to every listener, so only the current window rearranges its
-        // pieces and starts FinalMove. Every listener still sets _doAnimate.
+        // QuickSolve is broadcast to every listener, so only the current window saves _doAnimate,
+        // rearranges its pieces and starts FinalMove.
         if (gameObject == WindowMgr.GetCurrentWindowControl().gameObject)
         {
+            _doAnimate = true;
+            SaveToConfig();
             // обнулить логику игры
             _squareLogic = new int[_squareLogicEmpty.Length][];
             for (int r = 0; r < _squareLogicEmpty.Length; r++)

@@ -288,14 +288,14 @@ public class Loc77Actions : MonoBehaviour {
 	}
 	
 	private void QuickSolve () {
-		// DoAnimate is saved before anything else. If this window is not current, SetFromConfig
-		// runs SetInPlaces when the window opens.
-		_doAnimate = true;
-		SaveToConfig ();
+		// Only the current window is skipped. DoAnimate is saved first: if the window is left
+		// before the move ends, SetFromConfig runs SetInPlaces when it opens again.
 		// даем сигнал, что очередное окно обработано данным превращением
 		// будем обрабатывать во время отркрытия
 		
 		if (this.gameObject == WindowMgr.GetCurrentWindowControl().gameObject) {
+			_doAnimate = true;
+			SaveToConfig ();
 			StartCoroutine("SetInPlaces");
 		}
 		

@@ -320,19 +320,21 @@ public class MiniGame3Tests
 	}
 
 	[Fact]
-	public void SkipElsewhereLeavesLoc71ToResumeOnOpen()
+	public void SkipElsewhereLeavesTheOtherGamesUnsolved()
 	{
 		Start("Loc_71");
-		WindowMgr.GetInstance().Show("Loc_77");
-		TestGame.Do("wait 1");
-		Skip(4);
-		// Only the shown game is solved at once; the hidden Loc_71 keeps the skip and plays it when
-		// it opens again from the location Loc_77's LocationSolved goes to.
-		Assert.Equal(1, Solved("Loc_77"));
-		Assert.Equal(0, Solved("Loc_71"));
+		Piece(0, 3);
+		TestGame.Do("click Loc_71/Close", "wait 2", "click Loc_06/Zoom_Loc_77", "wait 2", "click Loc_77/Close", "wait 2",
+			"click Loc_06/Zoom_Loc_102_zoom3", "wait 2", "click Loc_102_zoom3/Close", "wait 2", "click Loc_06/Zoom_Loc_86", "wait 2");
+		Skip(3);
+		Assert.Equal(1, Solved("Loc_86"));
+		foreach (string game in new[] { "Loc_71", "Loc_77", "Loc_102_zoom3" })
+		{
+			Assert.True(Saved(game) == null || !(bool)Saved(game)["DoAnimate"], game);
+		}
 		TestGame.Do("click Loc_06/Zoom_Loc_71", "wait 4");
-		Assert.Equal(1, Solved("Loc_71"));
-		Assert.True((bool)Saved("Loc_71")["solved"]);
+		Assert.Equal(0, Solved("Loc_71"));
+		Assert.False((bool)Saved("Loc_71")["solved"]);
 		Clean("Loc_71");
 	}
 }
