@@ -79,7 +79,6 @@ namespace ObteRia
 						break;
 					case "Interactive":
 						Control(window, a0).ChangeInteractive(a1 == "true");
-						window.SaveConfig();
 						break;
 					case "Action":
 						window.CallAction(a0);
@@ -196,7 +195,6 @@ namespace ObteRia
 			if (owner != null)
 			{
 				Control(owner, name).ChangeEnabled(enable);
-				owner.SaveConfig();
 				return;
 			}
 			Hashtable config = (Hashtable)((Hashtable)WindowMgr.Config(path.Substring(0, slash))["Controls"])[name];

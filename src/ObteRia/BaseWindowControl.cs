@@ -341,7 +341,6 @@ namespace ObteRia
 			if (control != null)
 			{
 				control.ChangeEnabled(true, true);
-				SaveConfig();
 			}
 		}
 
@@ -351,7 +350,6 @@ namespace ObteRia
 			if (control != null)
 			{
 				control.ChangeEnabled(false, false);
-				SaveConfig();
 			}
 		}
 
@@ -361,7 +359,6 @@ namespace ObteRia
 			if (control != null)
 			{
 				control.ChangeInteractive(true);
-				SaveConfig();
 			}
 		}
 	}

@@ -108,7 +108,7 @@ namespace ObteRia
 
 		/// <summary>
 		/// Shows or hides the control and sets whether it takes input. freeze applies at once
-		/// without a fade; savePrevActive writes the state to the config (kept by SaveConfig);
+		/// without a fade; savePrevActive writes the state to the config and saves the window's;
 		/// changeColor greys a shown control that takes no input.
 		/// </summary>
 		public void ChangeEnabled(bool isEnable, bool? isInteractive = null, bool freeze = false, bool savePrevActive = true, bool changeColor = true)
@@ -121,6 +121,7 @@ namespace ObteRia
 			{
 				iConfig["Enabled"] = isEnable;
 				iConfig["Interactive"] = interactive;
+				SaveConfig();
 			}
 			ChangeEnabledStateGO(gameObject, isEnable, freeze ? 0f : fadeTime);
 			if (recolor && renderer != null && renderer.sharedMaterial != null)

@@ -70,7 +70,8 @@ public class MiniGame3Tests
 		Assert.Equal(new[] { 5, 2 }, Ints(Saved("Loc_102_zoom3")["places"]));
 
 		Reenter();
-		Assert.False(((BaseMasterInterfaceControl)Window("Loc_102_zoom3").GetInterfaceControl("Stone5Control")).interfaceEnabled);
+		// The last stone pressed stays down too.
+		Assert.False(((BaseMasterInterfaceControl)Window("Loc_102_zoom3").GetInterfaceControl("Stone2Control")).interfaceEnabled);
 		Press("Loc_102_zoom3", "Stone4Control", "Stone1Control", "Stone3Control");
 		TestGame.Do("wait 1");
 		Assert.True((bool)Saved("Loc_102_zoom3")["solved"]);
