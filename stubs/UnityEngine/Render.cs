@@ -25,14 +25,15 @@ namespace UnityEngine
 
 		public bool enabled { get; set; } = true;
 
-		// Reading material makes this renderer its own copy of the shared one, once.
+		// Reading material makes this renderer its own copy of the shared one, once; a renderer
+		// always has one, so without a material it gets a blank one of its own.
 		public Material material
 		{
 			get
 			{
-				if (_material != null && !ReferenceEquals(_material.owner, this))
+				if (_material == null || !ReferenceEquals(_material.owner, this))
 				{
-					_material = new Material(_material);
+					_material = _material == null ? new Material() : new Material(_material);
 					_material.owner = this;
 				}
 				return _material;

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.IO;
 using System.Linq;
 using ObteRia;
 using UnityEngine;
@@ -238,12 +239,16 @@ public class MiniGameTests
 	[Fact]
 	public void Loc25MagicBoxesStartTheGameAndCardsSwap()
 	{
-		Start("Loc_25");
+		TestGame.Continue("Loc_25", game => File.WriteAllText(Path.Combine(TestGame.Profiles, "Players", "1", "Shared.xml"),
+			"<plist version=\"1.0\"><dict><key>Inventory</key><dict><key>Objects</key><array><string>Skull</string>"
+			+ "<string>MagicBox1</string><string>MagicBox2</string></array></dict></dict></plist>"));
 		Clean("Loc_25");
 		TestGame.Do("click Loc_25/cards/_x0031_", "wait 0.5");
 		Assert.Equal(-1, (int)Saved("Loc_25")["LastCard"]);
-		Use("MagicBox1", "Loc_25/CheckCards");
+		// Used while the strip still fades in: the emptied third slot is redrawn without an error.
+		TestGame.Do("click Loc_25/Bag", "wait 1", "click Console/border_Inv/Inventory2", "click Loc_25/CheckCards", "wait 0.5");
 		Assert.True(Reg.Get<bool>("PLAYER", "Loc_25_MagicBox1"));
+		Assert.DoesNotContain("Error:", TestGame.Log);
 		// The card the box showed is saved with the use: it is there after a restart.
 		Restart("Loc_25");
 		Assert.True(((BaseMasterInterfaceControl)WindowMgr.GetCurrentWindowControl().GetInterfaceControl("Card4")).interfaceEnabled);
