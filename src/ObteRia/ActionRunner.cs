@@ -29,6 +29,7 @@ namespace ObteRia
 	///   Quit                           Main (Reg COMMON "Main") runs its DoQuit
 	///   Volume: SndEffect|SndMusic     the sender slider's value as that CONFIG volume: playing sounds
 	///                                  (or music) follow it, the config is saved
+	///   Slider: Control, SndEffect|SndMusic   the slider shows that CONFIG volume
 	///   Music: Name / Ambient: Name    plays on the music / ambient channel; without a name stops it
 	/// </summary>
 	public static class ActionRunner
@@ -154,6 +155,9 @@ namespace ObteRia
 							SoundMgr.SoundVolume(volume);
 						}
 						Plr.SaveConfig();
+						break;
+					case "Slider":
+						((SliderInterfaceControl)window.GetInterfaceControl(a0)).Set(Reg.Get<float>("CONFIG", a1));
 						break;
 					case "Music":
 						if (a0 == null) SoundMgr.StopMusic(); else SoundMgr.PlayMusic(a0);

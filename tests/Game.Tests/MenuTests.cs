@@ -170,6 +170,12 @@ public class MenuTests
 		TestGame.Do("click Options/Back", "wait 1");
 		Assert.Equal("MainMenu", WindowMgr.GetInstance().currWindowName);
 		NoErrors();
+		// After a restart the sliders show the saved volumes.
+		TestGame.Boot(seconds: 3f, keepProfiles: true);
+		TestGame.Do("click MainMenu/Options", "wait 1");
+		Assert.Equal(0.252f, ((SliderInterfaceControl)WindowMgr.GetWindowControl("Options").GetInterfaceControl("Sound")).Get(), 3);
+		Assert.Equal(450f, Find("Options/Sound/Marker").transform.position.x, 3);
+		Assert.Equal(387f, Find("Options/Music/Marker").transform.position.x, 3);
 	}
 
 	[Fact]
