@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using StbImageSharp;
 
 namespace UnityEngine
 {
@@ -230,20 +231,23 @@ namespace UnityEngine
 				for (int s = Math.Max(width, height); s > 1; s >>= 1) mipmapCount++;
 		}
 
-		// Size from the PNG header (8x8 for other data), blank pixels; null if there is no file.
+		// A PNG or JPG file decoded by StbImageSharp; null if there is no file.
 		internal static Texture2D LoadFromFile(string path)
 		{
 			if (!File.Exists(path)) return null;
-			byte[] h = new byte[24];
-			int n;
-			using (FileStream fs = File.OpenRead(path)) n = fs.Read(h, 0, 24);
-			bool png = n == 24 && h[0] == 0x89 && h[1] == 'P' && h[2] == 'N' && h[3] == 'G';
-			Texture2D t = new Texture2D(png ? BigEndian(h, 16) : 8, png ? BigEndian(h, 20) : 8, TextureFormat.ARGB32, false);
+			ImageResult image = ImageResult.FromMemory(File.ReadAllBytes(path), ColorComponents.RedGreenBlueAlpha);
+			Texture2D t = new Texture2D(image.Width, image.Height, TextureFormat.ARGB32, false);
 			t.name = Path.GetFileNameWithoutExtension(path);
+			Color[] p = t.Pixels;
+			// The file's rows run from the top, the texture's from the bottom.
+			for (int y = 0; y < t.height; y++)
+				for (int x = 0; x < t.width; x++)
+				{
+					int i = ((t.height - 1 - y) * t.width + x) * 4;
+					p[y * t.width + x] = new Color(image.Data[i] / 255f, image.Data[i + 1] / 255f, image.Data[i + 2] / 255f, image.Data[i + 3] / 255f);
+				}
 			return t;
 		}
-
-		static int BigEndian(byte[] b, int i) { return b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3]; }
 
 		// The pixel array (rows from the bottom), made on first use at the current size.
 		Color[] Pixels

@@ -243,6 +243,7 @@ namespace UnityEngine
 			{
 				tex.width = t.width;
 				tex.height = t.height;
+				tex.SetPixels(t.GetPixels(0, 0, t.width, t.height));
 			}
 		}
 

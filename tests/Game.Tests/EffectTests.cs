@@ -387,7 +387,8 @@ public class EffectTests
 		go.AddComponent<DisperseCursHard>();
 		Wait(0.5f);
 		Assert.False(Screen.showCursor);
-		Assert.NotNull(Find("DisperseCursor(Clone)"));
+		// One particle a pixel of the 32x32 cursor.
+		Assert.Equal(1024, Find("DisperseCursor(Clone)").GetComponent<ParticleEmitter>().particles.Length);
 		Wait(2.6f);
 		Assert.True(Screen.showCursor);
 		Assert.Null(Find("DisperseCursor(Clone)"));
@@ -403,6 +404,7 @@ public class EffectTests
 		go.AddComponent<DisperseCursor>();
 		Wait(0.5f);
 		Assert.False(go.renderer.enabled);
+		Assert.Equal(1024, Find("DisperseCursor(Clone)").GetComponent<ParticleEmitter>().particles.Length);
 		Wait(2.6f);
 		Assert.True(go.renderer.enabled);
 		Assert.Null(Find("DisperseCursor(Clone)"));

@@ -120,7 +120,9 @@ public class MiniGame2Tests
 		Assert.Equal(2, Digit(3));
 		Assert.Equal(0, Digit(0));
 		Assert.InRange(GameObject.Find("Loc_02_zoom3/collider_1").GetComponent<MeshFilter>().mesh.uv[0].y, 0.875f, 0.88f);
-		Assert.Equal(64, ((Texture2D)GameObject.Find("Loc_02_zoom3/collider_1").renderer.sharedMaterial.mainTexture).width);
+		Texture2D strip = (Texture2D)GameObject.Find("Loc_02_zoom3/collider_1").renderer.sharedMaterial.mainTexture;
+		Assert.Equal(64, strip.width);
+		Assert.All(strip.GetPixels(0, 0, 64, strip.height), c => Assert.Equal(1f, c.a));
 
 		Resume("Loc_02_zoom3");
 		Assert.Equal(2, Digit(3));

@@ -104,6 +104,10 @@ public class MiniGameTests
 	{
 		Start("Loc_35_zoom2");
 		Clean("Loc_35_zoom2");
+		// The dials' strip is cut from the bar's picture, its pixels with it.
+		Texture2D strip = (Texture2D)WindowMgr.GetCurrentWindowControl().GetComponent<Loc35zoom2Actions>().shkalaTexture;
+		Assert.Equal(700, strip.height);
+		Assert.All(strip.GetPixels(0, 0, 60, 700), c => Assert.Equal(1f, c.a));
 		for (int i = 0; i < 12; i++)
 		{
 			TestGame.Do("click Loc_35_zoom2/Roll1", "wait 0.5");
