@@ -14,11 +14,11 @@ public static class WinAPI
 	public static string wallpaper;
 	public static Style wallpaperStyle;
 
-	// Every process has the same fixed window.
+	// A process's window handle is its process id.
 	public static IntPtr GetWindowByProcessID(int processId)
 	{
 		Debug.Log("WinAPI: window of process " + processId);
-		return new IntPtr(1);
+		return new IntPtr(processId);
 	}
 
 	public static void SetForeground(IntPtr hWnd)

@@ -55,8 +55,7 @@ public class StartTests
 			{
 				string output = second.StandardOutput.ReadToEnd();
 				Assert.True(second.WaitForExit(60000));
-				Assert.Contains("WinAPI: window of process " + first.Id, output);
-				Assert.Contains("WinAPI: foreground window", output);
+				Assert.Contains("WinAPI: foreground window " + first.Id + "\n", output);
 			}
 			Assert.False(first.HasExited);
 			first.StandardInput.Close();
