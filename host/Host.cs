@@ -38,9 +38,11 @@ public static class Host
 		return "game";
 	}
 
-	/// <summary>What the first scene holds: the main camera with its back camera, and Main.</summary>
+	/// <summary>What the first scene holds: the main camera with its back camera, Main and Pause.</summary>
 	public static void Start(string gameFolder)
 	{
+		// On the game's own platform the user's application-data folder always exists.
+		Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify));
 		EngineHost.SetDataPath(Path.Combine(Path.GetFullPath(gameFolder), "Game_Data"));
 		GameObject cam = new GameObject("Main Camera");
 		cam.AddComponent<Camera>();
@@ -50,6 +52,8 @@ public static class Host
 		back.AddComponent<Camera>();
 		back.transform.parent = cam.transform;
 		new GameObject("Main").AddComponent<global::Main>();
+		// The game's cursor is custom.
+		new GameObject("Pause").AddComponent<Pause>().customCursor = true;
 	}
 
 	/// <summary>Runs one input command; false when the run should end.</summary>
@@ -98,6 +102,10 @@ public static class Host
 					EngineHost.KeyHold(KeyByName(keys[i]), false);
 				}
 				EngineHost.Step();
+				break;
+			case "pause":
+				// The player's window loses ("on") or regains ("off") the focus.
+				EngineHost.SetPause(arg == "on");
 				break;
 			case "type":
 				EngineHost.Type(arg);

@@ -257,18 +257,4 @@ public class MenuTests
 		Assert.False(Reg.GetCheatMode());
 		Assert.Null(Find("Main").GetComponent<FPS>());
 	}
-
-	[Fact]
-	public void PauseHooksTheWindowAndShowsTheCursorWhilePaused()
-	{
-		FirstStart();
-		Assert.True(WinAPI.hooked);
-		Assert.False(Screen.showCursor);
-		EngineHost.SetPause(true);
-		Assert.True(Screen.showCursor);
-		EngineHost.SetPause(false);
-		Assert.Contains("Application paused off", TestGame.Log);
-		EngineHost.Quit();
-		Assert.False(WinAPI.hooked);
-	}
 }

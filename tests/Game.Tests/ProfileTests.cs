@@ -32,7 +32,8 @@ public class ProfileTests
 	[Fact]
 	public void CreatedPlayerBecomesActiveAndKeepsItsValues()
 	{
-		TestGame.Boot();
+		// A new user: the application-data folder is not there yet.
+		TestGame.Boot(game => Directory.Delete(TestGame.AppData));
 		string players = Path.Combine(TestGame.Profiles, "Players");
 		Assert.True(Plr.Create("Ann", 0));
 		Assert.True(File.Exists(Path.Combine(players, "1_0041006E006E.xml")));

@@ -64,17 +64,33 @@ public class StartTests
 	}
 
 	[Fact]
-	public void PauseAndResumeAreBroadcast()
+	public void ThePauseFromTheHostReachesMainAndPause()
 	{
-		TestGame.Boot();
+		TestGame.Boot(seconds: 3f);
 		List<string> heard = new List<string>();
 		Msg.AddListener("PauseEnable", () => heard.Add("on"));
 		Msg.AddListener("PauseDisable", () => heard.Add("off"));
-		EngineHost.SetPause(true);
+		Assert.True(WinAPI.hooked);
+		Assert.False(Screen.showCursor);
+		TestGame.Do("pause on");
 		Assert.True(AudioListener.pause);
-		EngineHost.SetPause(false);
+		Assert.True(Screen.showCursor);
+		TestGame.Do("pause off");
 		Assert.False(AudioListener.pause);
+		// The custom cursor is back.
+		Assert.False(Screen.showCursor);
 		Assert.Equal(new[] { "on", "off" }, heard);
+	}
+
+	[Fact]
+	public void PauseOutlivesTheExtrasSwitchAndUnhooksAtQuit()
+	{
+		TestGame.Boot(seconds: 3f);
+		TestGame.Do("type Ann", "key Return", "wait 2", "click MainMenu/Extras", "wait 2");
+		Assert.Null(EngineHost.FindPath("Splash"));
+		Assert.NotNull(EngineHost.FindPath("Pause").GetComponent<Pause>());
+		EngineHost.Quit();
+		Assert.False(WinAPI.hooked);
 	}
 
 	[Fact]
