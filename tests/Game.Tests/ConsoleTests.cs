@@ -329,4 +329,54 @@ public class ConsoleTests
 		Assert.NotEqual("HOMarked", cup.renderer.sharedMaterial.name);
 		Assert.Equal(Vector3.one, cup.transform.localScale);
 	}
+
+	// ---- the Console's parts that a location of the world starts
+
+	[Fact]
+	public void NoteFliesIntoTheDiaryAndLeavesItsMessage()
+	{
+		TestGame.Continue("Loc_05");
+		TestGame.Do("click Loc_05/Note", "wait 0.5");
+		Assert.False(InputMgr.IsAllowed("Portrait"));
+		TestGame.Do("wait 2");
+		Assert.True(InputMgr.IsAllowed("Portrait"));
+		Assert.True(Reg.GetShared<bool>("2", "Left"));
+		Assert.Contains("DiaryMessage (2, Left) from ctrl [Note] in window [Loc_05] with NO flashing", TestGame.Log);
+		Assert.False(((BaseMasterInterfaceControl)Window("Loc_05").GetInterfaceControl("Note")).interfaceEnabled);
+		Assert.True(GameObject.Find("Console/border_Left/DiaryAnim/DiaryAnchor/Diary_Glow").renderer.enabled);
+	}
+
+	[Fact]
+	public void PortraitThoughtsChangeAtEveryLook()
+	{
+		TestGame.Continue("Loc_05");
+		string shown = null;
+		for (int i = 0; i < 4; i++)
+		{
+			TestGame.Do("click Loc_05/Portrait", "wait 0.5");
+			string text = Text("Console/PlaneFieldUp/TextFieldUp");
+			Assert.NotEqual(shown, text);
+			Assert.NotEqual("", text);
+			shown = text;
+		}
+	}
+
+	[Fact]
+	public void AnEighthItemMakesTheStripScroll()
+	{
+		TestGame.Continue("Loc_05", game => System.IO.File.WriteAllText(System.IO.Path.Combine(TestGame.Profiles, "Players", "1", "Shared.xml"),
+			"<plist version=\"1.0\"><dict><key>Inventory</key><dict><key>Objects</key><array><string>Skull</string><string>MagicBox1</string>"
+			+ "<string>MagicBox2</string><string>Stickers</string><string>Key</string><string>Candle</string><string>Rope</string></array></dict></dict></plist>"));
+		BaseMasterInterfaceControl right = (BaseMasterInterfaceControl)Window("Console").GetInterfaceControl("InventoryRight");
+		Assert.False(right.interfaceEnabled);
+		TestGame.Do("click Loc_05/Matches", "wait 2", "click FoundedItems/Close", "wait 2");
+		// The strip moves on to show the new item in the last slot.
+		Assert.Equal("Matches", GameObject.Find("Console/border_Inv/Inventory7").renderer.material.mainTexture.name);
+		Assert.False(right.interfaceEnabled);
+		TestGame.Do("click Console/border_Inv/InventoryLeft", "wait 0.5");
+		Assert.Equal("Skull", GameObject.Find("Console/border_Inv/Inventory1").renderer.material.mainTexture.name);
+		Assert.True(right.interfaceEnabled);
+		TestGame.Do("click Console/border_Inv/InventoryRight", "wait 0.5");
+		Assert.Equal("MagicBox1", GameObject.Find("Console/border_Inv/Inventory1").renderer.material.mainTexture.name);
+	}
 }

@@ -128,11 +128,14 @@ public class EffectTests
 	{
 		Open("Loc_06");
 		Do("click Loc_06/Portal", "wait 2.2");
+		// The console steps aside while the portal closes.
+		Assert.Equal(ConsoleType.None, Reg.Get<ConsoleType>("COMMON", "ConsoleType"));
 		GameObject plane = Find("blackPlane(Clone)");
 		Assert.Equal(new Vector3(512f, 384f, 0f), plane.transform.position);
 		Assert.Equal(1f, Sprt.GetAlpha(plane), 2);
 		Do("wait 2.5");
 		Assert.Equal("Loc_05", WindowMgr.GetCurrentWindowControl().iName);
+		Assert.Equal(ConsoleType.Inventory, Reg.Get<ConsoleType>("COMMON", "ConsoleType"));
 		Assert.True(plane == null);
 		NoErrors();
 	}

@@ -136,6 +136,18 @@ public class MenuTests
 	}
 
 	[Fact]
+	public void AReplayAtExpertTakesTheHintAway()
+	{
+		Continue("Loc_05", 1);
+		TestGame.Do("click ConfirmReplay/Yes", "wait 2", "click Difficulty/Next", "click Difficulty/Next", "wait 0.5");
+		BaseMasterInterfaceControl hint = (BaseMasterInterfaceControl)WindowMgr.GetWindowControl("Console").GetInterfaceControl("Hint");
+		Assert.True(hint.interfaceInteractive);
+		TestGame.Do("click Difficulty/Start", "wait 0.5");
+		Assert.Equal(2, Reg.Get<int>("PLAYER", "Difficulty"));
+		Assert.False(hint.interfaceInteractive);
+	}
+
+	[Fact]
 	public void ReplayStartsOverOrReturnsToTheMenu()
 	{
 		Continue("Options", 1);
