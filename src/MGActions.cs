@@ -150,8 +150,8 @@ public class MGActions : MonoBehaviour
     }
 
     /// <summary>
-    /// This reacts only in the window currently shown; it skips DoCheckSolve and goes straight to
-    /// the final sequence.
+    /// This reacts only in the window currently shown; it runs the game's own DoQuickSolve, then
+    /// the final sequence, without DoCheckSolve.
     /// </summary>
     protected void QuickSolve()
     {

@@ -12,7 +12,7 @@ namespace ObteRia
 	///   Call: Message, p1, p2...       message to the window's root {Sender, StringParameter1..n, Pairs}
 	///   CallTo: Window, Message, p1... the same to another window's root
 	///   Global: Message                global message
-	///   Show: Window / Back / BackTwo  WindowMgr Show / ShowPrevious / ShowPreviousTwo
+	///   Show: Window / Back            WindowMgr Show / ShowPrevious
 	///   Enable: Control / Disable: Control / Interactive: Control, true|false   (the state is saved;
 	///                                  Enable/Disable also take "Window/Control" of another window)
 	///   Action: Name                   another action list of the window
@@ -70,9 +70,6 @@ namespace ObteRia
 						break;
 					case "Back":
 						WindowMgr.GetInstance().ShowPrevious();
-						break;
-					case "BackTwo":
-						WindowMgr.GetInstance().ShowPreviousTwo();
 						break;
 					case "Enable":
 					case "Disable":

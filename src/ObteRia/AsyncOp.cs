@@ -1,4 +1,4 @@
-// Namespace for asynchronous operations. Nothing in it is used yet; Loc24Actions imports it.
+// ObteRia's namespace of asynchronous operations; Loc24Actions imports it.
 namespace ObteRia.AsyncOp
 {
 }

@@ -155,7 +155,7 @@ namespace ObteRia
 			return new List<string>(_jumps);
 		}
 
-		public void CallMessage(GameObject target, string message, Hashtable param, bool p4, bool p5)
+		public void CallMessage(GameObject target, string message, Hashtable param, bool broadcast, bool requireReceiver)
 		{
 			Msg.Call(target, message, param);
 		}

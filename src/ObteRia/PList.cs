@@ -50,7 +50,7 @@ public static class PList
 	/// Saves the table as the root dict of a plist.
 	/// </summary>
 	/// <returns>string.Empty on success, else the error text</returns>
-	public static string Save(string path, Hashtable data, bool p3)
+	public static string Save(string path, Hashtable data, bool binary)
 	{
 		try
 		{

@@ -61,7 +61,7 @@ public static class Sprt
 	/// <summary>
 	/// A plain visual copy of go (its mesh and material, no scripts or children) beside it, under the same parent.
 	/// </summary>
-	public static GameObject SafeCopy(GameObject go, bool p2)
+	public static GameObject SafeCopy(GameObject go, bool sameParent)
 	{
 		GameObject copy = new GameObject(go.name);
 		copy.AddComponent<MeshFilter>().sharedMesh = go.GetComponent<MeshFilter>().sharedMesh;
@@ -132,7 +132,7 @@ public static class Sprt
 	/// <summary>
 	/// Sets the colour (alpha included).
 	/// </summary>
-	public static void SetColor(GameObject go, Color color, bool p3 = false)
+	public static void SetColor(GameObject go, Color color, bool withChildren = false)
 	{
 		if (go == null)
 			return;
@@ -162,7 +162,7 @@ public static class Sprt
 	/// <summary>
 	/// Fades the alpha from one value to another over time seconds.
 	/// </summary>
-	public static void Alpha(GameObject go, float from, float to, float time, bool p5 = false)
+	public static void Alpha(GameObject go, float from, float to, float time, bool withChildren = false)
 	{
 		Fade(go, from, to, time);
 	}
@@ -170,7 +170,7 @@ public static class Sprt
 	/// <summary>
 	/// Fades from the current alpha to alpha over time seconds.
 	/// </summary>
-	public static void AnimateAlpha(GameObject go, float alpha, float time, bool p4, bool p5)
+	public static void AnimateAlpha(GameObject go, float alpha, float time, bool withChildren, bool force)
 	{
 		if (go != null)
 			Fade(go, GetAlpha(go), alpha, time);
@@ -179,7 +179,7 @@ public static class Sprt
 	/// <summary>
 	/// Shows (alpha 0 to alpha) or hides (alpha to 0) over time seconds; a time of 0 acts at once.
 	/// </summary>
-	public static void FadeShow(this GameObject go, bool show, float alpha, float time, bool p5 = false, bool p6 = false)
+	public static void FadeShow(this GameObject go, bool show, float alpha, float time, bool withChildren = false, bool force = false)
 	{
 		if (show)
 			Fade(go, 0f, alpha, time);

@@ -103,7 +103,7 @@ public class WindowMgr : MonoBehaviour
 	/// <summary>
 	/// Makes the window current (an overlay: shows it over the current one).
 	/// </summary>
-	public void Show(string windowName, bool p2 = false)
+	public void Show(string windowName, bool force = false)
 	{
 		ShowWindow(windowName, true);
 	}
@@ -111,7 +111,7 @@ public class WindowMgr : MonoBehaviour
 	/// <summary>
 	/// Loads the window, parked and not shown.
 	/// </summary>
-	public void Prepare(string windowName, bool p2 = false)
+	public void Prepare(string windowName, bool force = false)
 	{
 		StartCoroutine(PrepareCor(windowName));
 	}

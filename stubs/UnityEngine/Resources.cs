@@ -188,13 +188,6 @@ namespace UnityEngine
 		{
 			get { return _main; }
 		}
-
-		public void Unload(bool unloadAllLoadedObjects)
-		{
-			if (unloadAllLoadedObjects)
-				Engine.DestroyNow(_main);
-			destroyed = true;
-		}
 	}
 
 	// A file load ("file://" URL or plain path) that is done from the next frame on.

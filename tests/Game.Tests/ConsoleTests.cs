@@ -65,8 +65,7 @@ public class ConsoleTests
 
 	static void NoErrors()
 	{
-		// Only what the scene's jobs log (the start and the missing core sounds are others' part)
-		Assert.DoesNotContain("Error:", string.Join("\n", TestGame.Log.Substring(_from).Split('\n').Where(l => !l.Contains("Error loading audio"))));
+		Assert.DoesNotContain("Error:", TestGame.Log.Substring(_from));
 	}
 
 	[Fact]
@@ -290,9 +289,13 @@ public class ConsoleTests
 		TestGame.Do("key Escape", "wait 1");
 		Assert.Equal(HO, Current);
 		Assert.Equal(HO, Reg.Get<string>("PLAYER", "LastWindow"));
-		// The Console's menu button opens it too.
+		// The Console's menu button opens it too: it has no Accept, so the held item does not stop it.
+		TestGame.Do("click " + HO + "/Bag", "wait 1", "click Console/border_Inv/Inventory1", "wait 0.5");
+		Assert.Equal("Key", Cur.GetPlugObjectName());
 		TestGame.Do("click Console/border_Left/Menu", "wait 1");
 		Assert.Equal("GamePause", Current);
+		Assert.Equal("", Cur.GetPlugObjectName());
+		Assert.Equal(new List<string> { "Key" }, InventoryMgr.GetObjectList());
 		NoErrors();
 	}
 

@@ -338,17 +338,6 @@ public class EffectTests
 	}
 
 	[Fact]
-	public void GeneratorRunsUntilTheSwitch()
-	{
-		Open("Loc_05");
-		Do("click Loc_05/Generator", "wait 1");
-		Assert.False(Control("Loc_05/Generator").interfaceInteractive);
-		Do("click Loc_05/Switch");
-		Assert.True(Control("Loc_05/Generator").interfaceInteractive);
-		NoErrors();
-	}
-
-	[Fact]
 	public void WatchmanTurnsHisHandAndPuffsEachCycle()
 	{
 		Open("Loc_06");

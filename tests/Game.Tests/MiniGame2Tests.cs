@@ -25,7 +25,7 @@ public class MiniGame2Tests
 	// The session so far was clean; the game restarts with the same profile and goes on in the last window.
 	static void Resume(string window)
 	{
-		NoErrors(window);
+		NoErrors();
 		TestGame.Resume();
 		Assert.Equal(window, WindowMgr.GetCurrentWindowControl().iName);
 	}
@@ -40,24 +40,10 @@ public class MiniGame2Tests
 		return GameObject.Find(path).transform.localPosition.y;
 	}
 
-	// No error (with its stack trace) names the window or its class; other parts' data may still be missing, and a
-	// sound played as the window opens comes before its own sounds are loaded.
-	static void NoErrors(string window)
+	// The session logged no error.
+	static void NoErrors()
 	{
-		string cls = window.Replace("_", "") + "Actions";
-		string[] lines = TestGame.Log.Split('\n');
-		for (int i = 0; i < lines.Length; i++)
-		{
-			if (lines[i].StartsWith("Error:"))
-			{
-				string block = lines[i];
-				while (i + 1 < lines.Length && lines[i + 1].StartsWith(" "))
-				{
-					block += lines[++i];
-				}
-				Assert.False(block.Contains(window) || block.Contains(cls), block);
-			}
-		}
+		Assert.DoesNotContain("Error:", TestGame.Log);
 	}
 
 	[Fact]
@@ -81,7 +67,7 @@ public class MiniGame2Tests
 		Drag("Loc_67_zoom1/Plummet4Ctrl", 640, 376, 640, 400);
 		Assert.Equal(new ArrayList { 2, 1, 0, 1 }, (ArrayList)Saved("Loc_67_zoom1")["Places"]);
 		Assert.True(Solved("Loc_67_zoom1"));
-		NoErrors("Loc_67_zoom1");
+		NoErrors();
 	}
 
 	static int Digit(int dial)
@@ -98,7 +84,7 @@ public class MiniGame2Tests
 		Assert.NotEqual(6, digits["1"]);
 		Resume("Loc_02_zoom3");
 		Assert.Equal(digits, (Hashtable)Saved("Loc_02_zoom3")["Digits"]);
-		NoErrors("Loc_02_zoom3");
+		NoErrors();
 		// Another new player, other random numbers: another start.
 		Start("Loc_02_zoom3", game => Random.seed = 2);
 		Assert.NotEqual(digits, (Hashtable)Saved("Loc_02_zoom3")["Digits"]);
@@ -130,7 +116,7 @@ public class MiniGame2Tests
 		Assert.False(Solved("Loc_02_zoom3"));
 		TestGame.Do("click Loc_02_zoom3/handle4", "wait 0.5");
 		Assert.True(Solved("Loc_02_zoom3"));
-		NoErrors("Loc_02_zoom3");
+		NoErrors();
 	}
 
 	static bool Shown(string path)
@@ -182,7 +168,7 @@ public class MiniGame2Tests
 		Assert.True(Solved("Loc_36"));
 		Assert.True(Shown("Loc_36/_x0034_/v"));
 		Assert.True((bool)Saved("Loc_36")["solved"]);
-		NoErrors("Loc_36");
+		NoErrors();
 	}
 
 	// Moves figure n by d places (1 or 2, signed) from place at[n]: press, then pull the cursor into that quadrant.
@@ -224,7 +210,7 @@ public class MiniGame2Tests
 		Assert.Equal(new ArrayList { 3, 4, 5, -1, 0, 1, 2 }, (ArrayList)Saved("Loc_53")["Places"]);
 		TestGame.Do("wait 5");
 		Assert.True(Solved("Loc_53"));
-		NoErrors("Loc_53");
+		NoErrors();
 	}
 
 	[Fact]
@@ -243,7 +229,7 @@ public class MiniGame2Tests
 		Assert.Equal(15, Saved("Loc_53")["curstep"]);
 		Assert.Equal(new ArrayList { 0, 1, 2, -1, 3, 4, 5 }, (ArrayList)Saved("Loc_53")["Places"]);
 		Assert.False(Solved("Loc_53"));
-		NoErrors("Loc_53");
+		NoErrors();
 	}
 
 	[Fact]
@@ -258,7 +244,7 @@ public class MiniGame2Tests
 		TestGame.Do("wait 6");
 		Assert.True(Solved("Loc_53"));
 		Assert.True((bool)Saved("Loc_53")["solved"]);
-		NoErrors("Loc_53");
+		NoErrors();
 	}
 
 	static bool On(string control)
@@ -290,7 +276,7 @@ public class MiniGame2Tests
 		TestGame.Do("click Loc_41/On3Collider", "wait 1", "click Loc_41/BigSwitch", "wait 3");
 		Assert.True(Solved("Loc_41"));
 		Assert.True((bool)Saved("Loc_41")["solved"]);
-		NoErrors("Loc_41");
+		NoErrors();
 	}
 
 	[Fact]
@@ -304,7 +290,7 @@ public class MiniGame2Tests
 		Assert.True(Solved("Loc_41"));
 		Assert.Equal(new ArrayList { 0, 1, 2, 3, 4, 5, 6, 7, 8 }, (ArrayList)Saved("Loc_41")["Places"]);
 		Assert.Equal(250f, GameObject.Find("Loc_41/weights/w10").transform.localPosition.x);
-		NoErrors("Loc_41");
+		NoErrors();
 	}
 
 	// Stone n's saved "x, y, z, angle, cell".
@@ -337,7 +323,7 @@ public class MiniGame2Tests
 		TestGame.Do("click Loc_48/Chip01", "wait 1");
 		Assert.True(Solved("Loc_48"));
 		Assert.True((bool)Saved("Loc_48")["solved"]);
-		NoErrors("Loc_48");
+		NoErrors();
 	}
 
 	[Fact]
@@ -347,12 +333,12 @@ public class MiniGame2Tests
 		Skip();
 		Assert.Equal("720, 222, ", Stone(15).Substring(0, 10));
 		Assert.False(Solved("Loc_48"));
-		NoErrors("Loc_48");
+		NoErrors();
 		// The skip goes on where it was left: the game solves and its location is shown.
 		TestGame.Resume();
 		TestGame.Do("wait 1");
 		Assert.True(Solved("Loc_48"));
 		Assert.Equal("Loc_06", WindowMgr.GetCurrentWindowControl().iName);
-		NoErrors("Loc_48");
+		NoErrors();
 	}
 }

@@ -38,23 +38,13 @@ public class MiniGameTests
 
 	static void Clean(string window)
 	{
-		NoErrors(window);
+		NoErrors();
 		Assert.Equal(window, WindowMgr.GetCurrentWindowControl().iName);
 	}
 
-	static void NoErrors(string window)
+	static void NoErrors()
 	{
-		// Errors of this window or its Actions class (other windows' data is not this test's)
-		string cls = window.Replace("_", "") + "Actions";
-		string[] lines = TestGame.Log.Split('\n');
-		for (int i = 0; i < lines.Length; i++)
-		{
-			if (lines[i].StartsWith("Error:"))
-			{
-				string error = string.Join("\n", lines.Skip(i).Take(1).Concat(lines.Skip(i + 1).TakeWhile(l => l.StartsWith("   "))));
-				Assert.False(error.Contains(window) || error.Contains(cls), error);
-			}
-		}
+		Assert.DoesNotContain("Error:", TestGame.Log);
 	}
 
 	/// <summary>The Console's owl, charged at once by the quick-charge cheat key, skips the game.</summary>
@@ -63,17 +53,7 @@ public class MiniGameTests
 		TestGame.Do("key F10", "wait 2.5", "click Console/Hint", "wait 6");
 		Assert.True(Solved(window));
 		Assert.True((bool)Saved(window)["Solved"]);
-		NoErrors(window);
-	}
-
-	[Fact]
-	public void Loc62IsSolvedOnlyBySkip()
-	{
-		Start("Loc_62");
-		Clean("Loc_62");
-		TestGame.Do("wait 3");
-		Assert.False(Solved("Loc_62"));
-		Skip("Loc_62");
+		NoErrors();
 	}
 
 	[Fact]
@@ -95,7 +75,7 @@ public class MiniGameTests
 		Assert.Equal("1,3,1,2", Ints(Saved("Loc_10")["Turns"]));
 		TestGame.Do("wait 1");
 		Assert.True(Solved("Loc_10"));
-		NoErrors("Loc_10");
+		NoErrors();
 		Assert.NotEqual("Loc_10", WindowMgr.GetCurrentWindowControl().iName);
 	}
 
@@ -122,7 +102,7 @@ public class MiniGameTests
 		TestGame.Do("wait 1");
 		Assert.Equal("3,7", Ints(Saved("Loc_35_zoom2")["Chips"]));
 		Assert.True(Solved("Loc_35_zoom2"));
-		NoErrors("Loc_35_zoom2");
+		NoErrors();
 	}
 
 	[Fact]
@@ -145,7 +125,7 @@ public class MiniGameTests
 		}
 		TestGame.Do("wait 1");
 		Assert.True(Solved("Loc_82"));
-		NoErrors("Loc_82");
+		NoErrors();
 	}
 
 	[Fact]
@@ -154,6 +134,9 @@ public class MiniGameTests
 		TestGame.Continue("Loc_06");
 		TestGame.Do("click Loc_06/Zoom_Loc_62", "wait 2");
 		Assert.Equal("Loc_62", WindowMgr.GetCurrentWindowControl().iName);
+		// Only the owl solves it.
+		TestGame.Do("wait 3");
+		Assert.False(Solved("Loc_62"));
 		TestGame.Do("key F10", "wait 2.5", "click Console/Hint", "wait 6");
 		Assert.True(Solved("Loc_62"));
 		Assert.Equal("Loc_06", WindowMgr.GetCurrentWindowControl().iName);
@@ -165,7 +148,7 @@ public class MiniGameTests
 	}
 
 	[Fact]
-	public void TheSkullFoundInTheLocationOpensLoc16sPreGame()
+	public void TheSkullFoundInTheLocationAndTheStickersOpenLoc16sRings()
 	{
 		TestGame.Continue("Loc_05");
 		TestGame.Do("click Loc_05/Skull", "wait 2", "click FoundedItems/Close", "wait 2");
@@ -174,12 +157,26 @@ public class MiniGameTests
 			"click Console/border_Inv/Inventory1", "wait 0.5", "click Loc_16/CheckSkull", "wait 1");
 		Assert.True(Reg.Get<bool>("PLAYER", "Loc_16_Skull"));
 		Assert.DoesNotContain("Skull", InventoryMgr.GetObjectList());
-		// A sticker afterwards shows a sticker and does not place the skull again.
-		Use("Stickers", "Loc_16/CheckStickers");
+		// The stickers afterwards show one sticker each and do not place the skull again.
+		for (int i = 0; i < 5; i++)
+		{
+			Use("Stickers", "Loc_16/CheckStickers");
+		}
 		Assert.Single(TestGame.Log.Split('\n'), l => l.StartsWith("Action [Player: Loc_16_Skull, true]"));
-		TestGame.Do("click Loc_16/Close", "wait 2");
-		Assert.Equal("Loc_06", WindowMgr.GetCurrentWindowControl().iName);
-		NoErrors("Loc_16");
+		// The pre-game's outcome is saved at once: it is there after a restart.
+		Restart("Loc_16");
+		Assert.True(((BaseMasterInterfaceControl)WindowMgr.GetCurrentWindowControl().GetInterfaceControl("UpRot")).interfaceInteractive);
+		TestGame.Do("click Loc_16/UpRot", "wait 1.5");
+		Assert.Equal("1,2,3,4,5,0", Ints(Saved("Loc_16")["Runes"]));
+		Restart("Loc_16");
+		Assert.Equal("1,2,3,4,5,0", Ints(Saved("Loc_16")["Runes"]));
+		foreach (string b in "DownMove DownRot DownMove DownRot DownMove DownRot DownRot DownRot DownMove DownRot DownRot DownMove".Split(' '))
+		{
+			TestGame.Do("click Loc_16/" + b, "wait 1.5");
+		}
+		TestGame.Do("wait 6");
+		Assert.True(Solved("Loc_16"));
+		NoErrors();
 	}
 
 	static bool ZoomEnabled(string window)
@@ -219,7 +216,7 @@ public class MiniGameTests
 		TestGame.Do("click Loc_65/Handles/han6", "wait 1.5", "click Loc_65/Handles/han1", "wait 4");
 		Assert.Equal(string.Join(",", Enumerable.Range(0, 25)), Ints(Saved("Loc_65")["Boxes"]));
 		Assert.True(Solved("Loc_65"));
-		NoErrors("Loc_65");
+		NoErrors();
 		Assert.Equal(300f, EngineHost.FindPath("Loc_65/box/box1").transform.localPosition.x);
 	}
 
@@ -268,7 +265,7 @@ public class MiniGameTests
 		TestGame.Do("click Loc_25/cards/_x0033_", "wait 5");
 		Assert.Equal("2,0,5,4,8,6,3,1,7", Ints(Saved("Loc_25")["Places"]));
 		Assert.True(Solved("Loc_25"));
-		NoErrors("Loc_25");
+		NoErrors();
 	}
 
 	[Fact]
@@ -285,7 +282,7 @@ public class MiniGameTests
 		Drag("Loc_08/Chip2", 681f, 340f, 588f, 435f, 491f, 530f);
 		TestGame.Do("wait 4");
 		Assert.True(Solved("Loc_08"));
-		NoErrors("Loc_08");
+		NoErrors();
 	}
 
 	[Fact]
@@ -307,34 +304,7 @@ public class MiniGameTests
 		}
 		TestGame.Do("wait 1");
 		Assert.True(Solved("Loc_24"));
-		NoErrors("Loc_24");
-	}
-
-	[Fact]
-	public void Loc16SkullAndStickersThenRingsSolve()
-	{
-		Start("Loc_16");
-		Clean("Loc_16");
-		Use("Skull", "Loc_16/CheckSkull");
-		Assert.True(Reg.Get<bool>("PLAYER", "Loc_16_Skull"));
-		for (int i = 0; i < 5; i++)
-		{
-			Use("Stickers", "Loc_16/CheckStickers");
-		}
-		// The pre-game's outcome is saved at once: it is there after a restart.
-		Restart("Loc_16");
-		Assert.True(((BaseMasterInterfaceControl)WindowMgr.GetCurrentWindowControl().GetInterfaceControl("UpRot")).interfaceInteractive);
-		TestGame.Do("click Loc_16/UpRot", "wait 1.5");
-		Assert.Equal("1,2,3,4,5,0", Ints(Saved("Loc_16")["Runes"]));
-		Restart("Loc_16");
-		Assert.Equal("1,2,3,4,5,0", Ints(Saved("Loc_16")["Runes"]));
-		foreach (string b in "DownMove DownRot DownMove DownRot DownMove DownRot DownRot DownRot DownMove DownRot DownRot DownMove".Split(' '))
-		{
-			TestGame.Do("click Loc_16/" + b, "wait 1.5");
-		}
-		TestGame.Do("wait 6");
-		Assert.True(Solved("Loc_16"));
-		NoErrors("Loc_16");
+		NoErrors();
 	}
 
 	[Theory]

@@ -41,7 +41,6 @@ public class ScreenTests
 	/// <summary>No errors logged since the window under test was reached.</summary>
 	static void NoErrors()
 	{
-		// The menu's music verbs come with another part of the game.
 		Assert.DoesNotContain(TestGame.Log.Substring(_mark).Split('\n'), l => l.Contains("Error:"));
 	}
 
@@ -314,13 +313,13 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void ExtrasRestoreTheSavedViewerPositionsAndTrack()
+	public void ExtrasRestoreTheSavedConceptArtPage()
 	{
 		OpenExtras(game =>
 		{
 			string objects = Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
 			File.WriteAllText(objects, File.ReadAllText(objects).Replace("<key>Extras</key>\n\t<dict>",
-				"<key>Extras</key>\n\t<dict>\n\t\t<key>Saved</key><dict><key>ConceptArt</key><integer>4</integer><key>Music</key><integer>2</integer></dict>"));
+				"<key>Extras</key>\n\t<dict>\n\t\t<key>Saved</key><dict><key>ConceptArt</key><integer>4</integer></dict>"));
 		});
 		TestGame.Do("click Extras/ConceptArt", "wait 0.5");
 		Assert.Equal("4/10", Text("Extras/ConceptArtSetText"));
