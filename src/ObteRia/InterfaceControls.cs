@@ -117,7 +117,8 @@ namespace ObteRia
 			bool recolor = changeColor && isEnable && (interactive != interfaceInteractive || freeze);
 			interfaceEnabled = isEnable;
 			interfaceInteractive = interactive;
-			if (savePrevActive)
+			// The saved state is written, and the window saved, only when it changes.
+			if (savePrevActive && (!Equals(iConfig["Enabled"], isEnable) || !Equals(iConfig["Interactive"], interactive)))
 			{
 				iConfig["Enabled"] = isEnable;
 				iConfig["Interactive"] = interactive;
