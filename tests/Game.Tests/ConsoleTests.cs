@@ -367,9 +367,7 @@ public class ConsoleTests
 	[Fact]
 	public void AnEighthItemMakesTheStripScroll()
 	{
-		TestGame.Continue("Loc_05", game => System.IO.File.WriteAllText(System.IO.Path.Combine(TestGame.Profiles, "Players", "1", "Shared.xml"),
-			"<plist version=\"1.0\"><dict><key>Inventory</key><dict><key>Objects</key><array><string>Skull</string><string>MagicBox1</string>"
-			+ "<string>MagicBox2</string><string>Stickers</string><string>Key</string><string>Candle</string><string>Rope</string></array></dict></dict></plist>"));
+		TestGame.Continue("Loc_05", game => TestGame.WriteInventory("Skull", "MagicBox1", "MagicBox2", "Stickers", "Key", "Candle", "Rope"));
 		BaseMasterInterfaceControl right = (BaseMasterInterfaceControl)Window("Console").GetInterfaceControl("InventoryRight");
 		Assert.False(right.interfaceEnabled);
 		TestGame.Do("click Loc_05/Matches", "wait 2", "click FoundedItems/Close", "wait 2");

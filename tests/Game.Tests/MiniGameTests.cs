@@ -1,5 +1,4 @@
 using System.Collections;
-using System.IO;
 using System.Linq;
 using ObteRia;
 using UnityEngine;
@@ -240,9 +239,7 @@ public class MiniGameTests
 	[Fact]
 	public void Loc25MagicBoxesStartTheGameAndCardsSwap()
 	{
-		TestGame.Continue("Loc_25", game => File.WriteAllText(Path.Combine(TestGame.Profiles, "Players", "1", "Shared.xml"),
-			"<plist version=\"1.0\"><dict><key>Inventory</key><dict><key>Objects</key><array><string>Skull</string>"
-			+ "<string>MagicBox1</string><string>MagicBox2</string></array></dict></dict></plist>"));
+		TestGame.Continue("Loc_25", game => TestGame.WriteInventory("Skull", "MagicBox1", "MagicBox2"));
 		Clean("Loc_25");
 		TestGame.Do("click Loc_25/cards/_x0031_", "wait 0.5");
 		Assert.Equal(-1, (int)Saved("Loc_25")["LastCard"]);

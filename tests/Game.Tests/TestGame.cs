@@ -112,6 +112,13 @@ public static class TestGame
 		File.Copy(Path.Combine(plists, "Objects.xml"), Path.Combine(players, "1", "Objects.xml"));
 	}
 
+	/// <summary>The saved player's inventory holds these items (for use in Boot's prepare, after MakePlayer).</summary>
+	public static void WriteInventory(params string[] items)
+	{
+		File.WriteAllText(Path.Combine(Profiles, "Players", "1", "Shared.xml"), "<plist version=\"1.0\"><dict><key>Inventory</key><dict><key>Objects</key><array>"
+			+ string.Concat(items.Select(i => "<string>" + i + "</string>")) + "</array></dict></dict></plist>");
+	}
+
 	/// <summary>Runs host commands, one a line.</summary>
 	public static void Do(params string[] commands)
 	{
