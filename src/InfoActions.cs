@@ -49,7 +49,7 @@ public class InfoActions : MonoBehaviour
                 Reg.Get<string>("SETTINGS", "Language") + "/Credits.png";
 
         LoadParams lp = LoadParams.Create(path);
-        // On a load error m stays unset, and Scroll would then fail.
+        // On a load error m stays unset, and Scroll then leaves the mesh as it is.
         yield return StartCoroutine(LoadMgr.GetInstance().LoadWWW(lp));
         if (lp.err == null)
         {
@@ -105,6 +105,7 @@ public class InfoActions : MonoBehaviour
     
     private void Scroll(int num)
     {
+        if (m == null) return; // the credits picture is not loaded (yet)
 		Vector2[] uvs = m.uv; //offs y
 		float to = num*texel; // min-128 max-1378
 		// The top edge samples at to, the bottom edge offset lower, so the window shows one mesh

@@ -115,7 +115,7 @@ public class IntroActions : MonoBehaviour
 		// Waits for the load started in Awake; with no video, the intro falls through to closing.
 		yield return StartCoroutine(LoadMgr.GetInstance().WaitWWW(_loadParams));
 		
-		if(_loadParams.www != null && _loadParams.err == null)
+		if(_loadParams != null && _loadParams.www != null && _loadParams.err == null)
 		{
 			_movieTexture = _loadParams.www.movie;
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using ObteRia;
@@ -162,7 +163,7 @@ public class FontDict
                 while (line != null)
                 {
                     pos = line.IndexOf(";");
-                    if (pos > 0)
+                    if (pos >= 0)
                     {
                         line = line.Replace(line.Substring(pos), string.Empty);
                     }
@@ -191,6 +192,7 @@ public class FontDict
             }
             catch (Exception ex)
             {
+                sr.Close();
                 Debug.LogError("ExDictionary.Load failed: " + ex.Message);
             }
         }
@@ -323,15 +325,16 @@ public class SpriteFontDecode
     /// <returns>значение с плавающей точкой.</returns>
     private static float ToSingleExt(string str)
     {
-        // The number is tried as written, then with ',' changed to '.', then with '.' changed to
-        // ','. If all three fail, the result is 0.
+        // The number is tried as written, then with ',' changed to '.', both with '.' as the
+        // decimal mark whatever the locale, then with '.' changed to ','. If all three fail, the
+        // result is 0.
         bool res;
         float value;
-        res = float.TryParse(str, out value);
+        res = float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
         if (!res)
         {
             string newstr = str.Replace(",", ".");
-            res = float.TryParse(newstr, out value);
+            res = float.TryParse(newstr, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             if (!res)
             {
                 newstr = str.Replace(".", ",");

@@ -267,10 +267,13 @@ namespace ObteRia {
 						}
 					}
 				}
+				else
+				{
+					// A slot outside 1..max belongs to no player: the file is skipped.
+					return false;
+				}
 				// Strips the "<digit>_" prefix, leaving only the hex-encoded name for FileToName.
 				_files[index] = _files[index].Substring(2);
-				// This runs even when numberName is outside 1..max, so the range check above
-				// guards only activation, not the array index.
 				names[numberName-1] = FileToName(_files[index]);
 				
 				if(Stat.isDebug) {
@@ -464,8 +467,7 @@ namespace ObteRia {
 			else 
 			{
 				Debug.LogError("Player " + names[idx] + " not saved: " + error);
-				// Returns true even when saving failed; only the log shows the error.
-				return true;
+				return false;
 			}
 		}
 		

@@ -57,9 +57,10 @@ namespace ObteRia
 					if(_backCam == null)
 					{
 						// The background camera is looked up as a child named "Back Camera" of the
-						// main camera. If the main camera is null, this throws.
+						// main camera. With no main camera there is none yet, and a later call looks
+						// again.
 						Camera c = cam;
-						Transform cb = (c.transform).FindChild("Back Camera");
+						Transform cb = (c != null) ? (c.transform).FindChild("Back Camera") : null;
 						if(cb != null)
 							_backCam = cb.GetComponent<Camera>();
 						Reg.Set("COMMON", "BackCamera", _backCam);
@@ -167,7 +168,8 @@ namespace ObteRia
 				{
 					Matrix4x4 sclmat = c.projectionMatrix;
 					Resolution res = Screen.currentResolution;
-					k = (float)res.width / (float)res.height;
+					// The window's own aspect: in a window currentResolution is the desktop's.
+					k = (float)Screen.width / (float)Screen.height;
 					Rect camRect = new Rect(0, 0, 1, 1);
 					// Forces a 4:3 projection whatever the window aspect. The horizontal scale is
 					// set to 3/4 of the vertical one.

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using ObteRia;
 using UnityEngine;
@@ -58,7 +59,11 @@ public class MenuTests
 	public void TypedNameCreatesThePlayerAndTheMenuGreetsThem()
 	{
 		FirstStart();
+		// The game runs under a locale whose thousands separator is '.'.
+		CultureInfo locale = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		TestGame.Do("type An", "key Backspace", "type nn!", "key Return", "wait 2");
+		CultureInfo.CurrentCulture = locale;
 		string players = Path.Combine(TestGame.Profiles, "Players");
 		Assert.True(File.Exists(Path.Combine(players, "_1_0041006E006E.xml")));
 		Assert.True(File.Exists(Path.Combine(players, "1", "Objects.xml")));
@@ -69,6 +74,8 @@ public class MenuTests
 		Assert.Equal("Welcome, Ann", text.SpriteTextGet());
 		Assert.Equal(4 * "Welcome, Ann".Length, text.GetComponent<MeshFilter>().mesh.vertices.Length);
 		Assert.Equal(1f, text.GetComponent<SpriteTextMesh>().VertexColor.a);
+		// Each glyph of the font table is half a character size wide.
+		Assert.Equal("Welcome, Ann".Length * 0.5f * text.GetComponent<SpriteTextMesh>().CharacterSize, text.GetComponent<SpriteTextMesh>().TextWidth);
 		NoErrors();
 	}
 

@@ -46,6 +46,8 @@ public class ProfileTests
 
 		Reg.Set<int>("PLAYER", "Difficulty", 2);
 		Assert.True(Plr.SaveActive());
+		// A file of a slot past MaxPlayers (4) is no player's.
+		File.WriteAllText(Path.Combine(players, "5_0042006F0062.xml"), "");
 		TestGame.Boot(keepProfiles: true);
 		Assert.Equal("Ann", Plr.GetActive());
 		Assert.Equal(2, Reg.Get<int>("PLAYER", "Difficulty"));

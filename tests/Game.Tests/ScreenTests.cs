@@ -59,9 +59,9 @@ public class ScreenTests
 		TestGame.Do("click MainMenu/Play", "wait 2");
 	}
 
-	static void Boot()
+	static void Boot(Action<string> prepare = null)
 	{
-		TestGame.Boot(seconds: 3f);
+		TestGame.Boot(prepare, 3f);
 		_mark = TestGame.Log.Length;
 	}
 
@@ -221,9 +221,9 @@ public class ScreenTests
 		NoErrors();
 	}
 
-	static void NewPlayerIntro()
+	static void NewPlayerIntro(Action<string> prepare = null)
 	{
-		Boot();
+		Boot(prepare);
 		Plr.Create("Ann", 0);
 		Plr.ChangeActive(0, false);
 		Assert.True(Reg.Get<bool>("PLAYER", "FirstRun"));
@@ -260,6 +260,12 @@ public class ScreenTests
 		TestGame.Do("wait 1.5");
 		Assert.Equal("Loc_01", Current);
 		Assert.False(Reg.Get<bool>("PLAYER", "FirstRun"));
+		NoErrors();
+
+		// With no video file the intro closes at once.
+		NewPlayerIntro(game => File.Delete(Path.Combine(game, "Load", "Video", "Intro.ogv")));
+		TestGame.Do("wait 1.5");
+		Assert.Equal("Loc_01", Current);
 		NoErrors();
 	}
 
