@@ -43,7 +43,7 @@ public class ConsoleActions : MonoBehaviour {
 	private Vector2 _sizeThoughts = new Vector2(1024.0f, 90.0f);
 	private Color	_hoSlotsColor;
 	private WindowMgr _windowMgr;
-	private readonly GameObject _invTipsPrefab = Resources.Load("Texts/InventoryText") as GameObject;
+	private GameObject _invTipsPrefab;
 	private GameObject _foundTrail;
 
 	// for hint owl's eyes
@@ -291,6 +291,7 @@ public class ConsoleActions : MonoBehaviour {
 		CollectBorders();
 		CollectThoughts();
 		_foundTrail = Resources.Load("Particles/FoundTrail1") as GameObject;
+		_invTipsPrefab = Resources.Load("Texts/InventoryText") as GameObject;
 		Hashtable empty = BaseControl.GetEmptyParams(gameObject);
 		// Starts on the inventory console; the empty params name this object as sender so
 		// SetInvConsole gets past its sender check.
@@ -1303,15 +1304,14 @@ public class ConsoleActions : MonoBehaviour {
 			} else {
 				// The slide-up sound plays only when the plane sits exactly at the lowered
 				// position, so an interrupted or repeated slide up stays silent.
-				if (_subConsoles[consoleType].plane.transform.position.y == (pos.y - _subConsoles[consoleType].slideOffset)) {
+				if (_subConsoles[consoleType].plane.transform.localPosition.y == (pos.y - _subConsoles[consoleType].slideOffset)) {
 					SoundMgr.PlaySound(null, "ConsoleSlideUp", false, false, 999.0f);
 				}
 			}
-			// The tween is named "SlideConsole" through base.name, which is the key name;
-			// StopByName above relies on this name to cancel a slide still running on the same
-			// plane.
+			// The tween is named "SlideConsole"; StopByName above relies on this name to cancel a
+			// slide still running on the same plane.
 			iTween.MoveTo(_subConsoles[consoleType].plane, iTween.Hash(
-				base.name,"SlideConsole",
+				"name","SlideConsole",
 				"time", slideConsoleTime,
 				"islocal", true,
 				"position", pos,
@@ -1339,13 +1339,13 @@ public class ConsoleActions : MonoBehaviour {
 					brPos.x = brPos.x + 194.0f;
 				}
 				iTween.MoveTo(_borderLeft, iTween.Hash(
-					base.name,"SlideConsole",
+					"name","SlideConsole",
 					"time", slideConsoleTime,
 					"islocal", true,
 					"position", blPos,
 					"easetype", "linear"));
 				iTween.MoveTo(_borderRight, iTween.Hash(
-					base.name,"SlideConsole",
+					"name","SlideConsole",
 					"time", slideConsoleTime,
 					"islocal", true,
 					"position", brPos,
@@ -1984,7 +1984,7 @@ public class ConsoleActions : MonoBehaviour {
 		iTween.StopByName(_planeThoughts, "Slide");
 		yield return null;
 		Vector3 pos = new Vector3(512.0f, 768.0f - _sizeThoughts.y * 0.5f, 900.0f);
-		iTween.MoveTo(_planeThoughts, iTween.Hash(base.name, "Slide", "time", slideConsoleTime, "islocal", true, "position",  pos, "easetype", "linear"));
+		iTween.MoveTo(_planeThoughts, iTween.Hash("name", "Slide", "time", slideConsoleTime, "islocal", true, "position",  pos, "easetype", "linear"));
 		yield return new WaitForSeconds(slideConsoleTime);
 		// ShowThought is set true only once the slide has finished, so FarClick cannot hide a
 		// thought that is still coming in.
@@ -2008,7 +2008,7 @@ public class ConsoleActions : MonoBehaviour {
 		// hiding again.
 		Reg.Set<bool>("COMMON", "ShowThought", false);
 		Vector3 pos = new Vector3(512.0f, 768.0f + _sizeThoughts.y * 0.5f, 900.0f);
-		iTween.MoveTo(_planeThoughts, iTween.Hash(base.name, "Slide", "time", slideConsoleTime, "islocal", true, "position", pos, "easetype", "linear"));
+		iTween.MoveTo(_planeThoughts, iTween.Hash("name", "Slide", "time", slideConsoleTime, "islocal", true, "position", pos, "easetype", "linear"));
 		yield return new WaitForSeconds(slideConsoleTime);
 		// The plane is deactivated only after the slide, so it does not disappear while still
 		// visible.

@@ -306,7 +306,8 @@ public class SoundMgr : MonoBehaviour
 			{
 				_playedSound.Remove(asr);
 			}
-			UnityEngine.Object.Destroy(asr);
+			UnityEngine.Object.Destroy(_dialoguePlayer);
+			_dialoguePlayer = null;
 		}
 	}
 
@@ -324,7 +325,8 @@ public class SoundMgr : MonoBehaviour
 			{
 				_playedSound.Remove(asr);
 			}
-			UnityEngine.Object.Destroy(asr);
+			UnityEngine.Object.Destroy(_ambientPlayer);
+			_ambientPlayer = null;
 		}
 	}
 	
@@ -342,7 +344,10 @@ public class SoundMgr : MonoBehaviour
 			{
 				_playedMusic.Remove(asr);
 			}
-			UnityEngine.Object.Destroy(asr);
+			// The player goes with its source, so a play in the same frame makes a new one rather
+			// than using the source destroyed at the frame's end.
+			UnityEngine.Object.Destroy(_musicPlayer);
+			_musicPlayer = null;
 		}
 	}
 	#endregion
@@ -638,6 +643,8 @@ public class SoundMgr : MonoBehaviour
 			_sndplId++;
 			obj = new GameObject("SoundPlayer" + _sndplId);
 			destroyObj = true;
+			// No caller holds the player made here to stop it, so its sound plays once.
+			loop = false;
 		}
 		
 		AudioSource asr = obj.GetComponent<AudioSource>();
@@ -659,9 +666,9 @@ public class SoundMgr : MonoBehaviour
 		float playTime = 0f;
 		if(sndElement != null)
 		{
-			// If the source already holds this clip, nothing is restarted or re-registered, and
+			// If the source is still playing this clip, nothing is restarted or re-registered, and
 			// playTime stays 0.
-			if(asr.clip != sndElement.snd)
+			if(asr.clip != sndElement.snd || !asr.isPlaying)
 			{
 				if(sndElement.snd != null)
 				{

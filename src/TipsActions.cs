@@ -93,10 +93,9 @@ public class TipsActions : MonoBehaviour
             Msg.Call("FarClickPlainDisable");
 
             //включаем выключеные
-            _senderCtrl.ChangeEnabled(false, false, false, true, true);
+            if (_senderCtrl != null)
+                _senderCtrl.ChangeEnabled(false, false, false, true, true);
             
-            // This assumes SetTips already assigned _senderCtrl; if no sender was found, this line
-            // throws.
             _windowControl.HideTipsAndSwitch(null);
 
         }
@@ -108,7 +107,8 @@ public class TipsActions : MonoBehaviour
             Msg.Call("FarClickPlainDisable");
 
             //включаем выключеные
-            _senderCtrl.ChangeEnabled(false, false, false, true, true);
+            if (_senderCtrl != null)
+                _senderCtrl.ChangeEnabled(false, false, false, true, true);
 
             BaseWindowControl.HideTips();
 
@@ -270,6 +270,8 @@ public class TipsActions : MonoBehaviour
         if (tipsParams.Contains("xArrow2") && tipsParams.Contains("yArrow2"))
         {
             //второй уголок клонируем и шуршим
+            if (_arrow2 != null)
+                Destroy(_arrow2);
             _arrow2 = Instantiate(_arrow) as GameObject;
             if (_arrow2 != null)
             {

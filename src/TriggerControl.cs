@@ -324,8 +324,8 @@ public class TriggerControl : MasterInterfaceControl
                 // выводим
                 CallActionFor(iName, str);
             }
-            // сохранение состояния
-            if (_save)
+            // сохранение состояния (счётчик меняется только у включённого триггера)
+            if (_save && (interfaceEnabled) && (interfaceInteractive))
             {
                 iSave.AddEx<int>("Count", res);
                 SaveConfig();

@@ -240,6 +240,9 @@ public class ConsoleTests
 		TestGame.Do("click Console/SkipDialogue", "wait 1");
 		Assert.True(Reg.Get<bool>("PLAYER", "Talked" + face));
 		Assert.Equal(HO, Current);
+		// Talked to again, the first line is heard again on the dialogue channel.
+		TestGame.Do("wait 2", "click " + HO + "/" + face, "wait 0.5");
+		Assert.True(GameObject.Find("DialoguePlayer").GetComponent<AudioSource>().isPlaying);
 		NoErrors();
 	}
 
@@ -256,6 +259,25 @@ public class ConsoleTests
 		Assert.False(WindowMgr.CheckVizibility("Tips"));
 		Assert.True(InputMgr.IsAllowed("Cup"));
 		Assert.False(((BaseMasterInterfaceControl)Window(HO).GetInterfaceControl("Note")).interfaceEnabled);
+		NoErrors();
+	}
+
+	[Theory]
+	[InlineData(HO + "/back")]
+	[InlineData("Console/Hint")]
+	public void ATipTheSceneShowsHidesOnAFarClickOrItsControl(string click)
+	{
+		TestGame.Continue(HO, game =>
+		{
+			string objects = System.IO.Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
+			System.IO.File.WriteAllText(objects, System.IO.File.ReadAllText(objects).Replace("ChooseObjectSetOf, 2; CallTo: Console, SetHOConsole",
+				"ChooseObjectSetOf, 2; CallTo: Console, SetHOConsole; Tips: number=1, skip=true, control=Hint"));
+		});
+		TestGame.Do("wait 1");
+		Assert.True(WindowMgr.CheckVizibility("Tips"));
+		TestGame.Do("click " + click, "wait 1");
+		Assert.False(WindowMgr.CheckVizibility("Tips"));
+		Assert.True(InputMgr.IsAllowed("Cup"));
 		NoErrors();
 	}
 

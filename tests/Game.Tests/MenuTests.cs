@@ -133,6 +133,17 @@ public class MenuTests
 		Assert.Contains("Show window [Intro]", TestGame.Log);
 		TestGame.Boot(keepProfiles: true);
 		Assert.Equal(1, Reg.Get<int>("PLAYER", "Difficulty"));
+
+		// A disabled trigger takes no step and keeps its saved count.
+		TestGame.Continue("Difficulty", game =>
+		{
+			string player = Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
+			File.WriteAllText(player, File.ReadAllText(player).Replace("<string>Switch</string>", "<string>Switch</string><key>Enabled</key><false/>"));
+		});
+		TestGame.Do("click Difficulty/Next", "wait 0.5");
+		objects = new Hashtable();
+		PList.Load(Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml"), objects);
+		Assert.Equal(1, (int)((Hashtable)((Hashtable)((Hashtable)((Hashtable)objects["Difficulty"])["Controls"])["Level"])["Saved"])["Count"]);
 	}
 
 	[Fact]
@@ -216,6 +227,23 @@ public class MenuTests
 		Assert.Null(Channel("MusicPlayer"));
 		Assert.Null(Channel("AmbientPlayer"));
 		Assert.False(SoundMgr.IsMusicPlayed("Musics/MusicMenu"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void MusicStoppedAndStartedInOneFramePlaysOn()
+	{
+		// The menu's show stops the music and the ambient and starts its own; it shows again once the
+		// player is made.
+		TestGame.Boot(game =>
+		{
+			string objects = Path.Combine(game, "Load", "Plists", "Objects.xml");
+			File.WriteAllText(objects, File.ReadAllText(objects).Replace("Music: Musics/MusicMenu; Ambient: Ambients/RainWind",
+				"Music; Music: Musics/MusicMenu; Ambient; Ambient: Ambients/RainWind"));
+		}, 3f);
+		TestGame.Do("type Ann", "key Return", "wait 2");
+		Assert.True(Channel("MusicPlayer").isPlaying);
+		Assert.True(Channel("AmbientPlayer").isPlaying);
 		NoErrors();
 	}
 
