@@ -242,6 +242,8 @@ public class DetectLeaks : MonoBehaviour
                         mSize = 3.0f;
                         break;
                     case TextureFormat.ARGB4444:
+                        mSize = 2.0f;
+                        break;
                     case TextureFormat.RGBA32:
                     case TextureFormat.ARGB32:
                         mSize = 4.0f;
@@ -251,9 +253,9 @@ public class DetectLeaks : MonoBehaviour
                         break;
                 }
                 float texSize = tex2D.height * tex2D.width * mSize;
-                // Each mip is a quarter of the one above, and the loop runs mipmapCount plus one
-                // times. Example: 256x256 RGBA32 with 1 mip gives 262144 + 65536 bytes.
-                for (int i = 0; i <= tex2D.mipmapCount; i++)
+                // Each mip is a quarter of the one above; mipmapCount includes the base level.
+                // Example: 256x256 RGBA32 with 2 mips gives 262144 + 65536 bytes.
+                for (int i = 0; i < tex2D.mipmapCount; i++)
                 {
                     totalSizeM += texSize;
                     texSize = texSize * 0.25f;

@@ -28,6 +28,8 @@ public class DisperseCursHard : MonoBehaviour
         {
             GetPixels();
         }
+        // Every instance scales its own particle system to the cursor's pixel size.
+        disperseParticle.transform.localScale = Vector3.Scale(gameObject.transform.lossyScale, new Vector3(width, height, 1));
         // Offsets by half the width and height, placing the burst centre inside the cursor image
         // down and to the right of the cursor point.
         disperseParticle.transform.position = new Vector3(Cur.worldPos.x + width * 0.5f, Cur.worldPos.y - height * 0.5f, 1);
@@ -92,8 +94,6 @@ public class DisperseCursHard : MonoBehaviour
         Texture2D tex = Resources.Load("Cursors/HardCurs") as Texture2D;
         height = tex.height;
         width = tex.width;
-        // Runs only on the first instance; later instances keep the emitter prefab's own scale.
-        disperseParticle.transform.localScale = Vector3.Scale(gameObject.transform.lossyScale, new Vector3(width, height, 1));
         pixs = tex.GetPixels(0, 0, width, height, 0);
     }
 

@@ -63,7 +63,7 @@ public class DoAnimation : Do
     //=====================================================================
     protected override void OnKill()
     {
-        StopCoroutine("DoAnimate");
+        StopCoroutine("WaitAnimate");
         gameObject.animation.Stop(nameAnimation);
     }
     //=====================================================================

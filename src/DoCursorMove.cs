@@ -152,7 +152,7 @@ public class DoCursorMove : Do
     {
         if (ret)
         {
-            if (over)
+            if (over && _goUpperPosList != null)
             {
                 // The object leaves the shared order only when it returns to its start.
                 _goUpperPosList.Remove(gameObject);

@@ -42,8 +42,8 @@ public class DoEmitAndHide : Do
 
     protected override void OnInit()
     {
-        // With no prefab name, nothing is created and no coroutine starts, so this effect never
-        // kills itself.
+        // With no prefab name, or a prefab not found, nothing is created and no coroutine starts,
+        // so this effect never kills itself.
         if(!string.IsNullOrEmpty( namePrefab ) )
         {
             GameObject prefab = Resources.Load( "Particles/" + namePrefab ) as GameObject;
@@ -52,8 +52,12 @@ public class DoEmitAndHide : Do
             {
                 _particles = Instantiate( prefab ) as GameObject;
             }
-            else if( Stat.isDebug )
-                Debug.LogError( "Prefab " + namePrefab + " not found!" );
+            else
+            {
+                if( Stat.isDebug )
+                    Debug.LogError( "Prefab " + namePrefab + " not found!" );
+                return;
+            }
             
             _particles.transform.parent      = gameObject.transform;
             _particles.transform.localPosition = pos;
@@ -83,12 +87,16 @@ public class DoEmitAndHide : Do
     protected override void OnKill()
     {
         StopCoroutine( "DoAnimate" );
-        _particles.StopParticlesEmit();
+        // Without particles (no prefab) only the callback runs.
+        if( _particles != null )
+        {
+            _particles.StopParticlesEmit();
 
-        // waitTime is the longest particle lifetime, so particles already emitted can finish after
-        // emission stops.
-        WaitAndDestroy wd = _particles.AddComponent< WaitAndDestroy >( );
-        wd.waitTime = _particles.GetParticlesMaxEnergy();
+            // waitTime is the longest particle lifetime, so particles already emitted can finish
+            // after emission stops.
+            WaitAndDestroy wd = _particles.AddComponent< WaitAndDestroy >( );
+            wd.waitTime = _particles.GetParticlesMaxEnergy();
+        }
         
         CallbackAction();
     }

@@ -65,6 +65,8 @@ public class DoFireLoop : Do
 
         _particles.particleEmitter.minSize = minSize;
         _particles.particleEmitter.maxSize = maxSize;
+        _particles.particleEmitter.minEmission = minEmission;
+        _particles.particleEmitter.maxEmission = maxEmission;
         // Only x and y scale come from the table; z stays 1.
         _particles.transform.localScale = new Vector3( scaleX, scaleY, 1.0f );
         
@@ -79,13 +81,17 @@ public class DoFireLoop : Do
 
     protected override void OnKill()
     {
-        _particles.StopParticlesEmit();
-        // The sound stops at once, while the particles are left to fade out before the object
-        // goes.
-        SoundMgr.StopSound( _particles );
+        // Without the prefab there is nothing to put out, but the callback still runs.
+        if( _particles != null )
+        {
+            _particles.StopParticlesEmit();
+            // The sound stops at once, while the particles are left to fade out before the object
+            // goes.
+            SoundMgr.StopSound( _particles );
 
-        WaitAndDestroy wd = _particles.AddComponent< WaitAndDestroy >( );
-        wd.waitTime = _particles.particleEmitter.maxEnergy;
+            WaitAndDestroy wd = _particles.AddComponent< WaitAndDestroy >( );
+            wd.waitTime = _particles.particleEmitter.maxEnergy;
+        }
 
         CallbackAction();
     }

@@ -51,6 +51,8 @@ public class DoTextureScroll : Do
 
     protected override void OnKill()
     {
+        // The scrolled copy goes with the effect.
+        Destroy( renderer.material.mainTexture );
         renderer.material.mainTexture = _oldTexture;
         
         CallbackAction();

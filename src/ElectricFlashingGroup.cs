@@ -10,7 +10,7 @@ public class ElectricFlashingGroup : MonoBehaviour
     public float           minOnTime    = 2.0f;
     public float           flashAlpha   = 0.8f;
     public GameObject[]    objArray;
-    public GameObject      prefabSparks = Resources.Load( "Particles/Sparks" ) as GameObject;
+    public GameObject      prefabSparks;
     public Vector2         sparksPos    = Vector2.zero;
     public float           blinkTime    = 0.01f;
     
@@ -21,6 +21,10 @@ public class ElectricFlashingGroup : MonoBehaviour
 
     void Start()
     {
+        // The default sparks are loaded here: the engine allows no loading from a field initializer.
+        if( prefabSparks == null )
+            prefabSparks = Resources.Load( "Particles/Sparks" ) as GameObject;
+        
         _iFlashing = false;
         _nextTime = Time.time;
     }

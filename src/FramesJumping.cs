@@ -66,6 +66,8 @@ public class FramesJumping : MonoBehaviour
             }
             
             _target.transform.localPosition = _oldPos + new Vector3( 0.0f, jump, 0.0f );
+            // The jump is rolled once and held until _tmBack.
+            _tmJump = _tmBack;
         }
     }
 }

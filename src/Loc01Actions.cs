@@ -18,11 +18,10 @@ public class Loc01Actions : MonoBehaviour
 	GameObject _handAnchor = null;
 	
 	/// <summary>
-	/// Field initializers run during construction, so Resources.Load is called as each instance is
-	/// created.
+	/// Loaded in Awake: the engine allows no Resources.Load from a field initializer.
 	/// </summary>
-	GameObject _smokePrefab = Resources.Load("Particles/GhostAway") as GameObject;
-	GameObject _cigarPrefab = Resources.Load("Particles/CigarPuffMini") as GameObject;
+	GameObject _smokePrefab = null;
+	GameObject _cigarPrefab = null;
 	
 	void OnEnable()
 	{
@@ -50,6 +49,9 @@ public class Loc01Actions : MonoBehaviour
 	
 	public void Awake()
 	{
+		_smokePrefab = Resources.Load("Particles/GhostAway") as GameObject;
+		_cigarPrefab = Resources.Load("Particles/CigarPuffMini") as GameObject;
+		
 		_windowControl = this.gameObject.GetComponent<BaseWindowControl>();
 		
 		_ghost = _windowControl.GetInterfaceControl("Ghost") as BaseMasterInterfaceControl;
@@ -94,7 +96,7 @@ public class Loc01Actions : MonoBehaviour
 		// Out of sight
 		Vector3 pos = new Vector3(_ghost.gameObject.transform.localPosition.x, 1000f , _ghost.gameObject.transform.localPosition.z);
 		// Moves to local y 1000, taken as off screen, over 4 s while the fade takes 2 s.
-		iTween.MoveTo(_ghost.gameObject, iTween.Hash(this.name, "GhostAway", "time", 4f, "islocal", true, "position", pos, "easetype", "linear"));
+		iTween.MoveTo(_ghost.gameObject, iTween.Hash("name", "GhostAway", "time", 4f, "islocal", true, "position", pos, "easetype", "linear"));
 		Sprt.FadeShow(_ghost.gameObject, false, 1f, 2f);
 		
 		ParticleEmitter emiter = _ghost.gameObject.GetComponentInChildren(typeof(ParticleEmitter)) as ParticleEmitter;

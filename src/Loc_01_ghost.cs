@@ -73,7 +73,7 @@ public class Loc_01_ghost : FXPrefab
 		float speed = 1.6f;
 		
 		// The phases run -1000 (waiting for a click), 0, 5, 10 (fade in), 14, 20, 30 (fade out),
-		// then 40 (waiting for the animation to end).
+		// 40 (waiting for the animation to end), then 50 (ended).
 		switch(levelBeh)
 		{
 			case -1000:
@@ -128,6 +128,8 @@ public class Loc_01_ghost : FXPrefab
 					
 					ghostSmoke1pe.emit = false;
 					ghostSmoke1.transform.parent = null;
+					// Like the second smoke at the end, the detached one goes once its particles fade.
+					Destroy(ghostSmoke1, 3f);
 					ghostSmoke2pe.emit = true;
 				}
 				break;
@@ -165,6 +167,8 @@ public class Loc_01_ghost : FXPrefab
 					// The delayed destroy keeps particles already emitted visible for 3 s.
 					Destroy(ghostSmoke2, 3f);
 					
+					// A phase with no case: the end runs once, even while the object waits for Kill.
+					levelBeh = 50;
 					End();
 				}
 				break;

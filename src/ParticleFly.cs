@@ -51,6 +51,8 @@ public class ParticleFly : MonoBehaviour
     void OnEnable()
     {
         dTime = 1.0f / fps;
+        // Time while disabled does not count.
+        oldTime = Time.time;
         
         StartCoroutine( "Flying" );
     }

@@ -32,6 +32,8 @@ public class RotateX : MonoBehaviour
     void OnEnable()
     {
         _dTime = 1.0f / fps;
+        // Time while disabled does not count.
+        _oldTime = Time.time;
         
         StartCoroutine( "DoRotate" );
     }

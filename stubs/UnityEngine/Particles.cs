@@ -20,6 +20,8 @@ namespace UnityEngine
 		public bool emit { get; set; } = true;
 		public float minSize { get; set; } = 0.1f;
 		public float maxSize { get; set; } = 0.1f;
+		public float minEmission { get; set; } = 50f;
+		public float maxEmission { get; set; } = 50f;
 		public float maxEnergy { get; set; } = 1f;
 
 		// A copy in and out, as the code reads, changes and writes them back.

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using ObteRia;
 using UnityEngine;
@@ -13,10 +14,10 @@ public class EffectTests
 {
 	int _logStart;
 
-	/// <summary>A saved player continued into the window.</summary>
-	void Open(string window)
+	/// <summary>A saved player continued into the window; prepare may change the game folder's files first.</summary>
+	void Open(string window, System.Action<string> prepare = null)
 	{
-		TestGame.Continue(window);
+		TestGame.Continue(window, prepare);
 		Assert.Equal(window, WindowMgr.GetCurrentWindowControl().iName);
 		_logStart = TestGame.Log.Length;
 	}
@@ -28,6 +29,13 @@ public class EffectTests
 		Assert.Equal("MainMenu", WindowMgr.GetCurrentWindowControl().iName);
 		_logStart = TestGame.Log.Length;
 		return Find("MainMenu/Play");
+	}
+
+	/// <summary>The saved player's window configs with that text replaced (for use in Open's prepare).</summary>
+	static void EditConfig(string text, string with)
+	{
+		string objects = Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
+		File.WriteAllText(objects, File.ReadAllText(objects).Replace(text, with));
 	}
 
 	static void Do(params string[] commands)
@@ -182,6 +190,16 @@ public class EffectTests
 		NoErrors();
 	}
 
+	[Fact]
+	public void GhostLeftAliveByItsCallbackStillEndsOnce()
+	{
+		Open("Loc_01", game => EditConfig("<key>GhostGone</key><string>Kill: Loc_01_ghost; ", "<key>GhostGone</key><string>"));
+		Do("click Loc_01/Ghost", "wait 0.5", "mouse 260 400", "click Loc_01/back", "wait 8");
+		Assert.NotNull(Find("Loc_01/Ghost/Loc_01_ghost(Clone)"));
+		Assert.Single(TestGame.Log.Split('\n'), l => l.Contains("Action [Disable: FirstVisit]"));
+		NoErrors();
+	}
+
 	// ---- Do actions: Parse, SetCallback, Init from the Do verb; the callback when they end
 
 	[Fact]
@@ -266,10 +284,11 @@ public class EffectTests
 	[Fact]
 	public void StoveBurnsWithItsSoundUntilTheBucketPutsItOut()
 	{
-		Open("Loc_05");
+		Open("Loc_05", game => EditConfig("maxSize, 8,", "maxSize, 8, minEmission, 12, maxEmission, 14,"));
 		Do("click Loc_05/Stove", "wait 2");
 		GameObject fire = Find("Loc_05/Stove/AnimFire3(Clone)");
 		Assert.Equal(8f, fire.particleEmitter.maxSize);
+		Assert.Equal(14f, fire.particleEmitter.maxEmission);
 		Assert.Equal(new Vector3(3f, 4f, 1f), fire.transform.localScale);
 		Assert.True(Played("FireLoop"));
 		Do("click Loc_05/Bucket");
@@ -277,6 +296,14 @@ public class EffectTests
 		Assert.False(fire.particleEmitter.emit);
 		Assert.False(Control("Loc_05/Stove").interfaceEnabled);
 		NoErrors();
+	}
+
+	[Fact]
+	public void StoveWithoutItsFireStillCallsBackWhenPutOut()
+	{
+		Open("Loc_05", game => File.Delete(Path.Combine(game, "Game_Data", "Resources", "Particles", "AnimFire3.prefab")));
+		Do("click Loc_05/Stove", "wait 1", "click Loc_05/Bucket");
+		Assert.False(Control("Loc_05/Stove").interfaceEnabled);
 	}
 
 	[Fact]
@@ -385,6 +412,10 @@ public class EffectTests
 		Assert.True(Screen.showCursor);
 		Assert.Null(Find("DisperseCursor(Clone)"));
 		Assert.Null(go.GetComponent<DisperseCursHard>());
+		// A second burst, from the kept pixels, is as large as the first.
+		go.AddComponent<DisperseCursHard>();
+		Wait(0.5f);
+		Assert.Equal(new Vector3(32f, 32f, 1f), Find("DisperseCursor(Clone)").transform.localScale);
 		NoErrors();
 	}
 
@@ -426,7 +457,7 @@ public class EffectTests
 		GameObject go = Start();
 		Vector3 start = go.transform.localPosition;
 		FramesJumping jumping = go.AddComponent<FramesJumping>();
-		float high = 0f;
+		float high = 0f, last = 0f;
 		int rests = 0;
 		for (int i = 0; i < 120; i++)
 		{
@@ -437,6 +468,12 @@ public class EffectTests
 			{
 				rests++;
 			}
+			else if (last != 0f)
+			{
+				// A jump holds its height until the object comes back.
+				Assert.Equal(last, dy);
+			}
+			last = dy;
 		}
 		Assert.True(high >= 2.5f && high <= 5f);
 		Assert.True(rests > 10);
