@@ -8,7 +8,7 @@ using ObteRia;
 public class Loc10Actions : MGActions
 {
 	[SerializeField]
-	private ArrayList _turns;
+	private ArrayList _turns = new ArrayList(4) { 0, 0, 0, 0 };
 	[SerializeField]
 	private readonly ArrayList _check = new ArrayList(4) { 1, 3, 1, 2 };
 

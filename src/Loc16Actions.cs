@@ -20,7 +20,7 @@ public class Loc16Actions : MGActions
     [SerializeField] Place[] _places = new Place[6];
     [SerializeField] int[] _placeSkull = new int[6];
     [SerializeField] int[] _placeRune = new int[6];
-	private ArrayList skulls, runes;
+	private ArrayList skulls = new ArrayList(), runes = new ArrayList();
 	
 	private GameObject _circle, _gear, _skelet;
 	private GameObject _upAnchor, _downAnchor;
@@ -197,8 +197,8 @@ public class Loc16Actions : MGActions
 
     protected override void DoSaveToConfig(Hashtable miniGameSaved)
     {
-		// skulls and runes are only assigned in DoSetFromConfig. These lists are reused, and the
-		// same instances are stored back into the hashtable.
+		// skulls and runes start empty and are replaced only in DoSetFromConfig. These lists are
+		// reused, and the same instances are stored back into the hashtable.
 		skulls.Clear();
 		runes.Clear();
 		for (int i = 0; i < 6; ++i)

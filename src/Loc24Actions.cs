@@ -38,6 +38,7 @@ public class Loc24Actions : MGActions {
                                   Vector2 inltOffset, Vector2 incompletePos) {
             Chip ch = new Chip();
             ch.go = ingo;
+            ch.initPos = ch.currPos = ingo.transform.localPosition;
             ch.logic = inlogic;
             // Width is taken from row 0, so every row of inlogic must be the same length. An empty
             // array throws here.
@@ -190,7 +191,7 @@ public class Loc24Actions : MGActions {
 
         // This keeps the grab point under the cursor, so the chip does not jump to centre on the
         // pointer.
-        _moveOffset = (Vector2)(_chips[_chipMove].currPos - Cur.worldPos);
+        _moveOffset = (Vector2)(_chips[_chipMove].currPos - gameObject.transform.InverseTransformPoint(Cur.worldPos));
     }
 
     private void StopMove(int chipNum) {

@@ -326,7 +326,7 @@ public class Loc41Actions : MonoBehaviour
   private void StartMove(int chipNum)
   {
     this._chipMove = chipNum;
-    this._moveOffset = this._chips[this._chipMove].currPos - Cur.worldPos;
+    this._moveOffset = this._chips[this._chipMove].currPos - base.gameObject.transform.InverseTransformPoint(Cur.worldPos);
   }
 
   private void FuseStopMove(int numChip)
@@ -558,6 +558,7 @@ public class Loc41Actions : MonoBehaviour
       // Each chip is returned to the place matching its own index, which is the order the scene
       // was built in. Saving right away keeps a reload from restoring the old order.
       _chips[i].initPos = _places[i].posChip;
+      _chips[i].currPos = _places[i].posChip;
     }
     for (int i = 0; i < 9; i++)
     {
@@ -566,7 +567,7 @@ public class Loc41Actions : MonoBehaviour
     SaveToConfig();
     for (int i = 0; i < 9; i++)
     {            
-      iTween.MoveTo(this._chips[i].go, iTween.Hash((object)"position", (object)this._chips[i].initPos, (object)"easetype", (object)iTween.EaseType.linear, (object)"time", (object)1f));
+      iTween.MoveTo(this._chips[i].go, iTween.Hash((object)"position", (object)this._chips[i].initPos, (object)"isLocal", (object)true, (object)"easetype", (object)iTween.EaseType.linear, (object)"time", (object)1f));
     }
     // This waits until the one-second moves have finished before the valves are switched on.
     yield return new WaitForSeconds(1.2f);
@@ -622,14 +623,16 @@ public class Loc41Actions : MonoBehaviour
     if (prefab == null && ObteRia.Stat.isDebug)
       Debug.LogError("Not found prefab");
     _particles[ind] = (GameObject)Instantiate(prefab);
+    // Overlapping sparks may share a slot, so each one stops and destroys its own particles.
+    GameObject particle = _particles[ind];
     _particles[ind].transform.parent = gameObject.transform;
     _particles[ind].transform.localPosition = pos;
     ObteRia.CommonExtensions.StartParticlesEmit(_particles[ind]);
     SoundMgr.PlaySound(null, "ElectroSparks", false, false, 999f);
     yield return new WaitForSeconds(animTime - 0.3f);
-    ObteRia.CommonExtensions.StopParticlesEmit(_particles[ind], false);
+    ObteRia.CommonExtensions.StopParticlesEmit(particle, false);
     yield return new WaitForSeconds(0.3f);
-    Destroy(_particles[ind]);
+    Destroy(particle);
   }
 
   // Мигание индикатора
@@ -746,7 +749,7 @@ public class Loc41Actions : MonoBehaviour
       this._doAnimate = (bool)hashtable["DoAnimate"];
     }
 
-    if (this._doAnimate)
+    if (this._doAnimate && !this._solved)
     {
       // Here the check is interfaceInteractive, while other places check interfaceEnabled.
       if (BigOn.interfaceInteractive)
@@ -873,12 +876,12 @@ public class Loc41Actions : MonoBehaviour
 
   private void QuickSolve()
   {
-    _doAnimate = true;
-    SaveToConfig();
-    // The animated placement runs only if this window is open. Otherwise _doAnimate stays saved
-    // and SetFromConfig runs it on the next entry.
+    // QuickSolve is broadcast to every loaded window, so only the open one is skipped. Its
+    // _doAnimate is saved at once, and SetFromConfig replays the placement if it is left first.
     if (this.gameObject == WindowMgr.GetCurrentWindowControl().gameObject)
     {
+      _doAnimate = true;
+      SaveToConfig();
       this.StartCoroutine("SetInPlaces");
     }
   }

@@ -297,10 +297,11 @@ public class Loc48Actions : MonoBehaviour {
 		_stoneMove = stNum;
 		// Picking up a stone cancels a pending solved report, so a board disturbed during the
 		// delay is not reported.
+		StopCoroutine("FinalMove");
 		StopCoroutine("CallLocationSolved");
 		ShiftStoneZ(_stoneMove);
 		// Grab offset keeps the stone from jumping to the cursor; Update adds it back every frame.
-		_moveOffset = _stones[_stoneMove].currPos - Cur.worldPos;
+		_moveOffset = _stones[_stoneMove].currPos - transform.InverseTransformPoint(Cur.worldPos);
 	}
 	// CheckAndPut опускаем камень
 	private void StopMove(int stNum) {
@@ -529,7 +530,7 @@ public class Loc48Actions : MonoBehaviour {
 		// Every stone must sit on a cell with logic equal to that cell's correctLogic; the report
 		// comes 0.5 s plus 0.1 s later.
 		if (x == true) {
-			StartCoroutine(FinalMove());
+			StartCoroutine("FinalMove");
 		}
 	}
 	IEnumerator CallLocationSolved() {

@@ -418,7 +418,7 @@ public class Loc53Actions : MonoBehaviour
 		if (_needMove != -1) {
 			// A drag fires once the cursor is more than sqrt(2500) = 50 units from the figure's
 			// slot. Then _needMove is cleared, so one press gives at most one move.
-			Vector2 _vM = (Vector2)Cur.worldPos - _places[_bats[_needMove].num].pos;
+			Vector2 _vM = (Vector2)bats.InverseTransformPoint(Cur.worldPos) - _places[_bats[_needMove].num].pos;
 			if (_vM.sqrMagnitude > moveSensitive) {
 				CheckAndMove(_needMove,_vM);
 				_needMove = -1;

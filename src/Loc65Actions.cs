@@ -8,9 +8,9 @@ using ObteRia;
 /// </summary>
 public class Loc65Actions : MGActions {
 	[SerializeField]
-	private ArrayList boxes;
+	private ArrayList boxes = new ArrayList();
 	[SerializeField]
-	private ArrayList ctrls;
+	private ArrayList ctrls = new ArrayList();
 	
 	[SerializeField]
 	private Place[] _places = new Place[25];

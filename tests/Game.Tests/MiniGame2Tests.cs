@@ -236,8 +236,10 @@ public class MiniGame2Tests
 	public void FrogSkipSolvesAlsoWhenLeftAtOnce()
 	{
 		Start("Loc_53");
-		int[] at = { 0, 1, 2, 4, 5, 6 };
-		Frog(at, 2, 1);
+		// On the window drawn at half size the pull is still read around the figure.
+		GameObject.Find("Loc_53").transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+		TestGame.Do("mouse 208.75 232.5", "down Loc_53/bats/bat2", "wait 0.1", "mouse 238.75 262.5", "wait 0.1", "up", "wait 1.2");
+		Assert.Equal(new ArrayList { 0, 1, -1, 2, 3, 4, 5 }, (ArrayList)Saved("Loc_53")["Places"]);
 		Skip();
 		Assert.Equal(0, Saved("Loc_53")["curstep"]);
 		Resume("Loc_53");
@@ -293,6 +295,25 @@ public class MiniGame2Tests
 		NoErrors();
 	}
 
+	[Fact]
+	public void WeightsOnAHalfSizeWindowFollowTheCursorAndTheSkipPlaysOnce()
+	{
+		Start("Loc_41");
+		// The window drawn at half size: the weights follow the cursor and the skip puts them home.
+		GameObject.Find("Loc_41").transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+		Drag("Loc_41/weights/w10", 250, 150, 127.5f, 152.5f);
+		Assert.Equal(new ArrayList { 0, 1, 2, 3, 4, 8, 6, 7, 5 }, (ArrayList)Saved("Loc_41")["Places"]);
+		Skip();
+		TestGame.Do("wait 4.2");
+		Assert.True(Solved("Loc_41"));
+		Assert.Equal(640f, GameObject.Find("Loc_41/weights/w15").transform.localPosition.x);
+		// Left as it reports itself solved, the game does not play the skip again on the next entry.
+		Resume("Loc_41");
+		TestGame.Do("wait 5");
+		Assert.DoesNotContain("Action [Player: Loc_41_Solved, true]", TestGame.Log);
+		NoErrors();
+	}
+
 	// Stone n's saved "x, y, z, angle, cell".
 	static string Stone(int n)
 	{
@@ -314,9 +335,11 @@ public class MiniGame2Tests
 
 		Resume("Loc_48");
 		Assert.Equal(900f, GameObject.Find("Loc_48/Chip06").transform.localPosition.x);
-		Drag("Loc_48/Chip05", 573, 516, 430, 520);
-		Drag("Loc_48/Chip06", 900, 400, 570, 510);
-		Drag("Loc_48/Chip15", 920, 200, 720, 222);
+		// On the window drawn at half size the stones still follow the cursor.
+		GameObject.Find("Loc_48").transform.localScale = new Vector3(0.5f, 0.5f, 1f);
+		Drag("Loc_48/Chip05", 286.5f, 258, 215, 260);
+		Drag("Loc_48/Chip06", 450, 200, 285, 255);
+		Drag("Loc_48/Chip15", 460, 100, 360, 111);
 		Assert.Equal("573, 516, ", Stone(6).Substring(0, 10));
 		TestGame.Do("click Loc_48/Chip01", "wait 0.3");
 		Assert.False(Solved("Loc_48"));

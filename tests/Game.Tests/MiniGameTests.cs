@@ -1,5 +1,7 @@
 using System.Collections;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using ObteRia;
 using UnityEngine;
 using Xunit;
@@ -35,6 +37,16 @@ public class MiniGameTests
 		TestGame.Resume();
 	}
 
+	/// <summary>The saved player's games hold no saved lists under these keys (for Continue's prepare).</summary>
+	static void Unsaved(params string[] keys)
+	{
+		string objects = Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
+		foreach (string key in keys)
+		{
+			File.WriteAllText(objects, Regex.Replace(File.ReadAllText(objects), "<key>" + key + "</key><array>.*?</array>", ""));
+		}
+	}
+
 	static void Clean(string window)
 	{
 		NoErrors();
@@ -58,7 +70,8 @@ public class MiniGameTests
 	[Fact]
 	public void Loc10DialsInOrderSolveAndAWrongTurnResets()
 	{
-		Start("Loc_10");
+		// A first play without saved turns starts from none.
+		TestGame.Continue("Loc_10", game => Unsaved("Turns"));
 		Clean("Loc_10");
 		TestGame.Do("click Loc_10/Dial1", "wait 1", "click Loc_10/Dial2", "wait 1");
 		Assert.Equal("1,1,0,0", Ints(Saved("Loc_10")["Turns"]));
@@ -131,7 +144,8 @@ public class MiniGameTests
 	public void AGameIsEnteredFromItsLocationAndLeftWhenTheOwlSkipsIt()
 	{
 		TestGame.Continue("Loc_06");
-		TestGame.Do("click Loc_06/Zoom_Loc_62", "wait 2");
+		// A game visited before stays loaded meanwhile.
+		TestGame.Do("click Loc_06/Zoom_Loc_41", "wait 2", "click Loc_41/Close", "wait 2", "click Loc_06/Zoom_Loc_62", "wait 2");
 		Assert.Equal("Loc_62", WindowMgr.GetCurrentWindowControl().iName);
 		// Only the owl solves it.
 		TestGame.Do("wait 3");
@@ -144,12 +158,16 @@ public class MiniGameTests
 		Restart("Loc_06");
 		Assert.False(ZoomEnabled("Loc_62"));
 		Assert.True(ZoomEnabled("Loc_65"));
+		// The skip solved no other game.
+		TestGame.Do("click Loc_06/Zoom_Loc_41", "wait 6");
+		Assert.False(Solved("Loc_41"));
 	}
 
 	[Fact]
 	public void TheSkullFoundInTheLocationAndTheStickersOpenLoc16sRings()
 	{
-		TestGame.Continue("Loc_05");
+		// A first play without saved rings turns them from the scene's layout.
+		TestGame.Continue("Loc_05", game => Unsaved("Skulls", "Runes"));
 		TestGame.Do("click Loc_05/Skull", "wait 2", "click FoundedItems/Close", "wait 2");
 		Assert.Contains("Skull", InventoryMgr.GetObjectList());
 		TestGame.Do("click Loc_05/ToLoc06", "wait 2", "click Loc_06/Zoom_Loc_16", "wait 2", "click Loc_16/Bag", "wait 1",
@@ -205,13 +223,14 @@ public class MiniGameTests
 	[Fact]
 	public void Loc65HandlesTurnBlocksHome()
 	{
-		Start("Loc_65");
+		// A first play without saved handles turns them from the scene's positions.
+		TestGame.Continue("Loc_65", game => Unsaved("Ctrls"));
 		Clean("Loc_65");
 		string start = Ints(Saved("Loc_65")["Boxes"]);
 		TestGame.Do("click Loc_65/Handles/han11", "wait 1.5");
 		Assert.NotEqual(start, Ints(Saved("Loc_65")["Boxes"]));
 		Restart("Loc_65");
-		Assert.Equal(0, (int)((ArrayList)Saved("Loc_65")["Ctrls"])[10]);
+		Assert.Equal(1, (int)((ArrayList)Saved("Loc_65")["Ctrls"])[10]);
 		TestGame.Do("click Loc_65/Handles/han6", "wait 1.5", "click Loc_65/Handles/han1", "wait 4");
 		Assert.Equal(string.Join(",", Enumerable.Range(0, 25)), Ints(Saved("Loc_65")["Boxes"]));
 		Assert.True(Solved("Loc_65"));
@@ -295,12 +314,31 @@ public class MiniGameTests
 		Assert.StartsWith("850, 650", (string)((ArrayList)Saved("Loc_24")["ChipsCurrPos"])[3]);
 		Restart("Loc_24");
 		Assert.Equal(412.5f, EngineHost.FindPath("Loc_24/Chip0").transform.localPosition.x);
+		// On the window drawn at half size the chips still follow the cursor.
+		EngineHost.FindPath("Loc_24").transform.localScale = new Vector3(0.5f, 0.5f, 1f);
 		for (int i = 1; i < 7; i++)
 		{
-			Drag("Loc_24/Chip" + i, init[i][0], init[i][1], done[i][0], done[i][1]);
+			Drag("Loc_24/Chip" + i, init[i][0] / 2, init[i][1] / 2, done[i][0] / 2, done[i][1] / 2);
 		}
 		TestGame.Do("wait 1");
 		Assert.True(Solved("Loc_24"));
+		NoErrors();
+	}
+
+	[Fact]
+	public void Loc24ChipsWithoutASavedLayoutGoBackWhereTheyStood()
+	{
+		TestGame.Continue("Loc_24", game =>
+		{
+			Unsaved("ChipsInitPos", "ChipsCurrPos");
+			string bundle = Path.Combine(game, "Load", "Bundles", "Loc_24.unity3d");
+			File.WriteAllText(bundle, File.ReadAllText(bundle).Replace("Chip3\n", "Chip3 @ 850, 650, 0\n").Replace("Chip4\n", "Chip4 @ 850, 470, 0\n"));
+		});
+		Clean("Loc_24");
+		// Dropped off the board, a chip goes back; the chips not moved are saved where they stand.
+		Drag("Loc_24/Chip3", 850f, 650f, 850f, 300f);
+		Assert.Equal(850f, EngineHost.FindPath("Loc_24/Chip3").transform.localPosition.x);
+		Assert.StartsWith("850, 470", (string)((ArrayList)Saved("Loc_24")["ChipsCurrPos"])[4]);
 		NoErrors();
 	}
 
