@@ -113,6 +113,7 @@ public class Loc102zoom3Actions : MonoBehaviour
 
         _windowControl.CallAction("LocationSolved");
         _solved = true;
+        _doAnimate = false;
         SaveToConfig();
 
         Msg.Call("StartInputAllow");
@@ -159,6 +160,7 @@ public class Loc102zoom3Actions : MonoBehaviour
         if (!final)
         {
             curStep = -1;
+            curId = new int[5];
             _windowControl.CallAction("DoReset");
         }
         else
@@ -209,6 +211,7 @@ public class Loc102zoom3Actions : MonoBehaviour
 
     IEnumerator SetInPlaces()
     {
+        Msg.Call("StopInputAllow");
         for (int i = 0; i < 5; i++)
         {
             // Already-correct steps are skipped; each missing one is pressed in key order with a
@@ -229,7 +232,6 @@ public class Loc102zoom3Actions : MonoBehaviour
             }
             SaveToConfig();
         }
-        Msg.Call("StopInputAllow");
         StartCoroutine(FinalMove());
     }
 	
@@ -265,8 +267,8 @@ public class Loc102zoom3Actions : MonoBehaviour
         {
             Hashtable ht = _windowControl.iConfig["Saved"] as Hashtable;
 
-            // Casts on "solved" and "DoAnimate" assume SaveToConfig wrote them together with
-            // "places".
+            // SaveToConfig writes "solved" and "DoAnimate" together with "places", so they are
+            // read only with it.
             if (ht.Contains("places"))
             {
                 ArrayList arr = ht["places"] as ArrayList;
@@ -287,10 +289,10 @@ public class Loc102zoom3Actions : MonoBehaviour
                     curId[i] = (int)arr[i];
                     curStep++;
                 }
-            }
 
-            _solved = (bool)ht["solved"];
-            _doAnimate = (bool)ht["DoAnimate"];
+                _solved = (bool)ht["solved"];
+                _doAnimate = (bool)ht["DoAnimate"];
+            }
         }
 
         GetSavedPos();

@@ -83,9 +83,16 @@ public class MiniGame3Tests
 	public void Loc102zoom3SkipPressesTheRest()
 	{
 		Start("Loc_102_zoom3");
-		Press("Loc_102_zoom3", "Stone5Control");
-		Skip(4);
+		// A wrong third stone resets the sequence before the new first one.
+		Press("Loc_102_zoom3", "Stone5Control", "Stone2Control", "Stone1Control", "Stone5Control");
+		// A stone pressed while the skip plays is not taken.
+		TestGame.Do("key F10", "wait 2.5", "click Console/Hint", "wait 0.7", "click Loc_102_zoom3/Stone3Control", "wait 2");
 		Assert.Equal(new[] { 5, 2, 4, 1, 3 }, Ints(Saved("Loc_102_zoom3")["places"]));
+		Assert.Equal(1, Solved("Loc_102_zoom3"));
+
+		// The game ends before the way back to Loc_06 is done: the next start leaves once more.
+		Reenter();
+		TestGame.Do("wait 1");
 		Assert.Equal(1, Solved("Loc_102_zoom3"));
 		Clean("Loc_102_zoom3");
 	}
