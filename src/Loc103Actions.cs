@@ -224,7 +224,9 @@ public class Loc103Actions : MonoBehaviour
 		}
 		
 		SaveToConfig();
-		CheckSolve();
+		// Once solved, a release must not apply the solved layout's shifts again.
+		if (!_solved)
+			CheckSolve();
 	}
 
 	void ShiftChips(int chipNum)
@@ -263,9 +265,8 @@ public class Loc103Actions : MonoBehaviour
 		//не уходит ли за границы
 		Chip ch = _chips[chipNum];
 
-		// Clamp bounds are the area rect shrunk by the chip's half size; note the lower y uses
-		// yMin minus the half height.
-		Vector2 min = new Vector2(areaRect.xMin + ch.halfSize.x, areaRect.yMin - ch.halfSize.y);
+		// Clamp bounds are the area rect shrunk by the chip's half size.
+		Vector2 min = new Vector2(areaRect.xMin + ch.halfSize.x, areaRect.yMin + ch.halfSize.y);
 		Vector2 max = new Vector2(areaRect.xMax - ch.halfSize.x, areaRect.yMax - ch.halfSize.y);
 		
 		if (ch.currPos.x < min.x)
@@ -365,7 +366,9 @@ public class Loc103Actions : MonoBehaviour
 
 		yield return new WaitForSeconds(0.6f);
 		
-		Msg.Call("StartInputAllow");
+		// A FinalMove started by CheckSolve allows input again itself when the slide ends.
+		if (_solved)
+			Msg.Call("StartInputAllow");
 	}
 
 	public void Update()

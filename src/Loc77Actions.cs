@@ -282,9 +282,11 @@ public class Loc77Actions : MonoBehaviour {
 		
 		// Waits past the half-period rotation tweens, so CheckSolve reads every chip at zero.
 		yield return new WaitForSeconds(tmFinalAnim/2+0.1f);
-		CheckSolve ();
+		bool solve = CheckSolve ();
 		SaveToConfig ();
-		Msg.Call("StartInputAllow");
+		// A FinalMove started by CheckSolve allows input again when it ends.
+		if (!solve)
+			Msg.Call("StartInputAllow");
 	}
 	
 	private void QuickSolve () {

@@ -226,7 +226,10 @@ public class MiniGame3Tests
 	public void Loc103SkipPutsAllHome()
 	{
 		Start("Loc_103");
-		Skip(6);
+		// A piece dropped home while the picture slides, and one after: the picture slides once.
+		Skip(2.5f);
+		TestGame.Do("click Loc_103/Chip3", "wait 2", "click Loc_103/Chip4", "wait 2");
+		Assert.Equal(700f, GameObject.Find("Loc_103/pieces").transform.localPosition.x);
 		Assert.Equal(new Vector2(730, 620), (Vector2)Glass(24));
 		Assert.True((bool)Saved("Loc_103")["solved"]);
 		Assert.Equal(1, Solved("Loc_103"));
@@ -266,7 +269,10 @@ public class MiniGame3Tests
 	public void Loc77SkipTurnsAllRingsHome()
 	{
 		Start("Loc_77");
-		Skip(3);
+		// A ring held while the lamp lights up is not taken.
+		Skip(0.8f);
+		Ring(0, 90);
+		TestGame.Do("wait 1");
 		Assert.Equal(new[] { 0, 0, 0, 0, 0 }, Ints(Saved("Loc_77")["angles"]));
 		Assert.True((bool)Saved("Loc_77")["DoAnimate"]);
 		Assert.Equal(1, Solved("Loc_77"));
