@@ -553,8 +553,8 @@ public class Loc109Actions : MonoBehaviour
 
 	private void SetFromConfig(object paramHash)
 	{
-		// Slots are cleared even when nothing is saved, so with no "chips" entry every slot reads
-		// as empty.
+		// Slots are cleared first; each chip marks its slot again below, also when nothing is
+		// saved.
 		for (var i = 0; i < nPl; i++)
 		{
 			_places[i].col = color.none;
@@ -579,6 +579,11 @@ public class Loc109Actions : MonoBehaviour
 
 			_solved = (bool)miniGameConfig["solved"];
 			curStep = (int)miniGameConfig["curstep"];
+		}
+
+		for (var i = 0; i < nCh; i++)
+		{
+			_places[_chips[i].num].col = _chips[i].color;
 		}
 
 		CheckSolve();

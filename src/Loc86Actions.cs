@@ -121,7 +121,7 @@ public class Loc86Actions : MonoBehaviour
         _tops[0] = BaseControl.FindChildGO(gameObject, "top/close", true);
 		for (int i = 0; i < (progressBar.transform.childCount - 1);i++)
 		{
-		    _tops[i + 1] = progressBar.transform.GetChild(i).gameObject; 
+		    _tops[i + 1] = progressBar.transform.GetChild(i + 1).gameObject; 
 		}
         _tops[progressBar.transform.childCount - 1] = BaseControl.FindChildGO(gameObject, "top/open", true);
 		
@@ -514,7 +514,7 @@ public class Loc86Actions : MonoBehaviour
     {
         public GameObject go;
         public Vector2 keyPos;
-        public Vector2 currPos;
+        public Vector3 currPos;
         public Vector2 posLogic;
         public Vector2 type;
 

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.IO;
 using System.Linq;
 using ObteRia;
 using UnityEngine;
@@ -21,9 +22,9 @@ public class MiniGame3Tests
 		return WindowMgr.GetWindowControl(name);
 	}
 
-	static void Start(string window)
+	static void Start(string window, System.Action<string> prepare = null)
 	{
-		TestGame.Continue(window);
+		TestGame.Continue(window, prepare);
 	}
 
 	/// <summary>Leaves the game and continues it: the window is made anew from the saved profile.</summary>
@@ -101,6 +102,8 @@ public class MiniGame3Tests
 	public void Loc86TilesSlideIntoTheGapUntilHome()
 	{
 		Start("Loc_86");
+		// Rows 0 and 1 and columns 0 and 1 are home: the arrow stands at the fourth segment.
+		Assert.Equal(260f, GameObject.Find("Loc_86/arrow").transform.localPosition.x);
 		GameObject chip23 = GameObject.Find("Loc_86/Chip23");
 		Vector3 start = chip23.transform.localPosition;
 		// Chip1 is nowhere near the gap: nothing moves.
@@ -179,6 +182,18 @@ public class MiniGame3Tests
 		Skip(5);
 		Assert.Equal(new[] { 4, 5, 6, 1, 2, 3 }, Ints(Saved("Loc_109")["chips"]));
 		Assert.Equal(1, Solved("Loc_109"));
+		Clean("Loc_109");
+	}
+
+	[Fact]
+	public void Loc109GearsKeepTheirSlotsWithNoSavedList()
+	{
+		Start("Loc_109", game => File.WriteAllText(Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml"),
+			File.ReadAllText(Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml")).Replace("<key>chips</key><array><integer>1</integer>"
+				+ "<integer>2</integer><integer>3</integer><integer>4</integer><integer>5</integer><integer>6</integer></array>", "")));
+		// Slot 2 holds gear 2: gear 1 goes back.
+		Gear(1, 1, 2);
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Ints(Saved("Loc_109")["chips"]));
 		Clean("Loc_109");
 	}
 
