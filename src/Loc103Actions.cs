@@ -210,7 +210,7 @@ public class Loc103Actions : MonoBehaviour
 		_chips[_chipMove].allRight = false;
 		ShiftChips(_chipMove);
 		// Offset keeps the grab point under the cursor instead of jumping the chip's centre to it.
-		_moveOffset = _chips[_chipMove].currPos - Cur.worldPos;	
+		_moveOffset = _chips[_chipMove].currPos - gameObject.transform.InverseTransformPoint(Cur.worldPos);	
 	}
 
 	void StopMove(int chipNum)

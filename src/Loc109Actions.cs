@@ -266,7 +266,7 @@ public class Loc109Actions : MonoBehaviour
 		// Must run before the offset is taken so that currPos includes the new z.
 		ShiftChips(_chipMove);
 
-		_moveOffset = _chips[_chipMove].currPos - (Vector3)Cur.worldPos;
+		_moveOffset = _chips[_chipMove].currPos - gameObject.transform.InverseTransformPoint(Cur.worldPos);
 	}
 
 	/// <summary>

@@ -154,7 +154,7 @@ public class Loc67zoom1Actions : MonoBehaviour {
 	
 	private void StartMove(int stNum) {
 		_stoneMove = stNum;
-		_moveOffset = _stones[_stoneMove].currPos - Cur.worldPos;
+		_moveOffset = _stones[_stoneMove].currPos - gameObject.transform.InverseTransformPoint(Cur.worldPos);
 	}
 	
 	private void ChipMouseUp(object paramHash) {

@@ -421,7 +421,7 @@ public class Loc71Actions : MonoBehaviour
         // сдвинем зачипы
         ShiftChips(_chipMove);
         // расчитаем смещение позиции
-        _moveOffset = _chips[_chipMove].currPos - Cur.worldPos;
+        _moveOffset = _chips[_chipMove].currPos - gameObject.transform.InverseTransformPoint(Cur.worldPos);
     }
 
     void StopMove(int chipNum)
