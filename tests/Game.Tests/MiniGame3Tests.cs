@@ -1,4 +1,5 @@
 using System.Collections;
+using System.IO;
 using System.Linq;
 using ObteRia;
 using UnityEngine;
@@ -21,9 +22,9 @@ public class MiniGame3Tests
 		return WindowMgr.GetWindowControl(name);
 	}
 
-	static void Start(string window)
+	static void Start(string window, System.Action<string> prepare = null)
 	{
-		TestGame.Continue(window);
+		TestGame.Continue(window, prepare);
 	}
 
 	/// <summary>Leaves the game and continues it: the window is made anew from the saved profile.</summary>
@@ -83,9 +84,16 @@ public class MiniGame3Tests
 	public void Loc102zoom3SkipPressesTheRest()
 	{
 		Start("Loc_102_zoom3");
-		Press("Loc_102_zoom3", "Stone5Control");
-		Skip(4);
+		// A wrong third stone resets the sequence before the new first one.
+		Press("Loc_102_zoom3", "Stone5Control", "Stone2Control", "Stone1Control", "Stone5Control");
+		// A stone pressed while the skip plays is not taken.
+		TestGame.Do("key F10", "wait 2.5", "click Console/Hint", "wait 0.7", "click Loc_102_zoom3/Stone3Control", "wait 2");
 		Assert.Equal(new[] { 5, 2, 4, 1, 3 }, Ints(Saved("Loc_102_zoom3")["places"]));
+		Assert.Equal(1, Solved("Loc_102_zoom3"));
+
+		// The game ends before the way back to Loc_06 is done: the next start leaves once more.
+		Reenter();
+		TestGame.Do("wait 1");
 		Assert.Equal(1, Solved("Loc_102_zoom3"));
 		Clean("Loc_102_zoom3");
 	}
@@ -94,6 +102,8 @@ public class MiniGame3Tests
 	public void Loc86TilesSlideIntoTheGapUntilHome()
 	{
 		Start("Loc_86");
+		// Rows 0 and 1 and columns 0 and 1 are home: the arrow stands at the fourth segment.
+		Assert.Equal(260f, GameObject.Find("Loc_86/arrow").transform.localPosition.x);
 		GameObject chip23 = GameObject.Find("Loc_86/Chip23");
 		Vector3 start = chip23.transform.localPosition;
 		// Chip1 is nowhere near the gap: nothing moves.
@@ -175,6 +185,18 @@ public class MiniGame3Tests
 		Clean("Loc_109");
 	}
 
+	[Fact]
+	public void Loc109GearsKeepTheirSlotsWithNoSavedList()
+	{
+		Start("Loc_109", game => File.WriteAllText(Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml"),
+			File.ReadAllText(Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml")).Replace("<key>chips</key><array><integer>1</integer>"
+				+ "<integer>2</integer><integer>3</integer><integer>4</integer><integer>5</integer><integer>6</integer></array>", "")));
+		// Slot 2 holds gear 2: gear 1 goes back.
+		Gear(1, 1, 2);
+		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Ints(Saved("Loc_109")["chips"]));
+		Clean("Loc_109");
+	}
+
 	static Vector3 Glass(int i)
 	{
 		return ((ArrayList)Saved("Loc_103")["chips"])[i].ToString().ParseVector3();
@@ -219,7 +241,10 @@ public class MiniGame3Tests
 	public void Loc103SkipPutsAllHome()
 	{
 		Start("Loc_103");
-		Skip(6);
+		// A piece dropped home while the picture slides, and one after: the picture slides once.
+		Skip(2.5f);
+		TestGame.Do("click Loc_103/Chip3", "wait 2", "click Loc_103/Chip4", "wait 2");
+		Assert.Equal(700f, GameObject.Find("Loc_103/pieces").transform.localPosition.x);
 		Assert.Equal(new Vector2(730, 620), (Vector2)Glass(24));
 		Assert.True((bool)Saved("Loc_103")["solved"]);
 		Assert.Equal(1, Solved("Loc_103"));
@@ -259,7 +284,10 @@ public class MiniGame3Tests
 	public void Loc77SkipTurnsAllRingsHome()
 	{
 		Start("Loc_77");
-		Skip(3);
+		// A ring held while the lamp lights up is not taken.
+		Skip(0.8f);
+		Ring(0, 90);
+		TestGame.Do("wait 1");
 		Assert.Equal(new[] { 0, 0, 0, 0, 0 }, Ints(Saved("Loc_77")["angles"]));
 		Assert.True((bool)Saved("Loc_77")["DoAnimate"]);
 		Assert.Equal(1, Solved("Loc_77"));
