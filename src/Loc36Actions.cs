@@ -592,13 +592,14 @@ public class Loc36Actions : MonoBehaviour
 
     void QuickSolve()
     {
-        _doAnimate = true;
-
-        SaveToConfig();
-
-        //Don't let Animation coroutine run when other window is visible
+        //Don't let Animation coroutine run when other window is visible; only the shown one
+        //saves the flag, so the skip of another game does not solve this one on its next entry
         if (gameObject == WindowMgr.GetCurrentWindowControl().gameObject)
         {
+            _doAnimate = true;
+
+            SaveToConfig();
+
             StartCoroutine("SetInPlaces");
         }
     }
