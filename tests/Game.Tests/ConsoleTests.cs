@@ -267,12 +267,8 @@ public class ConsoleTests
 	[InlineData("Console/Hint")]
 	public void ATipTheSceneShowsHidesOnAFarClickOrItsControl(string click)
 	{
-		TestGame.Continue(HO, game =>
-		{
-			string objects = System.IO.Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
-			System.IO.File.WriteAllText(objects, System.IO.File.ReadAllText(objects).Replace("ChooseObjectSetOf, 2; CallTo: Console, SetHOConsole",
-				"ChooseObjectSetOf, 2; CallTo: Console, SetHOConsole; Tips: number=1, skip=true, control=Hint"));
-		});
+		TestGame.Continue(HO, game => TestGame.EditObjects(s => s.Replace("ChooseObjectSetOf, 2; CallTo: Console, SetHOConsole",
+			"ChooseObjectSetOf, 2; CallTo: Console, SetHOConsole; Tips: number=1, skip=true, control=Hint")));
 		TestGame.Do("wait 1");
 		Assert.True(WindowMgr.CheckVizibility("Tips"));
 		TestGame.Do("click " + click, "wait 1");

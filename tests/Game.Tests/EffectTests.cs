@@ -31,13 +31,6 @@ public class EffectTests
 		return Find("MainMenu/Play");
 	}
 
-	/// <summary>The saved player's window configs with that text replaced (for use in Open's prepare).</summary>
-	static void EditConfig(string text, string with)
-	{
-		string objects = Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
-		File.WriteAllText(objects, File.ReadAllText(objects).Replace(text, with));
-	}
-
 	static void Do(params string[] commands)
 	{
 		TestGame.Do(commands);
@@ -193,7 +186,7 @@ public class EffectTests
 	[Fact]
 	public void GhostLeftAliveByItsCallbackStillEndsOnce()
 	{
-		Open("Loc_01", game => EditConfig("<key>GhostGone</key><string>Kill: Loc_01_ghost; ", "<key>GhostGone</key><string>"));
+		Open("Loc_01", game => TestGame.EditObjects(s => s.Replace("<key>GhostGone</key><string>Kill: Loc_01_ghost; ", "<key>GhostGone</key><string>")));
 		Do("click Loc_01/Ghost", "wait 0.5", "mouse 260 400", "click Loc_01/back", "wait 8");
 		Assert.NotNull(Find("Loc_01/Ghost/Loc_01_ghost(Clone)"));
 		Assert.Single(TestGame.Log.Split('\n'), l => l.Contains("Action [Disable: FirstVisit]"));
@@ -284,7 +277,7 @@ public class EffectTests
 	[Fact]
 	public void StoveBurnsWithItsSoundUntilTheBucketPutsItOut()
 	{
-		Open("Loc_05", game => EditConfig("maxSize, 8,", "maxSize, 8, minEmission, 12, maxEmission, 14,"));
+		Open("Loc_05", game => TestGame.EditObjects(s => s.Replace("maxSize, 8,", "maxSize, 8, minEmission, 12, maxEmission, 14,")));
 		Do("click Loc_05/Stove", "wait 2");
 		GameObject fire = Find("Loc_05/Stove/AnimFire3(Clone)");
 		Assert.Equal(8f, fire.particleEmitter.maxSize);

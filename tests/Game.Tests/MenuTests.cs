@@ -142,11 +142,7 @@ public class MenuTests
 		Assert.Equal(1, Reg.Get<int>("PLAYER", "Difficulty"));
 
 		// A disabled trigger takes no step and keeps its saved count.
-		TestGame.Continue("Difficulty", game =>
-		{
-			string player = Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
-			File.WriteAllText(player, File.ReadAllText(player).Replace("<string>Switch</string>", "<string>Switch</string><key>Enabled</key><false/>"));
-		});
+		TestGame.Continue("Difficulty", game => TestGame.EditObjects(s => s.Replace("<string>Switch</string>", "<string>Switch</string><key>Enabled</key><false/>")));
 		TestGame.Do("click Difficulty/Next", "wait 0.5");
 		objects = new Hashtable();
 		PList.Load(Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml"), objects);

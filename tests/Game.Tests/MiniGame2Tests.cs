@@ -94,13 +94,9 @@ public class MiniGame2Tests
 	public void DialLockRollsOneSymbolAPressAndOpensAtItsCode()
 	{
 		// A saved game whose dials show 7 5 2 1.
-		Start("Loc_02_zoom3", game =>
-		{
-			string objects = System.IO.Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
-			System.IO.File.WriteAllText(objects, System.IO.File.ReadAllText(objects).Replace("<key>Saved</key><dict></dict>",
-				"<key>Saved</key><dict><key>Digits</key><dict><key>0</key><integer>7</integer><key>1</key><integer>5</integer>"
-				+ "<key>2</key><integer>2</integer><key>3</key><integer>1</integer></dict></dict>"));
-		});
+		Start("Loc_02_zoom3", game => TestGame.EditObjects(s => s.Replace("<key>Saved</key><dict></dict>",
+			"<key>Saved</key><dict><key>Digits</key><dict><key>0</key><integer>7</integer><key>1</key><integer>5</integer>"
+			+ "<key>2</key><integer>2</integer><key>3</key><integer>1</integer></dict></dict>")));
 		// A press while the dial still rolls is lost; 7 rolls over to 0.
 		TestGame.Do("click Loc_02_zoom3/handle4", "click Loc_02_zoom3/handle4", "wait 0.5", "click Loc_02_zoom3/handle1", "wait 0.5");
 		Assert.Equal(2, Digit(3));

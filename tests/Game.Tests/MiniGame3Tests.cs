@@ -188,9 +188,8 @@ public class MiniGame3Tests
 	[Fact]
 	public void Loc109GearsKeepTheirSlotsWithNoSavedList()
 	{
-		Start("Loc_109", game => File.WriteAllText(Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml"),
-			File.ReadAllText(Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml")).Replace("<key>chips</key><array><integer>1</integer>"
-				+ "<integer>2</integer><integer>3</integer><integer>4</integer><integer>5</integer><integer>6</integer></array>", "")));
+		Start("Loc_109", game => TestGame.EditObjects(s => s.Replace("<key>chips</key><array><integer>1</integer>"
+			+ "<integer>2</integer><integer>3</integer><integer>4</integer><integer>5</integer><integer>6</integer></array>", "")));
 		// Slot 2 holds gear 2: gear 1 goes back.
 		Gear(1, 1, 2);
 		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, Ints(Saved("Loc_109")["chips"]));
@@ -354,10 +353,11 @@ public class MiniGame3Tests
 		Start("Loc_71");
 		Piece(0, 3);
 		TestGame.Do("click Loc_71/Close", "wait 2", "click Loc_06/Zoom_Loc_77", "wait 2", "click Loc_77/Close", "wait 2",
-			"click Loc_06/Zoom_Loc_102_zoom3", "wait 2", "click Loc_102_zoom3/Close", "wait 2", "click Loc_06/Zoom_Loc_86", "wait 2");
+			"click Loc_06/Zoom_Loc_102_zoom3", "wait 2", "click Loc_102_zoom3/Close", "wait 2", "click Loc_06/Zoom_Loc_36", "wait 2", "click Loc_36/Close", "wait 2",
+			"click Loc_06/Zoom_Loc_86", "wait 2");
 		Skip(3);
 		Assert.Equal(1, Solved("Loc_86"));
-		foreach (string game in new[] { "Loc_71", "Loc_77", "Loc_102_zoom3" })
+		foreach (string game in new[] { "Loc_71", "Loc_77", "Loc_102_zoom3", "Loc_36" })
 		{
 			Assert.True(Saved(game) == null || !(bool)Saved(game)["DoAnimate"], game);
 		}

@@ -40,10 +40,9 @@ public class MiniGameTests
 	/// <summary>The saved player's games hold no saved lists under these keys (for Continue's prepare).</summary>
 	static void Unsaved(params string[] keys)
 	{
-		string objects = Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
 		foreach (string key in keys)
 		{
-			File.WriteAllText(objects, Regex.Replace(File.ReadAllText(objects), "<key>" + key + "</key><array>.*?</array>", ""));
+			TestGame.EditObjects(s => Regex.Replace(s, "<key>" + key + "</key><array>.*?</array>", ""));
 		}
 	}
 

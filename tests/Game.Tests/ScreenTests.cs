@@ -321,12 +321,8 @@ public class ScreenTests
 	[Fact]
 	public void ExtrasRestoreTheSavedConceptArtPage()
 	{
-		OpenExtras(game =>
-		{
-			string objects = Path.Combine(TestGame.Profiles, "Players", "1", "Objects.xml");
-			File.WriteAllText(objects, File.ReadAllText(objects).Replace("<key>Extras</key>\n\t<dict>",
-				"<key>Extras</key>\n\t<dict>\n\t\t<key>Saved</key><dict><key>ConceptArt</key><integer>4</integer></dict>"));
-		});
+		OpenExtras(game => TestGame.EditObjects(s => s.Replace("<key>Extras</key>\n\t<dict>",
+			"<key>Extras</key>\n\t<dict>\n\t\t<key>Saved</key><dict><key>ConceptArt</key><integer>4</integer></dict>")));
 		TestGame.Do("click Extras/ConceptArt", "wait 0.5");
 		Assert.Equal("4/10", Text("Extras/ConceptArtSetText"));
 		NoErrors();

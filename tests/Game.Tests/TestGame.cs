@@ -119,6 +119,13 @@ public static class TestGame
 			+ string.Concat(items.Select(i => "<string>" + i + "</string>")) + "</array></dict></dict></plist>");
 	}
 
+	/// <summary>Changes the saved player's window configs (for use in Boot's prepare, after MakePlayer).</summary>
+	public static void EditObjects(Func<string, string> edit)
+	{
+		string objects = Path.Combine(Profiles, "Players", "1", "Objects.xml");
+		File.WriteAllText(objects, edit(File.ReadAllText(objects)));
+	}
+
 	/// <summary>Runs host commands, one a line.</summary>
 	public static void Do(params string[] commands)
 	{
