@@ -302,8 +302,8 @@ public class ConsoleActions : MonoBehaviour {
 		_borderLeft = BaseControl.FindChildGO(gameObject, "border_Left", true);
 		GameObject diaryAnimGO = BaseControl.FindChildGO(gameObject, "DiaryAnim", true);
 		diaryAnimGO.transform.parent = _borderLeft.transform;
-		GameObject modsMenugGO = _windowControl.GetInterfaceControl("Menu").gameObject;
-		modsMenugGO.transform.parent = _borderLeft.transform;
+		GameObject menuGO = _windowControl.GetInterfaceControl("Menu").gameObject;
+		menuGO.transform.parent = _borderLeft.transform;
 		_borderLeftPos = _borderLeft.transform.localPosition;
 		_borderRight = BaseControl.FindChildGO(gameObject, "border_Right", true);
 		hintText = BaseControl.FindChildGO(gameObject, "Helpers/textHINT", true);
@@ -315,7 +315,7 @@ public class ConsoleActions : MonoBehaviour {
 	}
 
 	void CollectDiaryBook() {
-		for (int i = 0; i < 6; ++i) {
+		for (int i = 0; i < _diaryAnim.Length; ++i) {
 			_diaryAnim[i] = BaseControl.FindChildGO(gameObject, "DiaryAnim/Diary" + (i + 1), true);
 			// Only the first diary frame is visible at the start; the others are shown by the open
 			// and flashing animations.
@@ -330,7 +330,7 @@ public class ConsoleActions : MonoBehaviour {
 		_diaryAnchor = new GameObject("DiaryAnchor");
 		_diaryAnchor.transform.position = _diaryAnim[0].transform.position;
 		_diaryAnchor.transform.parent = _diaryGlow.transform.parent;
-		for (int i = 0; i < 6; ++i) {
+		for (int i = 0; i < _diaryAnim.Length; ++i) {
 			_diaryAnim[i].transform.parent = _diaryAnchor.transform;
 		}
 		_diaryGlow.transform.parent = _diaryAnchor.transform;
@@ -349,7 +349,7 @@ public class ConsoleActions : MonoBehaviour {
 		tmpConsole.slideUp = true;
 		
 		_keyObjectMat = Resources.Load("KeyObjects/KeyObject_mat") as Material;
-		for (int i = 0; i < 7; ++i) {
+		for (int i = 0; i < _inventorySlots.Length; ++i) {
 			_inventorySlots[i] = _windowControl.GetInterfaceControl("Inventory" + (i + 1)).gameObject;
 			_inventorySlots[i].renderer.material = _keyObjectMat;
 			_inventorySlots[i].transform.parent = tmpConsole.plane.transform;
@@ -386,7 +386,7 @@ public class ConsoleActions : MonoBehaviour {
 
 		_strokeMat = Resources.Load("Particles/Materials/Stroke") as Material;
 		bool readHoSlotsColor = true;
-		for (int i = 0; i < 12; ++i) {
+		for (int i = 0; i < _hoSlots.Length; ++i) {
 			_hoSlots[i] = BaseControl.FindChildGO(gameObject, "Helpers/Helpers_HO/textHO" + (i + 1), true);
 			if (_hoSlots[i] != null) {
 				// The colour of the first slot found is kept as the normal text colour to restore
@@ -565,7 +565,7 @@ public class ConsoleActions : MonoBehaviour {
 		float tm = 0.05f;
 		// Each step fades in the next diary frame first and fades out the previous one half a step
 		// later, so no gap shows between frames.
-		for (int i = 1; i < 6; ++i) {
+		for (int i = 1; i < _diaryAnim.Length; ++i) {
 			Sprt.FadeShow(_diaryAnim[i], true, 1.0f, tm, false, false);
 			yield return new WaitForSeconds(tm * 0.5f);
 			Sprt.FadeShow(_diaryAnim[i - 1], false, 1.0f, tm, false, false);
@@ -917,7 +917,7 @@ public class ConsoleActions : MonoBehaviour {
 
 			// Slots past the last item lose their material and renderer so no older texture stays
 			// visible.
-			for (int i = maxItem; i < 7; ++i) {
+			for (int i = maxItem; i < _inventorySlots.Length; ++i) {
 				_inventorySlots[i].renderer.material = null;
 				_inventorySlots[i].renderer.enabled = false;
 			}
@@ -1124,7 +1124,7 @@ public class ConsoleActions : MonoBehaviour {
 
 	void SwitchHOConsole(bool hoEnable) {
 		BaseMasterInterfaceControl plCtrl = _subConsoles[ConsoleType.HiddenObject].plane.GetControl<BaseMasterInterfaceControl>();
-		for (int i = 0; i < 12; i++) {
+		for (int i = 0; i < _hoSlots.Length; i++) {
 			plCtrl.ChangeEnabledStateGO(_hoSlots[i], hoEnable, 0.1f);
 		}
 		plCtrl.ChangeEnabledStateGO(_subConsoles[ConsoleType.HiddenObject].title, hoEnable, 0.1f);
@@ -1138,7 +1138,7 @@ public class ConsoleActions : MonoBehaviour {
 		// Slots and arrows are only disabled here; enabling them is left to DrawInventoryFromList,
 		// which knows which slots hold items.
 		if (!invEnable) {
-			for (int i = 0; i < 7; ++i) {
+			for (int i = 0; i < _inventorySlots.Length; ++i) {
 				BaseMasterInterfaceControl slCtrl = _inventorySlots[i].GetControl<BaseMasterInterfaceControl>();
 				slCtrl.ChangeEnabled(invEnable, invEnable, false, true, true);
 			}
@@ -1922,8 +1922,8 @@ public class ConsoleActions : MonoBehaviour {
 		{
 			return;
 		}
-		Hashtable tmp = BaseActionsParser.ParseStringList(thList);
-		if (tmp == null) {
+		Hashtable thoughts = BaseActionsParser.ParseStringList(thList);
+		if (thoughts == null) {
 			return;
 		}
 		// The thought plane starts above the screen, 768 plus half its 90 height, and
@@ -1932,17 +1932,17 @@ public class ConsoleActions : MonoBehaviour {
 		_planeThoughts.SetActiveRecursively(true);
 		
 		string thName = string.Empty;
-		if (tmp.Count > 1) {
+		if (thoughts.Count > 1) {
 			BaseControl sender = hash["Sender"] as BaseControl;
 			if (sender != null) {
 				string strNumber = sender.iConfig["NumberThought"] as string;
 				if (string.IsNullOrEmpty(strNumber)) {
-					thName = tmp["StringParameter1"] as string;
+					thName = thoughts["StringParameter1"] as string;
 				} else {
 					List<string> keys = new List<string>();
 					// A line different from the last one shown is picked at random; the choice is
 					// saved in the sender's config (or its owner's) so the next call avoids it.
-					foreach (string s in tmp.Values) {
+					foreach (string s in thoughts.Values) {
 						if (s != strNumber) {
 							keys.Add(s);	
 						}
@@ -1962,7 +1962,7 @@ public class ConsoleActions : MonoBehaviour {
 				}
 			}
 		} else {
-			thName = tmp["StringParameter1"] as string;
+			thName = thoughts["StringParameter1"] as string;
 		}
 
 		string thText = string.Empty;
