@@ -53,8 +53,7 @@ public class Loc08Actions : MGActions {
         {
             if (key.StartsWith("Chip"))
             {
-                string tempString = key.Replace("Chip", string.Empty);
-                int index = System.Convert.ToInt32(tempString);
+                int index = System.Convert.ToInt32(key.Replace("Chip", string.Empty));
                 _chips[index] = windowControl.iInterfaceControls[key].gameObject;
             }
         }
@@ -163,14 +162,14 @@ public class Loc08Actions : MGActions {
     /// </summary>
     int SelectLink(Vector3 vM)
     {
-        Vector2[] _path = new Vector2[_links.Count];
+        Vector2[] directions = new Vector2[_links.Count];
         // A start of 360 is above any possible Vector2.Angle result (at most 180), so the first
         // link always wins the first comparison.
         float angle = 360f; int index = 0;
         for (int i = 0; i < _links.Count; i++)
         {
-            _path[i] = _places[_links[i]].pos - _places[_chipPlace[_needMove]].pos;
-            float ang = Vector2.Angle(vM, _path[i]);
+            directions[i] = _places[_links[i]].pos - _places[_chipPlace[_needMove]].pos;
+            float ang = Vector2.Angle(vM, directions[i]);
             if (ang < angle)
             {
                 angle = ang;
