@@ -232,8 +232,8 @@ public class HOActions : MonoBehaviour
 
     private IEnumerator ChooseObjectSetOfCor(object paramHash)
     {
-        // param is the number of sets available; sets are numbered 1 to param.
-        int param = BaseActionsParser.ParseIntFromHash(paramHash as Hashtable);
+        // setCount is the number of sets available; sets are numbered 1 to setCount.
+        int setCount = BaseActionsParser.ParseIntFromHash(paramHash as Hashtable);
                 
         if (!windowControl.iConfig.Contains("Saved"))
         {
@@ -245,7 +245,7 @@ public class HOActions : MonoBehaviour
             saved.Add("SolvedHOSet", new ArrayList());
         }
         solvedHOSet = (ArrayList)saved["SolvedHOSet"];        
-        if (solvedHOSet.Count >= param)
+        if (solvedHOSet.Count >= setCount)
         {
             if (Stat.isDebug) Debug.LogError("!!! Solved HO sets >= available sets in config-file");
         }
@@ -267,8 +267,8 @@ public class HOActions : MonoBehaviour
                 int rndCount = 0;
                 while (true)
                 {
-                    // Random.Range with ints excludes the upper bound, hence param + 1.
-                    hoSet = Random.Range(1, param + 1);
+                    // Random.Range with ints excludes the upper bound, hence setCount + 1.
+                    hoSet = Random.Range(1, setCount + 1);
                     if (!solvedHOSet.Contains(hoSet))
                     {
                         break;
@@ -344,8 +344,7 @@ public class HOActions : MonoBehaviour
             Msg.Call("HOClickPlainEnable");
             hoComplete = false;
 
-            bool chmode = Reg.GetCheatMode();
-            if (chmode) CheatsEnable();
+            if (Reg.GetCheatMode()) CheatsEnable();
         }
     }
 
