@@ -56,8 +56,7 @@ public class Loc82Actions : MGActions
 		// _chips.
 		foreach (string chipName in windowControl.iInterfaceControls.Keys) {
 			if (chipName.StartsWith("Gear")) {
-				string tmpS = chipName.Replace("Gear", "");
-				int idx = Convert.ToInt32(tmpS);
+				int idx = Convert.ToInt32(chipName.Replace("Gear", ""));
 				_chips[idx] = windowControl.iInterfaceControls[chipName].gameObject;
 			}
 		}
@@ -118,7 +117,7 @@ public class Loc82Actions : MGActions
 			if (chipsHash != null) {
 				// Expects saved slots for all five gears under keys "0".."4", as written by
 				// DoSaveToConfig.
-				for (int i = 0; i < 5; i++) {
+				for (int i = 0; i < _chipPlace.Length; i++) {
 					SetPos(i, (int)chipsHash[i.ToIntString()]);
 				}
 			}
@@ -153,8 +152,7 @@ public class Loc82Actions : MGActions
 		if (sender == null) 
 			return; 
 		
-		String num = sender.iName.Replace("Gear","");
-		int idx = Convert.ToInt32(num);
+		int idx = Convert.ToInt32(sender.iName.Replace("Gear",""));
 		
 		// A gear moves only into an empty neighbouring slot. The first free one in links order is
 		// used, or nothing happens if there is none.
