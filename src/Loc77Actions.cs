@@ -60,7 +60,7 @@ public class Loc77Actions : MonoBehaviour {
 	private BaseMasterInterfaceControl _exit;
 	private Transform handle;
 	private GameObject _light;
-	private float Timelast;
+	private float _lastSoundAngle;
 	private Vector3 curPos;
 	
 	private void OnEnable () {
@@ -188,9 +188,9 @@ public class Loc77Actions : MonoBehaviour {
 		
 		// The rotate sound plays again only after the chip has turned more than dAngle (10)
 		// degrees since the last sound.
-		if (Mathf.Abs(_chips[chipNum].initAngle - Timelast) > dAngle) {
+		if (Mathf.Abs(_chips[chipNum].initAngle - _lastSoundAngle) > dAngle) {
 			SoundMgr.PlaySound (null, "Loc_77/Rotate", false, false,999);
-			Timelast = _chips[chipNum].initAngle;
+			_lastSoundAngle = _chips[chipNum].initAngle;
 		}
 		
 	
@@ -313,9 +313,8 @@ public class Loc77Actions : MonoBehaviour {
 		if (sender == null) 
 			return; 
 		// Sender names are "Chip" plus an index, so "Chip03" gives chip 3.
-		String num = sender.iName.Replace("Chip","");
-		int Num = Convert.ToInt32(num);
-		StartMove (Num);
+		int chipNum = Convert.ToInt32(sender.iName.Replace("Chip",""));
+		StartMove (chipNum);
 	}
 	
 	private void  StopMove (int chipNum) {
@@ -335,9 +334,8 @@ public class Loc77Actions : MonoBehaviour {
 		BaseControl sender = (BaseControl)paramS["Sender"];
 		if (sender == null) 
 			return; 
-		String num = sender.iName.Replace("Chip","");
-		int Num = Convert.ToInt32(num);
-		StopMove(Num);
+		int chipNum = Convert.ToInt32(sender.iName.Replace("Chip",""));
+		StopMove(chipNum);
 	}
 
 	private void SetFromConfig (object paramHash) {
