@@ -143,11 +143,11 @@ public class Loc71Actions : MonoBehaviour
         _windowControl = gameObject.GetComponent<BaseWindowControl>();
 
         // Сдвигаем z маски
-        GameObject _lookAtGO = BaseControl.FindChildGO(gameObject, "mask", true);
+        GameObject _maskGO = BaseControl.FindChildGO(gameObject, "mask", true);
         // Sets the mask's local z to 885, keeping its x and y.
-        _lookAtGO.transform.localPosition = new Vector3(
-            _lookAtGO.transform.localPosition.x,
-            _lookAtGO.transform.localPosition.y,
+        _maskGO.transform.localPosition = new Vector3(
+            _maskGO.transform.localPosition.x,
+            _maskGO.transform.localPosition.y,
             885);
 
         // Cell height is taken from the board width as well, so cells are always square; with the
@@ -806,10 +806,9 @@ public class Loc71Actions : MonoBehaviour
 
         // The piece index comes from the control name, so "Chip00" to "Chip12" must line up with
         // the _chips slots; any other name throws in Convert.
-        string _num = _ctrl.iName.Replace("Chip", string.Empty);
-        int _num_i = Convert.ToInt32(_num);
+        int _chipNum = Convert.ToInt32(_ctrl.iName.Replace("Chip", string.Empty));
 
-        StartMove(_num_i);
+        StartMove(_chipNum);
     }
 
     void ChipMouseUp(object paramHash)
@@ -819,10 +818,9 @@ public class Loc71Actions : MonoBehaviour
         BaseControl _ctrl = (BaseControl)_ht["Sender"];
         if (_ctrl == null) return;
 
-        string _num = _ctrl.iName.Replace("Chip", string.Empty);
-        int _num_i = Convert.ToInt32(_num);
+        int _chipNum = Convert.ToInt32(_ctrl.iName.Replace("Chip", string.Empty));
 
-        StopMove(_num_i);
+        StopMove(_chipNum);
     }
 
     IEnumerator FinalMove()
