@@ -89,20 +89,20 @@ public class Loc103Actions : MonoBehaviour
 	{
 		_windowControl = gameObject.GetComponent<BaseWindowControl>();
 
-		_light = (GameObject)BaseControl.FindChildGO(gameObject, "light", true);
+		_light = BaseControl.FindChildGO(gameObject, "light", true);
 
 		Sprt.FadeShow(_light, false, 1f, 0.1f, false, true);
 		
-		_mask = (GameObject)BaseControl.FindChildGO(gameObject, "mask", true);
+		_mask = BaseControl.FindChildGO(gameObject, "mask", true);
 		Vector3 pos = _mask.transform.localPosition;
 		_mask.transform.localPosition = new Vector3(pos.x, pos.y, 870);
 		
-		_podlogka = (GameObject)BaseControl.FindChildGO(gameObject, "podlogka", true);
+		_podlogka = BaseControl.FindChildGO(gameObject, "podlogka", true);
 		
-		_web2 = (GameObject)BaseControl.FindChildGO(gameObject, "web2", true);
+		_web2 = BaseControl.FindChildGO(gameObject, "web2", true);
 		_web2.transform.localPosition = new Vector3(211.5f, 583f, 850);
 		
-		_pieces = (GameObject)BaseControl.FindChildGO(gameObject, "pieces", true);
+		_pieces = BaseControl.FindChildGO(gameObject, "pieces", true);
 		
 		_chips = new Chip[_count];
 		for (int i = 0; i < _count; i++)
@@ -430,9 +430,8 @@ public class Loc103Actions : MonoBehaviour
 		if (item == null) return;
 		
 		// Chip index comes from the control name, e.g. "Chip12" gives 12.
-		string chipNum = item.iName.Replace("Chip", string.Empty);
-		int i = Convert.ToInt32(chipNum);		
-		StartMove(i);
+		int chipNum = Convert.ToInt32(item.iName.Replace("Chip", string.Empty));		
+		StartMove(chipNum);
 	}
 	
 	void ChipMouseUp(object paramHash)
@@ -442,9 +441,8 @@ public class Loc103Actions : MonoBehaviour
 		BaseControl item = (BaseControl)ht["Sender"];
 		if (item == null) return;
 		
-		string chipNum = item.iName.Replace("Chip", string.Empty);
-		int i = Convert.ToInt32(chipNum);		
-		StopMove(i);
+		int chipNum = Convert.ToInt32(item.iName.Replace("Chip", string.Empty));		
+		StopMove(chipNum);
 	}
 	
 	void QuickSolve()
