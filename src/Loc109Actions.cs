@@ -89,7 +89,6 @@ public class Loc109Actions : MonoBehaviour
 	}
 
 	BaseWindowControl _windowControl;
-	private GameObject g;
 
 	public Rect sqaureRect = new Rect(310f, 262f, 414f, 414f);
 
