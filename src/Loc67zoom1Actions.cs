@@ -34,14 +34,13 @@ public class Loc67zoom1Actions : MonoBehaviour {
 		public int idxPos; // index pos stone
 		
 		public static Stone Create(GameObject ingo, GameObject inmark, int num) {
-			Stone ret = new Stone {					
+			return new Stone {					
 				num = num,
 				go = ingo,
 				mark = inmark,
 				currPos =  inmark.transform.localPosition,
 				idxPos = 1
 			};
-			return ret;
 		}
 		
 		public void PosGOtoCurrent() {
