@@ -196,7 +196,7 @@ public class Loc102zoom3Actions : MonoBehaviour
     
     void GetSavedPos ()
     {
-        for (int i=0; i < 5 ; i++)
+        for (int i=0; i < keyId.Length ; i++)
 		{
             // Restores with zero-time tweens only the pegs whose saved press matches the key at
             // the same position.
@@ -212,7 +212,7 @@ public class Loc102zoom3Actions : MonoBehaviour
     IEnumerator SetInPlaces()
     {
         Msg.Call("StopInputAllow");
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < keyId.Length; i++)
         {
             // Already-correct steps are skipped; each missing one is pressed in key order with a
             // 0.5 s gap.
@@ -274,7 +274,7 @@ public class Loc102zoom3Actions : MonoBehaviour
                 ArrayList arr = ht["places"] as ArrayList;
                 if(arr.Count > 0 && !_doAnimate)
                 {
-                    for (int i = 0; i < 5 ; i++)
+                    for (int i = 0; i < _countControls ; i++)
                     {
                         if (!_controls[i].interfaceEnabled)
                         {
