@@ -125,14 +125,14 @@ public class Main : MonoBehaviour
 		// When CheckDouble returns true, the window of Sys.actualProcess is brought to the front
 		// and this copy quits. Application.Quit takes effect later, so the rest of Init still
 		// runs.
-		bool canMultiRun = Sys.CheckDouble();
+		bool isDouble = Sys.CheckDouble();
 
 		if(Sys.actualProcess != null)
 		{
 			WinAPI.app_hWnd = WinAPI.GetWindowByProcessID(Sys.actualProcess.Id);
 		}
 
-		if(canMultiRun)
+		if(isDouble)
 		{
 			Application.runInBackground = true;
 			WinAPI.SetForeground(WinAPI.app_hWnd);
