@@ -771,12 +771,7 @@ namespace ObteRia {
 		/// <returns></returns>
 		public static bool SaveShared() {
 			Hashtable tmp = Reg.GetSection("SHARED");
-			bool error = SavePlist("Shared", tmp);
-			if (error) {
-				return true;
-			} else {
-				return false;
-			}
+			return SavePlist("Shared", tmp);
 		}
 		
 		/// <summary>
@@ -812,12 +807,7 @@ namespace ObteRia {
 		/// </summary>
 		public static bool SaveObjects() {
 			Hashtable tmp = Reg.GetSection("OBJECTS");
-			bool error = SavePlist("Objects", tmp);
-			if (error) {
-				return true;
-			} else {
-				return false;
-			}
+			return SavePlist("Objects", tmp);
 		}
 		
 		/// <summary>
@@ -840,7 +830,7 @@ namespace ObteRia {
 			}
 			
 			int last;
-			bool double_action = false;
+			bool foundOther = false;
 			
 			if(idx != -1) 
 			{
@@ -883,25 +873,25 @@ namespace ObteRia {
 				for (; last >=0; last--) 
 				{
 					if(!string.IsNullOrEmpty(names[last])) {
-						double_action = true;
+						foundOther = true;
 						// No save here, as the deleted player's files are gone.
 						ChangeActive(last, false);
 						break;
 					}
 				}
-				if(!double_action) {
+				if(!foundOther) {
 					last = idx+1;
 					for (; last < max; last++) 
 					{
 						if(!string.IsNullOrEmpty(names[last])) {
-							double_action = true;
+							foundOther = true;
 							ChangeActive(last, false);
 							break;
 						}
 					}
 				}
 				
-				if(!double_action) {
+				if(!foundOther) {
 					idx = -1;
 				}
 				
@@ -921,7 +911,7 @@ namespace ObteRia {
 				Debug.Log("Delete " + idxPlayer + ". " + names[idxPlayer] + " active: " + idx + ". " + GetActive());
 			
 			int last;
-			bool double_action = false;
+			bool foundOther = false;
 			
 			// Deletion needs some active player, even when deleting a different slot.
 			if(idx != -1) 
@@ -960,24 +950,24 @@ namespace ObteRia {
 					for (; last >=0; last--) 
 					{
 						if(!string.IsNullOrEmpty(names[last])) {
-							double_action = true;
+							foundOther = true;
 							ChangeActive(last, false);
 							break;
 						}
 					}
-					if(!double_action) {
+					if(!foundOther) {
 						last = idx+1;
 						for (; last < max; last++) 
 						{
 							if(!string.IsNullOrEmpty(names[last])) {
-								double_action = true;
+								foundOther = true;
 								ChangeActive(last, false);
 								break;
 							}
 						}
 					}
 					
-					if(!double_action) {
+					if(!foundOther) {
 						idx = -1;
 					}
 				}
