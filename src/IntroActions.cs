@@ -199,8 +199,8 @@ public class IntroActions : MonoBehaviour
 			
 			_textSpeak.renderer.enabled = true;
 			
-			string tmpName = "Intro/" + Reg.Get<string>("SETTINGS", "Language") + "/" + _strNames[i];
-			SoundMgr.PlayDialogue(tmpName);
+			string path = "Intro/" + Reg.Get<string>("SETTINGS", "Language") + "/" + _strNames[i];
+			SoundMgr.PlayDialogue(path);
 			
 			yield return new WaitForSeconds((float)_tmSay[i]);
 			
