@@ -144,12 +144,12 @@ public class InfoActions : MonoBehaviour
             StreamReader fileRead = new StreamReader(path);
             while (fileRead.Peek() >= 0)
             {
-                var tempor = fileRead.ReadLine();
+                var line = fileRead.ReadLine();
                 // Only the first line starting "URL=" counts; with no such line or no file the
                 // result stays empty and nothing opens.
-                if (!string.IsNullOrEmpty(tempor) && tempor.StartsWith("URL="))
+                if (!string.IsNullOrEmpty(line) && line.StartsWith("URL="))
                 {
-                    resultstr = tempor.SubstrAfterFirst("=");
+                    resultstr = line.SubstrAfterFirst("=");
                     break;
                 }
             }
