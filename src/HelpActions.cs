@@ -46,25 +46,25 @@ public class HelpActions : MonoBehaviour
     {
         string whichPage = "Page" + currentPage.ToString();
 		string textMessage = Reg.GetText(windowControl.iName, whichPage);
-        int currGoIt = 0;
+        int nextObj = 0;
         if (currentObj == 0)
         {
-            currGoIt = 1;
+            nextObj = 1;
         }
         else
         {
-            currGoIt = 0;
+            nextObj = 0;
         }
         
-        SpriteTextMeshExtentions.SpriteTextSet(textPages[currGoIt], textMessage);
+        SpriteTextMeshExtentions.SpriteTextSet(textPages[nextObj], textMessage);
         //reset text size to default
-        SpriteTextMeshExtentions.SpriteTextRebuildSize(textPages[currGoIt]);
+        SpriteTextMeshExtentions.SpriteTextRebuildSize(textPages[nextObj]);
                 
         // Both fades run at once over changeTime, a 0.5 s cross-fade.
         Sprt.FadeShow(textPages[currentObj], false, 1f, changeTime, false, true);
-        Sprt.FadeShow(textPages[currGoIt], true, 1f, changeTime, false, true);
+        Sprt.FadeShow(textPages[nextObj], true, 1f, changeTime, false, true);
 
-        currentObj = currGoIt;
+        currentObj = nextObj;
     }
     
     private void NextPage(object paramHash)
