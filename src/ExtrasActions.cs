@@ -467,13 +467,13 @@ public class ExtrasActions: MonoBehaviour
 	{
 		string windowName;
 		bool isFirstRun = Reg.Get<bool>("PLAYER", "FirstRun");
-		int isFinish = Reg.Get<int>("PLAYER", "Finish");
-		if (Stat.isDebug) Debug.Log("CE Fin: " + isFinish + " FR:" + isFirstRun);
+		int finish = Reg.Get<int>("PLAYER", "Finish");
+		if (Stat.isDebug) Debug.Log("CE Fin: " + finish + " FR:" + isFirstRun);
 		if (isFirstRun) 
 		{
 			windowName = "Difficulty";
 		} 
-		else if (isFinish == 1)
+		else if (finish == 1)
 		{
 			windowName = "ConfirmReplayCE";
 		}
@@ -949,9 +949,9 @@ public class ExtrasActions: MonoBehaviour
 	{
 		// curScreensavers is 1-based, so 1..3 maps to Gate, Cave and Orangery. The existing
 		// installer is opened, not copied.
-		string ext = prefixScreensavers + fileScreensavers[curScreensavers - 1] + ".exe";
+		string fileName = prefixScreensavers + fileScreensavers[curScreensavers - 1] + ".exe";
 		
-		string src = PathUtils.GetAppPath() + relative + dirScreensavers + "/" + ext;
+		string src = PathUtils.GetAppPath() + relative + dirScreensavers + "/" + fileName;
 		
 		yield return null;
 		
@@ -968,10 +968,10 @@ public class ExtrasActions: MonoBehaviour
 	{
 		// curMusic is 1-based into the five track names. The .wma file is copied into Documents,
 		// and any existing file there is overwritten.
-		string ext = prefixMusic + nameMusic[curMusic - 1] + ".wma";
+		string fileName = prefixMusic + nameMusic[curMusic - 1] + ".wma";
 		
-		string src = PathUtils.GetAppPath() + relative + dirMusic + "/" + ext;
-		string dst = myDocs + "/" + ext;
+		string src = PathUtils.GetAppPath() + relative + dirMusic + "/" + fileName;
+		string dst = myDocs + "/" + fileName;
 		
 		yield return null;
 		
