@@ -157,11 +157,11 @@ public class SliderInterfaceControl : MasterInterfaceControl
             // установка положения ползунка из состояния
             case ObteRia.InterfaceState.Marker:
                 {
-                    GameObject go1 = GetStateGO(ObteRia.InterfaceState.Marker);
-                    GameObject go2 = GetStateGO(ObteRia.InterfaceState.ActiveVisible);
+                    GameObject markerGO = GetStateGO(ObteRia.InterfaceState.Marker);
+                    GameObject activeGO = GetStateGO(ObteRia.InterfaceState.ActiveVisible);
                     // The value always comes from the mouse position, never from the old iValue.
                     // If the active object has no mesh, it becomes 0.
-                    this.iValue = SetSliderPosition(go2, go1);
+                    this.iValue = SetSliderPosition(activeGO, markerGO);
                     break;
                 }
         }
@@ -176,9 +176,9 @@ public class SliderInterfaceControl : MasterInterfaceControl
         // The value is stored as given, with no clamping. Only the marker's position is clamped to
         // the track, so Get can return values outside 0..1.
         this.iValue = val;
-        GameObject go1 = GetStateGO(ObteRia.InterfaceState.Marker);
-        GameObject go2 = GetStateGO(ObteRia.InterfaceState.ActiveVisible);
-        SetSlider(go2, go1, this.iValue);
+        GameObject markerGO = GetStateGO(ObteRia.InterfaceState.Marker);
+        GameObject activeGO = GetStateGO(ObteRia.InterfaceState.ActiveVisible);
+        SetSlider(activeGO, markerGO, this.iValue);
     }
 
     /// <summary>
