@@ -230,8 +230,7 @@ public class SpriteFontDecode
     /// <returns>Sprite Font Decode</returns>
     public static SpriteFontDecode Create()
     {
-        SpriteFontDecode item = new SpriteFontDecode();
-        return item;
+        return new SpriteFontDecode();
     }
 
     /// <summary>
@@ -242,8 +241,7 @@ public class SpriteFontDecode
     /// <returns>Sprite Font Decode</returns>
     public static SpriteFontDecode Create(int fontX, int fontY)
     {
-        SpriteFontDecode item = new SpriteFontDecode() { texX = fontX, texY = fontY };
-        return item;
+        return new SpriteFontDecode() { texX = fontX, texY = fontY };
     }
 
     /// <summary>
@@ -271,8 +269,7 @@ public class SpriteFontDecode
             {
                 return 1.0f;
             }
-            float wid = ToSingleExt(DecVal[1]);
-            return wid;
+            return ToSingleExt(DecVal[1]);
         }
         return 1.0f;
     }
