@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Moves this object along a named iTweenPath, alternating forward and backward by chaining
@@ -11,8 +10,6 @@ public class PathTest : MonoBehaviour
     public string pathName;
 
     private GameObject _tweenTarget;
-
-    private static Dictionary<string, int> jv;
 
 	// Use this for initialization
 	void Start () 
