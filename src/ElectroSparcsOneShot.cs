@@ -5,11 +5,6 @@ using ObteRia;
 
 public class ElectroSparcsOneShot : MonoBehaviour
 {
-	float time1;
-	float time2;
-	ParticleEmitter pe;
-	bool enabled1;
-	
 	void OnDisable()
 	{
 		StopCoroutine("DoAnimate");
