@@ -147,8 +147,7 @@ public class DetectLeaks : MonoBehaviour
                 showGUI = true;
             }
         }
-        float časMe = Time.time;
-        DoCountsCollect(časMe);
+        DoCountsCollect(Time.time);
     }
 
     #endregion
@@ -206,8 +205,7 @@ public class DetectLeaks : MonoBehaviour
 
     private string GetSize(Object[] objects)
     {
-        string nbr = objects.Length.ToString();
-        return nbr;
+        return objects.Length.ToString();
     }
 
     /// <summary>
@@ -216,7 +214,6 @@ public class DetectLeaks : MonoBehaviour
     /// </summary>
     private string GetTexturesSize(Object[] objects)
     {
-        string total = string.Empty;
         float totalSizeM = 0.0f;
         float totalSizeNoM = 0.0f;
         int countM = 0;
@@ -265,14 +262,13 @@ public class DetectLeaks : MonoBehaviour
             else
             {
                 const float mSize = 1.0f;
-                var tex2D = (Texture)obj;
-                float texSize = tex2D.height * tex2D.width * mSize;
+                var tex = (Texture)obj;
+                float texSize = tex.height * tex.width * mSize;
                 totalSizeNoM += texSize;
                 countNoM++;
             }
         }
-        total = (countM + countNoM) + "/" + ((totalSizeM + totalSizeNoM)/(1024.0f*1024.0f)).ToString("f1") + "Mb";
-        return total;
+        return (countM + countNoM) + "/" + ((totalSizeM + totalSizeNoM)/(1024.0f*1024.0f)).ToString("f1") + "Mb";
     }
 
     /// <summary>
@@ -281,24 +277,22 @@ public class DetectLeaks : MonoBehaviour
     /// </summary>
     private string GetAudioSize(Object[] objects)
     {
-        string n = string.Empty;
         float size = 0.0f;
         int count = 0;
-        int c1 = 0;
+        int unknownCount = 0;
         var snds = Reg.GetSection("SOUNDS");
         foreach (var ac in objects)
         {
             AudioClip acl = (AudioClip) ac;
             string key = XmlConvert.DecodeName(acl.name);
-            if (key == null) { ++c1; continue; }
-            if (!snds.Contains(key)) { ++c1; continue; }
+            if (key == null) { ++unknownCount; continue; }
+            if (!snds.Contains(key)) { ++unknownCount; continue; }
             var snd = snds[key] as SoundElement;
-            if (snd == null) { ++c1; continue; }
+            if (snd == null) { ++unknownCount; continue; }
             size += snd.size;
             count++;
         }
-        n = count + "/" + (size / (1024.0f * 1024.0f)).ToString("f1") + "Mb(cmp) + " + c1 + "/Unknown";
-        return n;
+        return count + "/" + (size / (1024.0f * 1024.0f)).ToString("f1") + "Mb(cmp) + " + unknownCount + "/Unknown";
     }
 
     /// <summary>
@@ -307,24 +301,22 @@ public class DetectLeaks : MonoBehaviour
     /// </summary>
     private string GetBundlesSize(Object[] objects)
     {
-        string n = string.Empty;
         float size = 0.0f;
         int count = 0;
-        int c1 = 0;
+        int unknownCount = 0;
         var wnds = WindowMgr.GetInstance().loadedWindows;
         foreach (var obj in objects)
         {
             AssetBundle ab = (AssetBundle)obj;
-            if (ab.mainAsset == null) { ++c1; continue;}
+            if (ab.mainAsset == null) { ++unknownCount; continue;}
             string name = ab.mainAsset.name;
-            if (!wnds.Contains(name)) { ++c1; continue;}
+            if (!wnds.Contains(name)) { ++unknownCount; continue;}
             var wnd = wnds[name] as WindowParams;
-            if (wnd == null) { ++c1; continue;}
+            if (wnd == null) { ++unknownCount; continue;}
             size += wnd.bundleLoadParams.size;
             count++;
         }
-        n = count + "/" + (size / (1024.0f * 1024.0f)).ToString("f1") + "Mb(cmp) + " + c1 + "/Unknown";
-        return n;
+        return count + "/" + (size / (1024.0f * 1024.0f)).ToString("f1") + "Mb(cmp) + " + unknownCount + "/Unknown";
     }
     #endregion
 }
