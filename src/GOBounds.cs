@@ -50,7 +50,7 @@ public class GOBounds : MonoBehaviour
         rightMax = bottomMax = 0.0f;
         // Start values assume screen coordinates between 0 and 10000.
         leftMax = topMax = 10000.0f;
-        for (int i = 0; i < 8; i++)
+        for (int i = 0; i < bCVectors.Length; i++)
         {
             if (bCVectors[i].x < leftMax) leftMax = bCVectors[i].x;
             if (bCVectors[i].y < topMax) topMax = bCVectors[i].y;
