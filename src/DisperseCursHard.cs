@@ -36,15 +36,15 @@ public class DisperseCursHard : MonoBehaviour
         Screen.showCursor = false;
         StartCoroutine(EmitParticles(disperseParticle));
         yield return new WaitForSeconds(proctime - tweentime);
-        float tmTemp = tweentime;
+        float passTime = tweentime;
         // Each pass tweens for half the previous time: with tweentime 1 that is 0.5, 0.25 and so
         // on, about 1 second over ten passes.
         for(int i=0; i<10; i++)
         {
-            tmTemp *= 0.5f;
+            passTime *= 0.5f;
             Vector3 pos = gameObject.transform.position;
-            iTween.MoveTo(disperseParticle, iTween.Hash("name", "CursorTween", "position", pos, "easetype", iTween.EaseType.linear, "time",tmTemp));
-            yield return new WaitForSeconds(tmTemp);
+            iTween.MoveTo(disperseParticle, iTween.Hash("name", "CursorTween", "position", pos, "easetype", iTween.EaseType.linear, "time",passTime));
+            yield return new WaitForSeconds(passTime);
             iTween.StopByName(disperseParticle, "CursorTween");
         }
         Destroy(disperseParticle);

@@ -34,13 +34,13 @@ public class DisperseCursor : MonoBehaviour
         gameObject.renderer.enabled = false;
         StartCoroutine(EmitParticles(disperseParticle));
         yield return new WaitForSeconds(proctime - tweentime);
-        float tmTemp = tweentime;
+        float passTime = tweentime;
         for (int i = 0; i < 10; i++)
         {
-            tmTemp *= 0.5f;
+            passTime *= 0.5f;
             Vector3 pos = gameObject.transform.position;
-            iTween.MoveTo(disperseParticle, iTween.Hash("name", "CursorTween", "position", pos, "easetype", iTween.EaseType.linear, "time", tmTemp));
-            yield return new WaitForSeconds(tmTemp);
+            iTween.MoveTo(disperseParticle, iTween.Hash("name", "CursorTween", "position", pos, "easetype", iTween.EaseType.linear, "time", passTime));
+            yield return new WaitForSeconds(passTime);
             iTween.StopByName(disperseParticle, "CursorTween");
         }
         Destroy(disperseParticle);
