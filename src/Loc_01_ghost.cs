@@ -17,7 +17,7 @@ public class Loc_01_ghost : FXPrefab
 	private float levelBehTime;
 	private GameObject body;
 	
-	private float time1;
+	private float textureTime;
 	private float offsetY;
 	private GameObject particleTur;
 	private GameObject ghostKind;
@@ -57,9 +57,9 @@ public class Loc_01_ghost : FXPrefab
 	{
 		// The textures update about every 0.03 s whatever the frame rate, so _Clouds scrolls about
 		// 0.02 / 0.03 ≈ 0.67 per second.
-		if(Time.time - time1 > 0.03f)
+		if(Time.time - textureTime > 0.03f)
 		{
-			time1 = Time.time;
+			textureTime = Time.time;
 			
 			offsetY += 0.02f;
 			offset = new Vector2(0, offsetY);
