@@ -127,13 +127,13 @@ public class Loc02zoom3Actions : MonoBehaviour
 		int sizeY = (int) ((maxTextureCoordinate.y - minTextureCoordinate.y)*texture.height) - 4;
 
 		// copying the pixels within the area specified from the texture
-		Texture2D txTest = new Texture2D(sizeX, sizeY, TextureFormat.ARGB32, false);
-		txTest.name = "ShkalaTexture";
+		Texture2D stripTexture = new Texture2D(sizeX, sizeY, TextureFormat.ARGB32, false);
+		stripTexture.name = "ShkalaTexture";
 		Color[] colors  = texture.GetPixels(startX, startY, sizeX, sizeY);
-		txTest.SetPixels(colors);
-		txTest.Apply();
+		stripTexture.SetPixels(colors);
+		stripTexture.Apply();
 
-		return txTest;
+		return stripTexture;
 	}
 	
 	void SetFromConfig()
@@ -166,11 +166,11 @@ public class Loc02zoom3Actions : MonoBehaviour
 		int digitState;
 		for(int i = 0; i < 4; i++)
 		{
-			string ii = i.ToString();
+			string key = i.ToString();
 			
-			if(_digitsHash.Contains(ii))
+			if(_digitsHash.Contains(key))
 			{
-				digitState = (int)_digitsHash[ii.ToString()];
+				digitState = (int)_digitsHash[key];
 				SetDigitState(i, digitState);
 			}
 		}
