@@ -212,21 +212,21 @@ public class Loc24Actions : MGActions {
     /// that were in front of it are pushed back by 10 so the stacking order stays distinct.
     /// </summary>
     private void ShiftChips(int chipNum) {
-        float mmz = _chips[chipNum].go.transform.localPosition.z;
-        float chz = mmz;
+        float oldZ = _chips[chipNum].go.transform.localPosition.z;
+        float minZ = oldZ;
         foreach (Chip ch in _chips) {
             if (ch != _chips[chipNum]) {
-                float tmz = ch.go.transform.localPosition.z;
-                if (tmz < chz) {
-                    chz = tmz;
+                float z = ch.go.transform.localPosition.z;
+                if (z < minZ) {
+                    minZ = z;
                 }
-                if (tmz < mmz) {
-                    ch.currPos = ch.go.transform.localPosition.ReplaceZ(tmz + 10f);
+                if (z < oldZ) {
+                    ch.currPos = ch.go.transform.localPosition.ReplaceZ(z + 10f);
                     ch.PosGOtoCurrent();
                 }
             }
         }
-        _chips[chipNum].currPos = _chips[chipNum].go.transform.localPosition.ReplaceZ(chz);
+        _chips[chipNum].currPos = _chips[chipNum].go.transform.localPosition.ReplaceZ(minZ);
         _chips[chipNum].PosGOtoCurrent();
     }
 
