@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using ObteRia;
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Card-swap puzzle: nine cards sit in a 3x3 grid. The player clicks one card and then another to
@@ -53,8 +52,6 @@ public class Loc25Actions : MGActions {
 	ArrayList places;
 	[SerializeField]
 	ArrayList inPlaces = new ArrayList(){2, 0, 5, 4, 8, 6, 3, 1, 7};
-
-	static Dictionary<string, int> ji;
 
 	protected override void DoOnEnable() {
 		Msg.AddListener(gameObject, "CardMouseDown", new MsgDelegate1(CardMouseDown));
