@@ -106,18 +106,18 @@ public class Loc25Actions : MGActions {
 
 	IEnumerator SafeCopy(GameObject go) {
 		//продублируем карточку
-		GameObject _go = Sprt.SafeCopy(go, true);
-		_go.GetComponent<MeshFilter>().mesh = go.GetComponent<MeshFilter>().mesh;
-		_go.transform.localPosition += Vector3.back;
-		Sprt.SetColor(_go, Color.gray);
+		GameObject copy = Sprt.SafeCopy(go, true);
+		copy.GetComponent<MeshFilter>().mesh = go.GetComponent<MeshFilter>().mesh;
+		copy.transform.localPosition += Vector3.back;
+		Sprt.SetColor(copy, Color.gray);
 		Sprt.SetColor(go, Color.white);
 		//скроем оригинал
 		Sprt.Alpha(go, 0);
 		//а копию покажим и зафейдим
-		Sprt.FadeShow(_go, false, 1f, tmFade);
+		Sprt.FadeShow(copy, false, 1f, tmFade);
 		//после фейда удалим копию
 		yield return new WaitForSeconds(tmFade + 0.1f);
-		Destroy(_go);
+		Destroy(copy);
 	}
 
 	IEnumerator SetInPlaces() {
