@@ -55,7 +55,7 @@ public class Loc35zoom2Actions : MGActions
                 // Control names end in a 1-based number, so "Roll1" becomes index 0; a suffix that
                 // is not a number throws here.
                 int num = Convert.ToInt32(numS) - 1;
-                _chips[num] = ((BaseControl)windowControl.iInterfaceControls[ctrlName]).gameObject;
+                _chips[num] = windowControl.iInterfaceControls[ctrlName].gameObject;
                 //повернуть под нулевым углом (в положении "1")
                 iTween.RotateTo(_chips[num], iTween.Hash(
                     "time", 0,
@@ -216,7 +216,7 @@ public class Loc35zoom2Actions : MGActions
         Vector2[] uv = mesh.uv;
         // Scrolls down from the top of the texture; with a 710-pixel strip, num 142 gives 1 -
         // 142/710 = 0.8.
-        float move = 1f - (float)num * _texel;
+        float move = 1f - num * _texel;
 
 
         uv[0] = new Vector2(0, move);
@@ -231,7 +231,7 @@ public class Loc35zoom2Actions : MGActions
         MeshFilter mf = _ind[1].GetComponent<MeshFilter>();
         Mesh mesh = mf.mesh;
         Vector2[] uv = mesh.uv;
-        float move = 1f - (float)num * _texel;
+        float move = 1f - num * _texel;
 
 
         uv[0] = new Vector2(0, move);
