@@ -85,29 +85,29 @@ public class Loc36Actions : MonoBehaviour
 
         public TableState() { }
 
-        public void setCorrectLine(bool num)
+        public void setCorrectLine(bool showNumber)
         {
             SoundMgr.PlaySound(null, "Loc_36/Pen");
 
-            numLine.renderer.enabled = num;
+            numLine.renderer.enabled = showNumber;
             corrLine.renderer.enabled = true;
             incorrLine.renderer.enabled = false;
 
             curState = 1;
         }
-        public void setInCorrectLine(bool num)
+        public void setInCorrectLine(bool showNumber)
         {
             SoundMgr.PlaySound(null, "Loc_36/Pen");
 
-            numLine.renderer.enabled = num;
+            numLine.renderer.enabled = showNumber;
             corrLine.renderer.enabled = false;
             incorrLine.renderer.enabled = true;
 
             curState = -1;
         }
-        public void setLine(bool num)
+        public void setLine(bool showNumber)
         {
-            numLine.renderer.enabled = num;
+            numLine.renderer.enabled = showNumber;
             corrLine.renderer.enabled = false;
             incorrLine.renderer.enabled = false;
 
@@ -138,7 +138,7 @@ public class Loc36Actions : MonoBehaviour
         return mas;
     }
 
-    void SortMassive()
+    void CopyInitialOrder()
     {
         for (var i = 0; i < 12; i++)
         {
@@ -181,7 +181,7 @@ public class Loc36Actions : MonoBehaviour
         _buttonCheck.renderer.enabled = false;
 
         InitBullet();
-        SortMassive();
+        CopyInitialOrder();
         _bullets = ShuffleMassive(_bullets, 4);
         InitNote();
         InitState();
