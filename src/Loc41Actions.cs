@@ -233,15 +233,15 @@ public class Loc41Actions : MonoBehaviour
       // A chip's value is read from its GameObject name minus the first character, so a chip
       // object named like "x12" is worth 12. A name without digits after the first character makes
       // Convert.ToInt32 throw here in Awake.
-      this._chips[i].value = Convert.ToInt32(((UnityEngine.Object)((Component)baseMasterInterfaceControl).gameObject).name.Substring(1));
-      this._chips[i].go = ((Component)baseMasterInterfaceControl).gameObject;
-      this._chips[i].initPos = ((Component)baseMasterInterfaceControl).gameObject.transform.localPosition;
-      this._chips[i].currPos = ((Component)baseMasterInterfaceControl).gameObject.transform.localPosition;
+      this._chips[i].value = Convert.ToInt32(baseMasterInterfaceControl.gameObject.name.Substring(1));
+      this._chips[i].go = baseMasterInterfaceControl.gameObject;
+      this._chips[i].initPos = baseMasterInterfaceControl.gameObject.transform.localPosition;
+      this._chips[i].currPos = baseMasterInterfaceControl.gameObject.transform.localPosition;
       _places[i] = new Place();
       _places[i].numChip = i;
       // The slot position keeps the chip's starting x and y but fixes z at 710, so chips restored
       // or shuffled into places get this depth and not the depth they had in the scene.
-      _places[i].posChip = new Vector3(((Component)baseMasterInterfaceControl).transform.localPosition.x, ((Component)baseMasterInterfaceControl).transform.localPosition.y, 710f);
+      _places[i].posChip = new Vector3(baseMasterInterfaceControl.transform.localPosition.x, baseMasterInterfaceControl.transform.localPosition.y, 710f);
     }
     _strelka = ObteRia.BaseControl.FindChildGO(base.gameObject, "strelka", true);
     _anchorStrelka = new GameObject("anchorStrelka");
@@ -277,7 +277,7 @@ public class Loc41Actions : MonoBehaviour
     ArrayList arrayList = new ArrayList(9);
     for (int i = 0; i < 9; i++)
     {
-      arrayList.Add((object)this._chips[i].num);
+      arrayList.Add(this._chips[i].num);
     }
     ObteRia.CommonExtensions.AddEx<ArrayList>(hashtable, "Places", arrayList);
     for (int i = 0; i < 3; i++)
@@ -382,7 +382,7 @@ public class Loc41Actions : MonoBehaviour
     }
     if (flag)
     {
-      SoundMgr.PlaySound((GameObject)null, "Loc_32/Put", false, false, 999f);
+      SoundMgr.PlaySound(null, "Loc_32/Put", false, false, 999f);
       this.ChipPut(chipNum, num1, num2);      
       return true;
     }
@@ -488,22 +488,22 @@ public class Loc41Actions : MonoBehaviour
     {
       t = this.tmMove;
      iTween.MoveTo(ch.go, iTween.Hash(
-       (object) "name", 
-       (object)"PutChip",
-       (object) "isLocal",
-       (object)true,
-       (object)"position",
-       (object)ch.initPos,
-       (object)"easetype",
-       (object) iTween.EaseType.linear,
-       (object)"time",
-       (object) t,
-       (object) "oncomplete",
-       (object)"FuseStopMove",
-       (object)"oncompleteparams",
-       (object)ch.num,
-       (object)"oncompletetarget",
-       (object) base.gameObject));
+       "name", 
+       "PutChip",
+       "isLocal",
+       true,
+       "position",
+       ch.initPos,
+       "easetype",
+       iTween.EaseType.linear,
+       "time",
+       t,
+       "oncomplete",
+       "FuseStopMove",
+       "oncompleteparams",
+       ch.num,
+       "oncompletetarget",
+       base.gameObject));
     }
     else
     {
@@ -511,28 +511,28 @@ public class Loc41Actions : MonoBehaviour
       // The quick move keeps the home depth (initPos.z) and not the raised drag depth of 100.
       vect = new Vector3(ch.currPos.x, ch.currPos.y, ch.initPos.z);
       iTween.MoveTo(ch.go, iTween.Hash(
-        (object) "name",
-        (object)"PutChip",
-        (object) "isLocal",
-        (object)true,
-        (object)"position",
-        (object)vect,
-        (object)"easetype",
-        (object)iTween.EaseType.easeOutQuad,
-        (object)"time",
-        (object)t,
-        (object)"oncomplete",
-        (object)"FuseStopMove",
-        (object)"oncompleteparams",
-        (object)ch.num,
-        (object)"oncompletetarget",
-        (object)base.gameObject));
+        "name",
+        "PutChip",
+        "isLocal",
+        true,
+        "position",
+        vect,
+        "easetype",
+        iTween.EaseType.easeOutQuad,
+        "time",
+        t,
+        "oncomplete",
+        "FuseStopMove",
+        "oncompleteparams",
+        ch.num,
+        "oncompletetarget",
+        base.gameObject));
     }
   }
 
   private IEnumerator SoundAfterMove()
   {    
-    yield return (object)new WaitForSeconds(0.2f);
+    yield return new WaitForSeconds(0.2f);
   }
 
   // Итоговое движение
@@ -567,7 +567,7 @@ public class Loc41Actions : MonoBehaviour
     SaveToConfig();
     for (int i = 0; i < 9; i++)
     {            
-      iTween.MoveTo(this._chips[i].go, iTween.Hash((object)"position", (object)this._chips[i].initPos, (object)"isLocal", (object)true, (object)"easetype", (object)iTween.EaseType.linear, (object)"time", (object)1f));
+      iTween.MoveTo(this._chips[i].go, iTween.Hash("position", this._chips[i].initPos, "isLocal", true, "easetype", iTween.EaseType.linear, "time", 1f));
     }
     // This waits until the one-second moves have finished before the valves are switched on.
     yield return new WaitForSeconds(1.2f);
@@ -691,16 +691,16 @@ public class Loc41Actions : MonoBehaviour
   {        
     iTween.StopByName(_anchorStrelka, name);    
     iTween.RotateAdd(_anchorStrelka, iTween.Hash(
-      (object)"name",
-        (object)name,
-        (object)"z",
-        (object)angle,
-        (object)"easetype",
-        (object)iTween.EaseType.easeOutElastic,
-        (object)"islocal",
-        (object)true,
-        (object)"time",
-        (object)time));      
+      "name",
+        name,
+        "z",
+        angle,
+        "easetype",
+        iTween.EaseType.easeOutElastic,
+        "islocal",
+        true,
+        "time",
+        time));      
   }
 
   // Выключение вентиля, к которому относится кнопка, если он включён
@@ -762,16 +762,16 @@ public class Loc41Actions : MonoBehaviour
     {
       // При загрузке стрелка перемещатся в нужное положение
       iTween.RotateTo(this._anchorStrelka, iTween.Hash(
-        (object)"name",
-        (object)base.name,
-        (object)"z",
-        (object)(-GetCountToggleOn() * 30),
-        (object)"easetype",
-        (object)iTween.EaseType.easeOutElastic,
-        (object)"islocal",
-        (object)true,
-        (object)"time",
-        (object)0));
+        "name",
+        base.name,
+        "z",
+        -GetCountToggleOn() * 30,
+        "easetype",
+        iTween.EaseType.easeOutElastic,
+        "islocal",
+        true,
+        "time",
+        0));
 
 
       // When the scene reloads already solved, only the yellow light is restored. If all three
