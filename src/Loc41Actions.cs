@@ -371,19 +371,19 @@ public class Loc41Actions : MonoBehaviour
 
   private bool CheckAndPut(int chipNum)
   {
-    bool flag = false;
+    bool isPut = false;
     Chip chip = this._chips[chipNum];
     Vector2 logXY = this.GetLogXY(chip);
-    int num1 =(int) logXY.x;
-    int num2=(int) logXY.y;
+    int logx =(int) logXY.x;
+    int logy=(int) logXY.y;
     if (this.InRange(chipNum) && this.ChipIsRight(chipNum))
     {
-      flag = true;
+      isPut = true;
     }
-    if (flag)
+    if (isPut)
     {
       SoundMgr.PlaySound(null, "Loc_32/Put", false, false, 999f);
-      this.ChipPut(chipNum, num1, num2);      
+      this.ChipPut(chipNum, logx, logy);      
       return true;
     }
     else
@@ -821,10 +821,9 @@ public class Loc41Actions : MonoBehaviour
     }
     string text = baseControl.iName.Replace("Chip", string.Empty);
     int num = Convert.ToInt32(text);
-    Chip[] array = this._chips;
-    for (int i = 0; i < array.Length; i++)
+    for (int i = 0; i < this._chips.Length; i++)
     {
-      Chip chip = array[i];
+      Chip chip = this._chips[i];
       if (chip != this._chips[num])
       {
         // Если в нулевой позиции
