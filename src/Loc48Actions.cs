@@ -52,24 +52,16 @@ public class Loc48Actions : MonoBehaviour {
 	private Hashtable _saved;
 	private Vector2 _moveOffset;
 	void OnEnable() {
-		MsgDelegate1 msgSetParam = SetFromConfig;
-		Msg.AddListener(gameObject, "SetFromConfig", msgSetParam);
-		MsgDelegate1 msgChipMouseDown = ChipMouseDown;
-		Msg.AddListener(gameObject, "ChipMouseDown", msgChipMouseDown);
-		MsgDelegate1 msgChipMouseUp = ChipMouseUp;
-		Msg.AddListener(gameObject, "ChipMouseUp", msgChipMouseUp);
-		MsgDelegate0 msgQuickSolve = QuickSolve;
-		Msg.AddListener("QuickSolve", msgQuickSolve);
+		Msg.AddListener(gameObject, "SetFromConfig", SetFromConfig);
+		Msg.AddListener(gameObject, "ChipMouseDown", ChipMouseDown);
+		Msg.AddListener(gameObject, "ChipMouseUp", ChipMouseUp);
+		Msg.AddListener("QuickSolve", QuickSolve);
 	}
 	void OnDisable() {
-		MsgDelegate1 msgSetParam = SetFromConfig;
-		Msg.RemoveListener(gameObject, "SetFromConfig", msgSetParam);
-		MsgDelegate1 msgChipMouseDown = ChipMouseDown;
-		Msg.RemoveListener(gameObject, "ChipMouseDown", msgChipMouseDown);
-		MsgDelegate1 msgChipMouseUp = ChipMouseUp;
-		Msg.RemoveListener(gameObject, "ChipMouseUp", msgChipMouseUp);
-		MsgDelegate0 msgQuickSolve = QuickSolve;
-		Msg.RemoveListener("QuickSolve", msgQuickSolve);
+		Msg.RemoveListener(gameObject, "SetFromConfig", SetFromConfig);
+		Msg.RemoveListener(gameObject, "ChipMouseDown", ChipMouseDown);
+		Msg.RemoveListener(gameObject, "ChipMouseUp", ChipMouseUp);
+		Msg.RemoveListener("QuickSolve", QuickSolve);
 	}
 
 	public void Awake() {
@@ -640,7 +632,7 @@ public class Loc48Actions : MonoBehaviour {
 			return;
 		}
 		BaseControl winControl = (BaseControl)currHash["Sender"];
-		if ((Object)winControl == null) {
+		if (winControl == null) {
 			return;
 		}
 		// Control names are "Chip" plus a two-digit index, as in InitStones, so "Chip07" gives 7.
@@ -655,7 +647,7 @@ public class Loc48Actions : MonoBehaviour {
 			return;
 		}
 		BaseControl winControl = (BaseControl)currHash["Sender"];
-		if ((Object)winControl == null) {
+		if (winControl == null) {
 			return;
 		}
 		string numString = winControl.iName.Replace("Chip", string.Empty);
