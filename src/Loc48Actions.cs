@@ -39,7 +39,7 @@ public class Loc48Actions : MonoBehaviour {
 	/// Index of the opposite side for sides 0..3: top&lt;-&gt;bottom, right&lt;-&gt;left, matching
 	/// the neighbors order {up, right, down, left}.
 	/// </summary>
-	private int[] _f = new int[] {2, 3, 0, 1};
+	private int[] _opposite = new int[] {2, 3, 0, 1};
 	class Place {
 		public bool isOccupied;
 		public int num; 
@@ -403,9 +403,9 @@ public class Loc48Actions : MonoBehaviour {
 						if (_places[ne].num == -1) {
 							continue;
 						}
-						// _f maps a side to the opposite side (0<->2, 1<->3), so this reads the
+						// _opposite maps a side to the opposite side (0<->2, 1<->3), so this reads the
 						// neighbour's edge that touches side j of this place.
-						int lfComp = _squareLogic[ne][_f[j]];
+						int lfComp = _squareLogic[ne][_opposite[j]];
 						// Edges clash when their sum is positive: 1 meets 1, or 1 meets 0. A 1
 						// against -1 sums to zero and passes, as does 0 against 0 or -1.
 						if (lfComp + _squareLogic[i][j] > 0) {
@@ -425,23 +425,23 @@ public class Loc48Actions : MonoBehaviour {
 
 	private bool CheckAndPut(int stNum) {
 		if (InSquare(stNum)) {
-			int nn = ShortestPath(stNum);
+			int nearest = ShortestPath(stNum);
 			Vector3 newpos; 
 			// isOccupied is cleared only by CheckAndPut, DelLogic and SetFromConfig; Awake marks
 			// every place occupied for the starting layout.
-			if (_places[nn].isOccupied == false) {
+			if (_places[nearest].isOccupied == false) {
 				// old place
 				if (_stones[stNum].numCenter != -1) { // не вышел за пределы сцены
 					_places[_stones[stNum].numCenter].isOccupied = false;
 					DelLogic(_stones[stNum].numCenter, stNum); 
 				}
-				_stones[stNum].numCenter = nn;
-				_places[nn].num = stNum;
-				_places[nn].isOccupied = true;
+				_stones[stNum].numCenter = nearest;
+				_places[nearest].num = stNum;
+				_places[nearest].isOccupied = true;
 				PutLogic(stNum);
 				// new place
-				newpos = _places[nn].pos + _stones[stNum].offsetDirect; 
-				CheckLogic(nn);
+				newpos = _places[nearest].pos + _stones[stNum].offsetDirect; 
+				CheckLogic(nearest);
 				CheckSolve();
 			} else {
 				// Dropped onto a taken cell: the stone returns to its own cell, or to where it was
@@ -511,17 +511,17 @@ public class Loc48Actions : MonoBehaviour {
 	}
 	
 	private void CheckSolve () {
-		bool x = true;
+		bool allCorrect = true;
 		for (int i = 0; i < _countControls; i++) {
 			if (_stones[i].numCenter == -1) {
-				x = false;
+				allCorrect = false;
 			} else if (CompareMass(_places[_stones[i].numCenter].correctLogic, _stones[i].logic) == false) {
-				x = false;
+				allCorrect = false;
 			}
 		}
 		// Every stone must sit on a cell with logic equal to that cell's correctLogic; the report
 		// comes 0.5 s plus 0.1 s later.
-		if (x == true) {
+		if (allCorrect == true) {
 			StartCoroutine("FinalMove");
 		}
 	}
@@ -584,7 +584,7 @@ public class Loc48Actions : MonoBehaviour {
 
 
 	private void SetFromConfig(object paramHash) {
-		int fakePlaceNum = 0;
+		int angleDiff = 0;
 		for (int i = 0; i < _countControls; i++) {
 			// Every place starts empty with all edges -1 so that only stones listed in the save
 			// take part in CheckLogic.
@@ -600,18 +600,18 @@ public class Loc48Actions : MonoBehaviour {
 					// Difference between the saved angle and the current one, in degrees; dividing
 					// by -90 gives the number of clockwise quarter turns still needed. For saved
 					// -180 from 0 this is -180, i.e. 2 turns.
-					fakePlaceNum = GetParamFromStr(ar[i] as string, 3) - _stones[i].rotateAngle;
+					angleDiff = GetParamFromStr(ar[i] as string, 3) - _stones[i].rotateAngle;
 					_stones[i].currPos = GetV3FromStr(ar[i] as string);
 					_stones[i].initPos = GetV3FromStr(ar[i] as string);
 					_stones[i].RotateTo(GetParamFromStr(ar[i] as string, 3));
 					_stones[i].numCenter = GetParamFromStr(ar[i] as string, 4);
-					RotateLogic(i, -fakePlaceNum / 90);
+					RotateLogic(i, -angleDiff / 90);
 					if (_stones[i].numCenter != -1) {
 						_places[_stones[i].numCenter].num = i;
 						_places[_stones[i].numCenter].isOccupied = true;
 						PutLogic(i);
 					}
-					_stones[i].offsetDirect = RotateV3on90(_stones[i].offsetDirect, -fakePlaceNum / 90);
+					_stones[i].offsetDirect = RotateV3on90(_stones[i].offsetDirect, -angleDiff / 90);
 					_stones[i].PosGOtoCurrent();
 				}
 				// Throws if "solved" is missing, since the unboxing cast needs a bool.
