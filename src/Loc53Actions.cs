@@ -245,20 +245,20 @@ public class Loc53Actions : MonoBehaviour
         
         SoundMgr.PlaySound(null, "Loc_53/FigureMove", false, false, 999f);
 		
-		Vector3 _b = _bats[chNum].go.transform.localPosition;
+		Vector3 batPos = _bats[chNum].go.transform.localPosition;
 		// dispAnim is 0 for rightward moves and the move's negative offset for leftward ones, so
 		// the anchor always sits at the left end of the hop. The clip plays forward from there, or
 		// backward onto it.
-		Vector3 _p = _places[_bats[chNum].num + dispAnim].pos;
+		Vector3 placePos = _places[_bats[chNum].num + dispAnim].pos;
 
 		GameObject batAnchor = GameObject.CreatePrimitive(PrimitiveType.Cube);
 		batAnchor.renderer.enabled = false;
 	    batAnchor.name = "anchor_" + _bats[chNum].num;
 	    // The position is set both before and after parenting. The second assignment puts the
 	    // anchor at the slot position within the bats frame.
-	    batAnchor.transform.localPosition = new Vector3(_p.x, _p.y, _b.z);
+	    batAnchor.transform.localPosition = new Vector3(placePos.x, placePos.y, batPos.z);
         batAnchor.transform.parent = bats;
-        batAnchor.transform.localPosition = new Vector3(_p.x, _p.y, _b.z);
+        batAnchor.transform.localPosition = new Vector3(placePos.x, placePos.y, batPos.z);
 		_bats[chNum].go.transform.parent = batAnchor.transform;
 
 		Animation _anim = _bats[chNum].go.animation;
@@ -327,19 +327,19 @@ public class Loc53Actions : MonoBehaviour
 
     /// <summary>
     /// Scrolls the two-digit counter strips to show num. The units strip is offset from 1, with 0
-    /// placed after 9. For example, 15 gives coef 1 and _b 4, so the tens strip moves down one
+    /// placed after 9. For example, 15 gives coef 1 and units 4, so the tens strip moves down one
     /// digit and the units strip up four.
     /// </summary>
     private void ResetBoard(int num)
     {
         int coef = num/10;
-        int _b = num % 10;
-        if (_b == 0)
-            _b += 9;
+        int units = num % 10;
+        if (units == 0)
+            units += 9;
         else
-            _b--;
+            units--;
         majorNum.transform.localPosition = initPosNumMajor - new Vector3(0, coef * sizeNum, 0);
-        minorNum.transform.localPosition = initPosNumMinor + new Vector3(0, _b * sizeNum, 0);
+        minorNum.transform.localPosition = initPosNumMinor + new Vector3(0, units * sizeNum, 0);
         curStep = num;
         ColoredNum(curStep);
     }
@@ -373,10 +373,10 @@ public class Loc53Actions : MonoBehaviour
                 continue;
             // Rotation sign is the move's direction times the gear's own direction. Two-slot jumps
             // flip it, so each moved group turns by a quarter turn either way.
-            int anarpa = (dispPlace / Mathf.Abs(dispPlace)) * _gears[i].dirMove;
+            int turn = (dispPlace / Mathf.Abs(dispPlace)) * _gears[i].dirMove;
             if (Mathf.Abs(dispPlace) == 2)
-                anarpa = -anarpa;
-            iTween.RotateAdd(_gears[i].go, iTween.Hash("name", "rotateGear" + i, "z", anarpa*90, "easetype", iTween.EaseType.linear, "islocal", true, "time", 1f));
+                turn = -turn;
+            iTween.RotateAdd(_gears[i].go, iTween.Hash("name", "rotateGear" + i, "z", turn*90, "easetype", iTween.EaseType.linear, "islocal", true, "time", 1f));
         }
     }
 
