@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using ObteRia;
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Card-swap puzzle: nine cards sit in a 3x3 grid. The player clicks one card and then another to
@@ -53,8 +52,6 @@ public class Loc25Actions : MGActions {
 	ArrayList places;
 	[SerializeField]
 	ArrayList inPlaces = new ArrayList(){2, 0, 5, 4, 8, 6, 3, 1, 7};
-
-	static Dictionary<string, int> ji;
 
 	protected override void DoOnEnable() {
 		Msg.AddListener(gameObject, "CardMouseDown", new MsgDelegate1(CardMouseDown));
@@ -109,18 +106,18 @@ public class Loc25Actions : MGActions {
 
 	IEnumerator SafeCopy(GameObject go) {
 		//продублируем карточку
-		GameObject _go = Sprt.SafeCopy(go, true);
-		_go.GetComponent<MeshFilter>().mesh = go.GetComponent<MeshFilter>().mesh;
-		_go.transform.localPosition += Vector3.back;
-		Sprt.SetColor(_go, Color.gray);
+		GameObject copy = Sprt.SafeCopy(go, true);
+		copy.GetComponent<MeshFilter>().mesh = go.GetComponent<MeshFilter>().mesh;
+		copy.transform.localPosition += Vector3.back;
+		Sprt.SetColor(copy, Color.gray);
 		Sprt.SetColor(go, Color.white);
 		//скроем оригинал
 		Sprt.Alpha(go, 0);
 		//а копию покажим и зафейдим
-		Sprt.FadeShow(_go, false, 1f, tmFade);
+		Sprt.FadeShow(copy, false, 1f, tmFade);
 		//после фейда удалим копию
 		yield return new WaitForSeconds(tmFade + 0.1f);
-		Destroy(_go);
+		Destroy(copy);
 	}
 
 	IEnumerator SetInPlaces() {
